@@ -1,0 +1,8 @@
+/// <summary>
+/// Threshold row for GetDamageTypeDesc.
+/// </summary>
+public class DamageInfo
+{
+	public double Value;
+	public int    DescID;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Has no members yet.
+/// </summary>
+public class FormularGameData
+{
+    
+}

@@ -1,0 +1,8 @@
+public enum MartialWriteType
+{
+    /// <summary>
+    /// Numbered by position: Record is 0, Summary is 1.
+    /// </summary>
+    Record,
+    Summary
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Save data: production state per building ID.
+/// </summary>
+public class ProduceUserData
+{
+	public Dictionary<int, ProduceData> ProduceDataMap;
+}

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+
+public class IntruderInfo
+{
+    public int Wealth;
+    public List<string> ChrInfoIDList;
+    public int Level;
+}
+
+public class PrestigeInfo
+{
+    public int Level;
+    public int NameID;
+    public int MaxPrestige;
+    public float[] DiscipleCountProbability;
+}
+
+public class EnrollAction
+{
+    public int CostEnergy;
+    public float Factor;
+    public int BaseFavor;
+}
+
+public class SchoolEvent
+{
+    public int NameID;
+    public int Weight;
+    public string TriggerID;
+}
+
+public class CharacterPointsSet
+{
+    public CharacterPointInfo AttributePoint;
+    public CharacterPointInfo SkillPoint;
+    public CharacterPointInfo MartialPoint;
+}
+
+/// <summary>
+/// Per-member work state. Dispatch is where the member is physically sent, such as travel or sleep,
+/// while Schedule is their assigned job. -1 in a building ID means none.
+/// </summary>
+public class WorkData
+{
+    public int ChrID;
+    public DispatchType Dispatch;
+    public DispatchType Schedule;
+    public int ScheduleBuildingID;
+    public int DispatchBuildingID;
+
+    private float progress;
+    /// <summary>
+    /// Every set broadcasts an update, even when the value has not changed, so avoid setting it in
+    /// tight loops.
+    /// </summary>
+    public float Progress
+    {
+        get { return progress; }
+        set
+        {
+            progress = value;
+            EventDispatcher.Broadcast("Character.UpdateProgrees", ChrID, progress);
+        }
+    }
+}
+
+public class SchoolUserData
+{
+    public string SchoolName;//门派名称
+    public int Prestige;
+    public int NextEventTime;
+    public int NextInvadeTime;
+    public int InvadeTime;
+    public int InvadeAllianceID;
+    public int InvadeIntruderIdx;
+    // 已经加入的弟子
+    public List<int> EnrollChrIDList;
+    public List<string> EnrollEntityIDList;
+    public Dictionary<int, AllianceRelation> RelationMap;
+    /// <summary>
+    /// Keyed by character ID. ScheduleModel expects every member it checks to have an entry here.
+    /// </summary>
+    public Dictionary<int, WorkData> WorkDataMap;
+    public string LeaderSurname;
+    public string LeaderPersonalName;
+    public int NextDiseaseTime;
+}
+
+public class SchoolGameData
+{
+    public List<SchoolEvent> SchoolEventList;
+    /// <summary>
+    /// The min/max pairs below give the range each random interval is drawn from.
+    /// </summary>
+    public int EventUpdateIntervalMin;
+    public int EventUpdateIntervalMax;
+    public int InvadeIntervalMin;
+    public int InvadeIntervalMax;
+    public int InvadeTipTime;
+    public float InvadeLoseMoneyRatio;
+    public Dictionary<int, AllianceRelation> InitRelationMap;
+    public float EventProbability;
+    public int DismissalLostPrestige;
+    public int BetrayLostPrestige;
+    public List<string> CharacterSpawnLocationList;
+    public List<EnrollAction> EnrollActionList;
+    public CharacterPointInfo[][] PointInfoTable;
+    public float[] PointLevelProbability;
+    public Dictionary<string, int> InitialItemMap;
+    public CharacterPointsSet LeaderPointsSet;
+    public CharacterPointsSet DisciplePointsSet;
+    public int DiseaseInterval;
+    public float DiseaseChance;
+    public List<string> DiseaseList;
+    public List<string> RandomItemList;
+}
