@@ -1,3 +1,7 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using LitJson;
 
 public class JsonSerializeService : ISerializeService
@@ -7,8 +11,89 @@ public class JsonSerializeService : ISerializeService
         return JsonMapper.ToJson(obj);
     }
 
+    /// <summary>
+    /// LitJson parses the text; the typed values are then built here, because the data's
+    /// dictionaries are keyed by ints and enums as well as by strings.
+    /// </summary>
     public T Deserialize<T>(string json)
     {
-        return JsonMapper.ToObject<T>(json);
+        return (T)ToValue(JsonMapper.ToObject(json), typeof(T));
+    }
+
+    private static object ToValue(JsonData data, Type type)
+    {
+        type = Nullable.GetUnderlyingType(type) ?? type;
+        if (data == null)
+        {
+            return type.IsValueType ? Activator.CreateInstance(type) : null;
+        }
+        if (type == typeof(object) || type == typeof(JsonData))
+        {
+            return data;
+        }
+        if (data.IsArray)
+        {
+            var elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+            for (int i = 0; i < data.Count; i++)
+            {
+                list.Add(ToValue(data[i], elementType));
+            }
+            if (!type.IsArray)
+            {
+                return type.IsAssignableFrom(list.GetType()) ? list : Activator.CreateInstance(type, list);
+            }
+            var array = Array.CreateInstance(elementType, list.Count);
+            list.CopyTo(array, 0);
+            return array;
+        }
+        if (data.IsObject)
+        {
+            var instance = Activator.CreateInstance(type, true);
+            if (instance is IDictionary dict)
+            {
+                var args = type.GetGenericArguments();
+                foreach (var key in data.Keys)
+                {
+                    dict[ToKey(key, args[0])] = ToValue(data[key], args[1]);
+                }
+                return instance;
+            }
+            foreach (var key in data.Keys)
+            {
+                var field = type.GetField(key, BindingFlags.Public | BindingFlags.Instance);
+                if (field != null)
+                {
+                    field.SetValue(instance, ToValue(data[key], field.FieldType));
+                    continue;
+                }
+                var property = type.GetProperty(key, BindingFlags.Public | BindingFlags.Instance);
+                if (property != null && property.CanWrite)
+                {
+                    property.SetValue(instance, ToValue(data[key], property.PropertyType));
+                }
+            }
+            return instance;
+        }
+        IJsonWrapper wrapper = data;
+        object value = data.IsString ? wrapper.GetString()
+            : data.IsBoolean ? wrapper.GetBoolean()
+            : data.IsDouble ? (object)wrapper.GetDouble()
+            : data.IsLong ? wrapper.GetLong()
+            : (object)wrapper.GetInt();
+        if (type.IsEnum)
+        {
+            return value is string s ? Enum.Parse(type, s) : Enum.ToObject(type, Convert.ToInt64(value));
+        }
+        return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    private static object ToKey(string key, Type type)
+    {
+        if (type.IsEnum)
+        {
+            return Enum.Parse(type, key);
+        }
+        return Convert.ChangeType(key, type, System.Globalization.CultureInfo.InvariantCulture);
     }
 }

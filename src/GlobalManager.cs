@@ -1,0 +1,27 @@
+/// <summary>
+/// The program's wiring: builds the services, initializes every model and manager, loads the game
+/// data and opens the title screen.
+/// </summary>
+public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
+{
+    public GlobalState mGlobalState = GlobalState.LoadData;
+    public Services mServices;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        var logService = new UnityLogService();
+        mServices = new Services(logService, new JsonSerializeService());
+
+        EventDispatcher.Broadcast("LoadGameData");
+        mGlobalState = GlobalState.DataLoaded;
+        EventDispatcher.Broadcast("GameDataLoaded");
+    }
+
+    /// <summary>
+    /// Called once a save has been loaded (after "LoadUserData").
+    /// </summary>
+    public void StartGame()
+    {
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for UnityEngine.Behaviour (Unity engine): a component that can be enabled and disabled.
+
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get => m_Enabled;
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                StandIn.EnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled => m_EnableCalled;
+    }
+}

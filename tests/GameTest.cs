@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test plays the game in a fresh copy of Assets/ (so editors may save game data) with its
+/// saves in a temp folder, and leaves no live object or listener behind.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    private static readonly string RepoAssets = FindAssets();
+    protected readonly string Root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Copy(RepoAssets, Path.Combine(Root, "Assets"));
+        Environment.CurrentDirectory = Root;
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Root, "Saves"));
+        Clear();
+    }
+
+    /// <summary>
+    /// Starts the game as the player does: the start object with GameStart, then frames.
+    /// </summary>
+    protected static void StartGame(int frames = 3)
+    {
+        new GameObject("GameStart").AddComponent<GameStart>();
+        Frames(frames);
+    }
+
+    protected static void Frames(int count, float deltaTime = 1f / 30)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            StandIn.Frame(deltaTime);
+        }
+    }
+
+    public void Dispose()
+    {
+        Clear();
+        Environment.CurrentDirectory = Path.GetTempPath();
+        Directory.Delete(Root, true);
+    }
+
+    private static void Clear()
+    {
+        StandIn.Reset();
+        var map = typeof(CF.Events.EventDispatcher).GetField("mEventMap", BindingFlags.NonPublic | BindingFlags.Static);
+        ((System.Collections.IDictionary)map.GetValue(null)).Clear();
+    }
+
+    private static string FindAssets()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "Assets", "StreamingAssets")))
+        {
+            dir = dir.Parent;
+        }
+        return Path.Combine(dir.FullName, "Assets");
+    }
+
+    private static void Copy(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (var file in Directory.GetFiles(from))
+        {
+            File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+        }
+        foreach (var dir in Directory.GetDirectories(from))
+        {
+            Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+    }
+}
