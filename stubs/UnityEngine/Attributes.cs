@@ -1,4 +1,4 @@
-// Stand-in for the UnityEngine editor/serialization attributes (Unity engine): markers only, except RequireComponent (AddComponent adds the required types).
+// Stand-in for the UnityEngine inspector attributes (Unity engine): markers only, except RequireComponent (AddComponent adds the required types).
 using System;
 
 namespace UnityEngine

@@ -25,14 +25,20 @@ namespace UnityEngine
             foreach (KeyValuePair<Object, Object> pair in map)
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map);
 
-            Transform t = copy.transform;
+            Transform t = copy.transform, st = source.transform;
             if (pos.HasValue)
             {
                 t.SetParent(parent, false);
                 t.position = pos.Value;
                 t.rotation = rot.Value;
             }
-            else if (parent != null) t.SetParent(parent, worldSpace);
+            else if (parent == null || worldSpace)
+            {
+                t.m_LocalPosition = st.position; // keeps the original's place in the world
+                t.m_LocalRotation = st.rotation;
+                t.SetParent(parent, true);
+            }
+            else t.SetParent(parent, false);
             StandIn.GoLive(copy);
             return original is Component ? map[original] : copy;
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UnityException and MissingReferenceException (Unity engine): plain exceptions.
+// Stand-in for UnityEngine.UnityException (Unity engine): a plain exception.
 using System;
 
 namespace UnityEngine
@@ -7,11 +7,5 @@ namespace UnityEngine
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
-    }
-
-    public class MissingReferenceException : Exception
-    {
-        public MissingReferenceException() { }
-        public MissingReferenceException(string message) : base(message) { }
     }
 }
