@@ -12,10 +12,13 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         base.Awake();
         var logService = new UnityLogService();
         mServices = new Services(logService, new JsonSerializeService());
+        UIManager.Instance.Init();
 
         EventDispatcher.Broadcast("LoadGameData");
         mGlobalState = GlobalState.DataLoaded;
         EventDispatcher.Broadcast("GameDataLoaded");
+        logService.LogInfo("Open " + PanelEnum.Login);
+        UIManager.Instance.OpenUnique(PanelEnum.Login);
     }
 
     /// <summary>

@@ -1,0 +1,89 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class UITests : GameTest
+{
+    private static UIManager UI => UIManager.Instance;
+
+    [Fact]
+    public void LoginIsOpenAfterStartAndItsButtonsOpenTheirScreens()
+    {
+        StartGame();
+        var login = (PanelLogin)UI.GetUniquePanel(PanelEnum.Login);
+        Assert.True(login.isOpen);
+        Assert.True(login.Container["DataLoaded"].Active);
+        Assert.False(login.Container["LoadData"].Active);
+        Assert.False(login.Container["EditorBtn"].Active);
+
+        // CreateSchool has no view: nothing opens and the title screen closes.
+        login.Container["StartBtn"].Button.OnPointerClick(null);
+        Assert.Null(UI.GetUniquePanel(PanelEnum.CreateSchool));
+        Assert.False(login.isOpen);
+
+        UI.OpenUnique(PanelEnum.Login);
+        login.OnEditorBtnClick();
+        var editor = UI.GetUniquePanel(PanelEnum.EditorMain);
+        Assert.True(editor.isOpen);
+        Assert.False(login.isOpen);
+        editor.Container["BackBtn"].Button.OnPointerClick(null);
+        Assert.False(editor.isOpen);
+        Assert.True(login.isOpen);
+    }
+
+    [Fact]
+    public void OpenUniqueReusesTheInstanceAndOpenReusesClosedCachedCopies()
+    {
+        StartGame();
+        var login = UI.GetUniquePanel(PanelEnum.Login);
+        Assert.Same(login, UI.OpenUnique(PanelEnum.Login));
+        UI.CloseUnique(PanelEnum.Login);
+        Assert.Same(login, UI.OpenUnique(PanelEnum.Login));
+        Assert.True(login.isOpen && login.gameObject.activeSelf);
+
+        // Seven cacheable copies closed in turn: the first closed is evicted and destroyed.
+        var panels = new PanelBase[7];
+        for (int i = 0; i < 7; i++)
+        {
+            panels[i] = UI.Open(PanelEnum.Record);
+            panels[i].Cacheable = true;
+        }
+        foreach (var p in panels) UI.Close(p);
+        Frames(1);
+        Assert.True(panels[0] == null);
+        Assert.False(panels[1] == null);
+        Assert.Same(panels[1], UI.Open(PanelEnum.Record));
+        Assert.Same(panels[2], UI.Open(PanelEnum.Record));
+    }
+
+    [Fact]
+    public void BackKeyClosesTheNewestPopUpAndBlockerClickRunsItsCallback()
+    {
+        StartGame();
+        var first = UI.Open(PanelEnum.Say, (System.Action<string>)(s => { }));
+        var second = UI.Open(PanelEnum.Say, (System.Action<string>)(s => { }));
+        Assert.NotSame(first, second);
+        PressEscape();
+        Assert.False(second.isOpen);
+        Assert.True(first.isOpen);
+        PressEscape();
+        Assert.False(first.isOpen);
+
+        int clicks = 0;
+        var login = UI.GetUniquePanel(PanelEnum.Login);
+        UI.AddBlocker(login.PanelID, login.mLayer, () => clicks++);
+        UI.AddBlocker(login.PanelID, login.mLayer, () => clicks += 10);
+        var blocker = login.mLayer.layerTrans.Find("Blocker(Clone)");
+        blocker.GetComponent<Button>().OnPointerClick(null);
+        Assert.Equal(1, clicks);
+        Assert.False(blocker.gameObject.activeSelf);
+    }
+
+    private static void PressEscape()
+    {
+        Input.SetKey(KeyCode.Escape, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Escape, false);
+        Frames(1);
+    }
+}
