@@ -315,6 +315,8 @@ public class DrunkGameMap : SingletonMonoBehaviour<DrunkGameMap>, ITableGame
         {
             pointList[i].MovePoint(traveled);
         }
+        if (curTarget != null)
+            curTarget.MoveTarget(traveled);
 
         // check
         CheckCreateRoute();
@@ -395,6 +397,8 @@ public class DrunkGameMap : SingletonMonoBehaviour<DrunkGameMap>, ITableGame
             routeList.RemoveAt(0);
             RecycleRoute(route);
         }
+        if (curTarget != null && curTarget.OutOfBound())
+            RecycleTarget();
     }
 
     private void CheckForPoints()
@@ -500,7 +504,12 @@ public class DrunkGameMap : SingletonMonoBehaviour<DrunkGameMap>, ITableGame
         // one per frame.
         UnityEngine.Vector3 lastpos = routeList[routeList.Count - 1].transform.position;
         if (lastpos.y < TopLine)
+        {
+            // Every CreateRouteCount segments the goal drink waits at the top of the corridor.
+            if (createCount >= CreateRouteCount && curTarget == null)
+                CreateTarget();
             CreateRoute();
+        }
     }
 
     #region Callback

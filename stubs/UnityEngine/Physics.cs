@@ -17,16 +17,43 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, -1); }
+
+        /// <summary>The nearest active BoxCollider on a layer in the mask that the ray meets within maxDistance (boxes are axis-aligned).</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        { hitInfo = default(RaycastHit); return false; }
+        {
+            hitInfo = default(RaycastHit);
+            float best = maxDistance;
+            bool hit = false;
+            foreach (Object o in StandIn.FindObjects(typeof(BoxCollider), false, false))
+            {
+                BoxCollider box = (BoxCollider)o;
+                if (!box.enabled || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
+                Vector3 lo = box.transform.position + box.center - box.size * 0.5f, hi = lo + box.size;
+                float[] o3 = { origin.x, origin.y, origin.z }, d3 = { direction.x, direction.y, direction.z }, min = { lo.x, lo.y, lo.z }, max = { hi.x, hi.y, hi.z };
+                float near = 0, far = best;
+                for (int i = 0; i < 3 && near <= far; i++)
+                {
+                    if (Mathf.Approximately(d3[i], 0)) { if (o3[i] < min[i] || o3[i] > max[i]) near = far + 1; continue; }
+                    float t1 = (min[i] - o3[i]) / d3[i], t2 = (max[i] - o3[i]) / d3[i];
+                    near = Mathf.Max(near, Mathf.Min(t1, t2));
+                    far = Mathf.Min(far, Mathf.Max(t1, t2));
+                }
+                if (near > far) continue;
+                best = near;
+                hit = true;
+                hitInfo.point = origin + direction * near;
+            }
+            return hit;
+        }
     }
 
-    public class Collider2D : Behaviour { }
+    public class Collider : Behaviour { }
 
-    public sealed class PolygonCollider2D : Collider2D
+    public sealed class BoxCollider : Collider
     {
-        public Vector2[] points { get; set; } = new Vector2[0];
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
     }
 
     /// <summary>Layer numbers by name: Unity's built-in ones, then project layers numbered from 8 as they are first named.</summary>

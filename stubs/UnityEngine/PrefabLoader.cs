@@ -50,7 +50,7 @@ namespace UnityEngine
             GameObject go = new GameObject(Str(node, "name", fallbackName), false, rect ? new[] { typeof(RectTransform) } : null);
             if (Get(node, "active") is JsonData active && active.IsBoolean) go.m_ActiveSelf = (bool)active;
             go.tag = Str(node, "tag", null);
-            if (Get(node, "layer") is JsonData layer && layer.IsInt) go.layer = (int)layer;
+            if (Get(node, "layer") is JsonData layer) go.layer = layer.IsInt ? (int)layer : LayerMask.NameToLayer((string)layer);
             if (parent != null)
             {
                 go.transform.m_Parent = parent;
@@ -131,6 +131,12 @@ namespace UnityEngine
             if (v == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (typeof(Object).IsAssignableFrom(type))
             {
+                if (v.IsObject && typeof(ScriptableObject).IsAssignableFrom(type)) // a data asset written in place
+                {
+                    ScriptableObject asset = ScriptableObject.CreateInstance(type);
+                    foreach (string key in v.Keys) SetMember(asset, key, v[key], root, file);
+                    return asset;
+                }
                 string s = v.ToString();
                 if (s.StartsWith("@")) return Reference(s, type, root, file);
                 return Resources.Load(s, type); // another prefab or a placeholder asset

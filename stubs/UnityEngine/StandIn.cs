@@ -29,6 +29,7 @@ namespace UnityEngine
             AsyncOperation.Tick();
             RunStarts();
             Send("FixedUpdate");
+            Physics2D.Step();
             Send("Update");
             Invokes.Run();
             Coroutines.Run(false);
@@ -54,6 +55,7 @@ namespace UnityEngine
             s_PendingDestroy.Clear();
             Coroutines.Clear();
             Invokes.Clear();
+            Physics2D.Clear();
             AsyncOperation.Clear();
             Input.Reset();
             Application.ResetQuit();
