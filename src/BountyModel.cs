@@ -398,7 +398,7 @@ public class BountyModel : ModelBase<BountyModel>
             };
             var localization = new LanguageData
             {
-                Type = LocalizationType.Bounty,
+                Type = (int)LocalizationType.Bounty,
                 ID = bountyID,
                 Map = new Dictionary<string, string>()
             };

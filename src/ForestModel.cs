@@ -125,7 +125,7 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
         ForestAreaInfo forestAreaInfo = Singleton<DataManager>.Instance.Load<ForestAreaInfo>(Consts.ForestAreaInfoDir + forestAreaInfoID + "/" + forestAreaInfoID, DataType.Game, -1);
         if (forestAreaInfo != null)
         {
-            LanguageData language = Singleton<LocalizationManager>.Instance.GetLanguageData(LanguageType.ForestAreaInfo, forestAreaInfoID);
+            LanguageData language = Singleton<LocalizationManager>.Instance.GetLanguageData(LocalizationType.ForestArea, forestAreaInfoID);
             forestAreaInfo.SetLanguageData(language);
             // Add throws if the ID is already cached, so callers load only after a failed lookup.
             mForestAreaInfoMap.Add(forestAreaInfoID, forestAreaInfo);
@@ -156,7 +156,7 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
                 }
             }
             Singleton<DataManager>.Instance.Save(Consts.ForestAreaInfoDir + forestAreaInfoID + "/" + forestAreaInfoID, forestAreaInfo, DataType.Game, -1);
-            Singleton<LocalizationManager>.Instance.SaveLanguageData(LanguageType.ForestAreaInfo, forestAreaInfoID, forestAreaInfo.GetLanguageData());
+            Singleton<LocalizationManager>.Instance.SaveLanguageData(LocalizationType.ForestArea, forestAreaInfoID, forestAreaInfo.GetLanguageData());
         }
     }
 
@@ -185,7 +185,7 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
         ForestObjectInfo forestObjectInfo = Singleton<DataManager>.Instance.Load<ForestObjectInfo>(Consts.ForestObjectInfoDir + forestObjInfoID + "/" + forestObjInfoID, DataType.Game, -1);
         if (forestObjectInfo != null)
         {
-            LanguageData language = Singleton<LocalizationManager>.Instance.GetLanguageData(LanguageType.ForestObjectInfo, forestObjInfoID);
+            LanguageData language = Singleton<LocalizationManager>.Instance.GetLanguageData(LocalizationType.ForestObject, forestObjInfoID);
             forestObjectInfo.SetLanguageData(language);
             mForestObjectInfoMap.Add(forestObjInfoID, forestObjectInfo);
         }
@@ -203,7 +203,7 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
         if (mForestObjectInfoMap.TryGetValue(forestObjectInfoID, out var forestObjectInfo))
         {
             Singleton<DataManager>.Instance.Save(Consts.ForestObjectInfoDir + forestObjectInfoID + "/" + forestObjectInfoID, forestObjectInfo, DataType.Game, -1);
-            Singleton<LocalizationManager>.Instance.SaveLanguageData(LanguageType.ForestObjectInfo, forestObjectInfoID, forestObjectInfo.GetLanguageData());
+            Singleton<LocalizationManager>.Instance.SaveLanguageData(LocalizationType.ForestObject, forestObjectInfoID, forestObjectInfo.GetLanguageData());
         }
     }
 
@@ -732,7 +732,7 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
         {
             ID = id,
             Map = new Dictionary<string, string>(),
-            Type = (int)LanguageType.ForestAreaInfo,
+            Type = (int)LocalizationType.ForestArea,
         };
         languageData.SetText("Name", id + "名称");
         languageData.SetText("Desc", id + "描述");
@@ -753,7 +753,7 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
         {
             ID = id,
             Map = new Dictionary<string, string>(),
-            Type = (int)LanguageType.ForestObjectInfo,
+            Type = (int)LocalizationType.ForestObject,
         };
         languageData.SetText("Name", id + "名称");
         languageData.SetText("Desc", id + "描述");

@@ -12,6 +12,9 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         base.Awake();
         var logService = new UnityLogService();
         mServices = new Services(logService, new JsonSerializeService());
+        Singleton<LocalizationManager>.Instance.Init(logService);
+        RecordModel.Instance.Init(logService);
+        PrologueModel.Instance.Init(logService);
         UIManager.Instance.Init();
 
         EventDispatcher.Broadcast("LoadGameData");

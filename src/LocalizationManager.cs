@@ -40,7 +40,7 @@ public partial class LocalizationManager : Singleton<LocalizationManager>
         SetLanguageID(localizationId);
         // Walks every enum value below Null and maps its name to a bracketed token. PlaceholderMap
         // entries are applied afterwards, so they override matching keys.
-        for (FormatParamType i = FormatParamType.ENTITY; i < FormatParamType.Null; i++)
+        for (FormatParamType i = FormatParamType.ENTITY; i < FormatParamType.Count; i++)
         {
             string key = EnumExtension.FastToString(i, (int)i);
             FormatParamMap[key] = string.Format("[{0}]", key);
@@ -102,7 +102,7 @@ public partial class LocalizationManager : Singleton<LocalizationManager>
             mLogservice.LogError("语言加载出错，找不到localizationId:" + languageID);
         }
         mTextMap.Clear();
-        for(int i = 0; i < (int)LocalizationType.Max; i++)
+        for(int i = 0; i < (int)LocalizationType.Count; i++)
         {
             Dictionary<string, LanguageData> typeDataMap = new Dictionary<string, LanguageData>();
             mTextMap.Add(typeDataMap);
@@ -182,6 +182,14 @@ public partial class LocalizationManager : Singleton<LocalizationManager>
         }
         return result;
     }
+    public LanguageData LoadLanguageData(LocalizationType type, string configKey)
+    {
+        return LoadLanguageData((int)type, configKey);
+    }
+    public LanguageData GetLanguageData(LocalizationType type, string configKey)
+    {
+        return GetLanguageData((int)type, configKey);
+    }
     public LanguageData GetLanguageData(int type,string configKey)
     {
         LanguageData result;
@@ -203,6 +211,10 @@ public partial class LocalizationManager : Singleton<LocalizationManager>
         }
     }
 
+    public void SaveLanguageData(LocalizationType type, string configKey, LanguageData data)
+    {
+        SaveLanguageData((int)type, configKey, data);
+    }
     public void SaveLanguageData(int type,string configKey,LanguageData data)
     {
         string path = string.Format(mLocalizationGameData.TypeFileConfigList[type].Path, configKey);

@@ -278,7 +278,7 @@ public class MapEntityModel : ModelBase<MapEntityModel>
 
                 if (info != null) {
                     LocalizationManager localizationManager = Singleton<LocalizationManager>.Instance;
-                    LanguageData languageData = localizationManager.GetLanguageData((int)LanguageDataType.MapEntityInfo, entityInfoID);
+                    LanguageData languageData = localizationManager.GetLanguageData((int)LocalizationType.MapEntity, entityInfoID);
                     info.SetLanguageData(languageData);
                 }
             }
@@ -527,7 +527,7 @@ public class MapEntityModel : ModelBase<MapEntityModel>
 
         if (info != null) {
             mEntityInfoDict[entityInfoID] = info;
-            LanguageData languageData = Singleton<LocalizationManager>.Instance.GetLanguageData((int)LanguageDataType.MapEntityInfo, entityInfoID);
+            LanguageData languageData = Singleton<LocalizationManager>.Instance.GetLanguageData((int)LocalizationType.MapEntity, entityInfoID);
             info.SetLanguageData(languageData);
         }
     }
@@ -729,7 +729,7 @@ public class MapEntityModel : ModelBase<MapEntityModel>
         DataManager dataManager = Singleton<DataManager>.Instance;
         dataManager.Save(path, entityInfo, DataType.Game);
         LocalizationManager localizationManager = Singleton<LocalizationManager>.Instance;
-        localizationManager.SaveLanguageData((int)LanguageDataType.MapEntityInfo, entityInfo.ID, entityInfo.GetLanguageData());
+        localizationManager.SaveLanguageData((int)LocalizationType.MapEntity, entityInfo.ID, entityInfo.GetLanguageData());
     }
 
     /// <summary>
@@ -958,7 +958,7 @@ public class MapEntityModel : ModelBase<MapEntityModel>
             ID = targetID,
             Map = new Dictionary<string, string>(),
             ChildMap = new Dictionary<string, LanguageData>(),
-            Type = (int)LanguageDataType.MapEntityInfo,
+            Type = (int)LocalizationType.MapEntity,
         };
 
         languageData.SetText("AppearDesc", string.Empty);
@@ -970,7 +970,7 @@ public class MapEntityModel : ModelBase<MapEntityModel>
             LanguageData childLanguageData = new LanguageData {
                 ID = entityChatType.FastToString((int)entityChatType),
                 Map = new Dictionary<string, string>(),
-                Type = (int)LanguageDataType.MapEntityInfo,
+                Type = (int)LocalizationType.MapEntity,
             };
 
             languageData.ChildMap[entityChatType.FastToString((int)entityChatType)] = childLanguageData;
@@ -995,8 +995,8 @@ public class MapEntityModel : ModelBase<MapEntityModel>
             info.ID = targetID;
             LanguageData languageData = info.GetLanguageData();
             languageData.ID = targetID;
-            Singleton<LocalizationManager>.Instance.mTextMap[(int)LanguageDataType.MapEntityInfo].Remove(srcID);
-            Singleton<LocalizationManager>.Instance.mTextMap[(int)LanguageDataType.MapEntityInfo][targetID] = languageData;
+            Singleton<LocalizationManager>.Instance.mTextMap[(int)LocalizationType.MapEntity].Remove(srcID);
+            Singleton<LocalizationManager>.Instance.mTextMap[(int)LocalizationType.MapEntity][targetID] = languageData;
 
             foreach (var kv in mEditorEntityDataDict) {
                 MapEntityData entityData = kv.Value;

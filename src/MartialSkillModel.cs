@@ -151,7 +151,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
         var info = Singleton<DataManager>.Instance.Load<MartialSkillInfo>(subPath, DataType.Game);
         if (info != null)
         {
-            info.SetLanguageData(Singleton<LocalizationManager>.Instance.LoadLanguageData((int)LanguageType.Text, key));
+            info.SetLanguageData(Singleton<LocalizationManager>.Instance.LoadLanguageData((int)LocalizationType.Martial, key));
             mMartialInfoMap[key] = info;
 
             if (info.AttackEffectList != null)
@@ -897,7 +897,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
         Singleton<DataManager>.Instance.Save(subPath, martialSkillInfo, DataType.Game);
         if (martialSkillInfo.GetLanguageData() != null)
         {
-            Singleton<LocalizationManager>.Instance.SaveLanguageData((int)LanguageType.Text, martialSkillInfo.ID, martialSkillInfo.GetLanguageData());
+            Singleton<LocalizationManager>.Instance.SaveLanguageData((int)LocalizationType.Martial, martialSkillInfo.ID, martialSkillInfo.GetLanguageData());
         }
         Debug.Log("武功[" + martialSkillInfo.ID + "]保存完成");
     }
@@ -931,14 +931,14 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
         LanguageData martialLanguageData = new LanguageData
         {
             ID = martialSkillInfo.ID,
-            Type = (int)LanguageType.Text,
+            Type = (int)LocalizationType.Martial,
             Map = dictionary,
             ChildMap = new Dictionary<string, LanguageData>(),
         };
         martialSkillInfo.SetLanguageData(martialLanguageData);
         // The new text entry is registered with the localization table so lookups by skill ID find
         // it before any save.
-        Singleton<LocalizationManager>.Instance.mTextMap[(int)LanguageType.Text].Add(martialLanguageData.ID, martialLanguageData);
+        Singleton<LocalizationManager>.Instance.mTextMap[(int)LocalizationType.Martial].Add(martialLanguageData.ID, martialLanguageData);
 
         martialSkillInfo.TypeList = new List<int>();
         martialSkillInfo.NormalMovesListMap = new Dictionary<int, List<int>>();
@@ -1195,7 +1195,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
         LanguageData martialLanguageData = targetSkillInfo.GetLanguageData().CloneObject(true);
         martialLanguageData.ID = martialSkillInfo.ID;
         martialSkillInfo.SetLanguageData(martialLanguageData);
-        Singleton<LocalizationManager>.Instance.mTextMap[(int)LanguageType.Text].Add(martialLanguageData.ID, martialLanguageData);
+        Singleton<LocalizationManager>.Instance.mTextMap[(int)LocalizationType.Martial].Add(martialLanguageData.ID, martialLanguageData);
 
         mMartialInfoMap.Add(martialSkillInfo.ID, martialSkillInfo);
 

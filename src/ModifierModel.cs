@@ -86,7 +86,7 @@ public class ModifierModel : ModelBase<ModifierModel>
         var modifierInfo = Singleton<DataManager>.Instance.Load<ModifierInfo>(path, DataType.Game);
         if (modifierInfo != null)
         {
-            modifierInfo.SetLanguageData(Singleton<LocalizationManager>.Instance.LoadLanguageData(ETextType.Modifier, key));
+            modifierInfo.SetLanguageData(Singleton<LocalizationManager>.Instance.LoadLanguageData(LocalizationType.Modifier, key));
             ModifierInfoMap[key] = modifierInfo;
         }
         return modifierInfo;
@@ -150,7 +150,7 @@ public class ModifierModel : ModelBase<ModifierModel>
         var languageData = new LanguageData()
         {
             ID = modifierInfo.ID,
-            Type = ETextType.Modifier,
+            Type = (int)LocalizationType.Modifier,
             Map = new Dictionary<string, string>()
         };
         languageData.SetText("Name", "name " +modifierInfo.ID);
@@ -177,8 +177,8 @@ public class ModifierModel : ModelBase<ModifierModel>
             modifierInfo.GetLanguageData().ID = newID;
             // The localization table is rekeyed to the same LanguageData object, so edits stay
             // shared.
-            Singleton<LocalizationManager>.Instance.mTextMap[ETextType.Modifier].Remove(oldID);
-            Singleton<LocalizationManager>.Instance.mTextMap[ETextType.Modifier].Add(newID, modifierInfo.GetLanguageData());
+            Singleton<LocalizationManager>.Instance.mTextMap[(int)LocalizationType.Modifier].Remove(oldID);
+            Singleton<LocalizationManager>.Instance.mTextMap[(int)LocalizationType.Modifier].Add(newID, modifierInfo.GetLanguageData());
             // Added before removing oldID so the definition is never absent from the map.
             ModifierInfoMap.Add(newID, modifierInfo);
             ModifierInfoMap.Remove(oldID);
@@ -254,7 +254,7 @@ public class ModifierModel : ModelBase<ModifierModel>
         Singleton<DataManager>.Instance.Save(ModifierInfoPath + modifierInfo.ID + "/" + modifierInfo.ID, modifierInfo, DataType.Game);
         if (modifierInfo.GetLanguageData() != null)
         {
-            Singleton<LocalizationManager>.Instance.SaveLanguageData(ETextType.Modifier, modifierInfo.ID, modifierInfo.GetLanguageData());
+            Singleton<LocalizationManager>.Instance.SaveLanguageData(LocalizationType.Modifier, modifierInfo.ID, modifierInfo.GetLanguageData());
         }
         Debug.Log("Modifier[" + modifierInfo.ID + "]保存完成");
     }

@@ -1306,7 +1306,7 @@ public class PanelEditorRandomQuest : PanelBase
 					// Language path has the form "stageIndex/key", e.g. "2/0" for text key "0" of
 					// stage 2.
 					string langataPath = $"{stageIdx}/{key}";
-					UIManager.Instance.OpenUnique(PanelEnum.EditorLanguageData, LanguageType.RandomQuest, mCurQuestID, OnEndEdit, langataPath);
+					UIManager.Instance.OpenUnique(PanelEnum.EditorLanguageData, LocalizationType.RandomQuest, mCurQuestID, OnEndEdit, langataPath);
 				});
 				textUI["WeightInputField"].InputField.text = data.Value.ToString();
 				textUI["WeightInputField"].SetInputFieldOnEndEdit((content) => {

@@ -104,7 +104,7 @@ public class PanelEnvironmentObjEditor : PanelBase
                     {
                         languageData.Map["DefaultName"] = string.Empty;
                     }        
-                    SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.EditorLanguageData, LanguageType.EnvironmentObj, mEnvironmentObjInfo.ID, finishEvent, "DefaultName");
+                    SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.EditorLanguageData, LocalizationType.EnvironmentObj, mEnvironmentObjInfo.ID, finishEvent, "DefaultName");
                 });
             }
             else
@@ -120,7 +120,7 @@ public class PanelEnvironmentObjEditor : PanelBase
                     {
                         languageData.Map[textName] = string.Empty;
                     }
-                    SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.EditorLanguageData, LanguageType.EnvironmentObj, mEnvironmentObjInfo.ID, finishEvent, textName);
+                    SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.EditorLanguageData, LocalizationType.EnvironmentObj, mEnvironmentObjInfo.ID, finishEvent, textName);
                 });
             }
         }

@@ -627,7 +627,7 @@ public class TechnologyModel : ModelBase<TechnologyModel>
         if (researchInfo != null)
         {
             mResearchInfoMap[ID] = researchInfo;
-            var languageData = LocalizationManager.Instance.GetLanguageData(SheetType.Tech, ID);
+            var languageData = LocalizationManager.Instance.GetLanguageData(LocalizationType.TechResearch, ID);
             researchInfo.SetLanguageData(languageData);
         }
         return researchInfo;
@@ -1014,7 +1014,7 @@ public class TechnologyModel : ModelBase<TechnologyModel>
     {
         string path = $"{Consts.ResearchPath}{researchInfo.ID}/{researchInfo.ID}";
         DataManager.Instance.Save(path, researchInfo, DataType.Game, -1);
-        LocalizationManager.Instance.SaveLanguageData(SheetType.Tech, researchInfo.ID, researchInfo.GetLanguageData());
+        LocalizationManager.Instance.SaveLanguageData(LocalizationType.TechResearch, researchInfo.ID, researchInfo.GetLanguageData());
     }
     public void SaveResearchInfos()
     {

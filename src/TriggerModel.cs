@@ -155,7 +155,7 @@ public class TriggerModel : ModelBase<TriggerModel>{
         };
         var languageData = new LanguageData {
             ID = id,
-            Type = (int) LanguageType.Trigger,
+            Type = (int) LocalizationType.Trigger,
             Map = new Dictionary<string, string>(),
             ChildMap = new Dictionary<string, LanguageData>()
         };
@@ -195,7 +195,7 @@ public class TriggerModel : ModelBase<TriggerModel>{
         var path = TriggerPath + ID + "/" + ID;
         var trigger = DataManager.Instance.Load<Trigger>(path, DataType.Game, -1);
         if (trigger != null){
-            var languageData = LocalizationManager.Instance.GetLanguageData(LanguageType.Trigger, ID);
+            var languageData = LocalizationManager.Instance.GetLanguageData(LocalizationType.Trigger, ID);
             trigger.SetLanguageData(languageData);
             mTriggerMap[ID] = trigger;
         }
@@ -698,7 +698,7 @@ public class TriggerModel : ModelBase<TriggerModel>{
  
     public void SaveTrigger(Trigger trigger) {
         DataManager.Instance.Save("Trigger/" + trigger.ID + "/" + trigger.ID, trigger, DataType.Game, -1);
-        LocalizationManager.Instance.SaveLanguageData(LanguageType.Trigger, trigger.ID, trigger.GetLanguageData());
+        LocalizationManager.Instance.SaveLanguageData(LocalizationType.Trigger, trigger.ID, trigger.GetLanguageData());
     }
     
     /// <summary>
