@@ -1,4 +1,3 @@
-using Cinemachine;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;

@@ -7,5 +7,8 @@ public enum CityBuildStatus
     /// <summary>
     /// Count equals 2, the number of statuses, so new ones go above it.
     /// </summary>
-    Count
+    Count,
+
+    Prepare = Building,
+    Done = Finished,
 }

@@ -90,6 +90,11 @@ public enum DispatchType
 	Process = 23,
 	BreakThrough = 24,
 	Count = 25,
+	Idling = None,
+	ExploreGroup = Cutdown,
+	ExploreForest = Hunt,
+	ExploreStop = Gather,
+	EscortAgency = Escort,
 }
 
 public enum DrunkGameStatus

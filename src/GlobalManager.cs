@@ -16,6 +16,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         RecordModel.Instance.Init(logService);
         PrologueModel.Instance.Init(logService);
         UIManager.Instance.Init();
+        BuildingModel.Instance.Init(logService);
 
         EventDispatcher.Broadcast("LoadGameData");
         mGlobalState = GlobalState.DataLoaded;

@@ -23,4 +23,16 @@ public enum TipType
     /// Count equals 16, one past FarmLackSeed.
     /// </summary>
     Count,
+
+    Homeless = UnAssignHouse,
+    Starve = ChrLowhunger,
+    Stamina = ChrLowStamina,
+    Mood = ChrLowLoyalty,
+    NoWork = ChrIdle,
+    Injury = ChrInjury,
+    FarmPendingCount = FarmUnDispatch,
+    Repair = BuildingNeedFix,
+    UnlivedBuilding = ConstructionUnDispatch,
+    StudentRegistered = HasEnrolling,
+    MedicineNotEnough = NeedMedicine,
 }

@@ -1,0 +1,170 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Holds the school's buildings: their infos, construction by scheduled builders, durability,
+/// decorations and the model that runs each building type (IBuildingModel, keyed by info ID).
+/// </summary>
+public class BuildingModel : ModelBase<BuildingModel>
+{
+    private ILogService mLogService;
+    public BuildingGameData mGameData;
+    public BuildingUserData mUserData;
+    private Dictionary<int, IBuildingModel> mModelMap = new Dictionary<int, IBuildingModel>();
+
+    public void Init(ILogService logService)
+    {
+        base.Init();
+        mLogService = logService;
+        mName = "Building";
+        EventDispatcher.AddListener<int>("SaveGame", Save);
+        EventDispatcher.AddListener("LoadGameData", LoadGameData);
+        EventDispatcher.AddListener<int>("LoadUserData", LoadUserData);
+    }
+
+    public void LoadGameData()
+    {
+        mGameData = DataManager.Instance.Load<BuildingGameData>(mName, DataType.Game);
+        if (mGameData == null)
+        {
+            mLogService.LogError(mName + "Model 游戏数据加载失败");
+        }
+    }
+
+    public void LoadUserData(int index)
+    {
+        mUserData = DataManager.Instance.Load<BuildingUserData>(mName, DataType.User, index);
+        if (mUserData == null)
+        {
+            mUserData = new BuildingUserData { BuildingDataMap = new Dictionary<int, BuildingData>() };
+        }
+    }
+
+    public void Save(int index)
+    {
+        DataManager.Instance.Save(mName, mUserData, DataType.User, index);
+    }
+
+    /// <summary>
+    /// Registers the model that runs the buildings of an info ID.
+    /// </summary>
+    public void AddModel(int infoID, IBuildingModel model)
+    {
+        mModelMap[infoID] = model;
+    }
+
+    public IBuildingModel GetModel(int infoID)
+    {
+        IBuildingModel model;
+        mModelMap.TryGetValue(infoID, out model);
+        return model;
+    }
+
+    public BuildingInfo GetBuildingInfoByID(int infoID)
+    {
+        BuildingInfo info;
+        mGameData.BuildingInfoMap.TryGetValue(infoID, out info);
+        return info;
+    }
+
+    public BuildingData GetBuildingDataByID(int buildingID)
+    {
+        BuildingData data;
+        mUserData.BuildingDataMap.TryGetValue(buildingID, out data);
+        return data;
+    }
+
+    public Dictionary<int, BuildingData> GetAllBuildingData()
+    {
+        return mUserData.BuildingDataMap;
+    }
+
+    public void GetBuildingDataListByStatus(List<BuildingData> list, CityBuildStatus status)
+    {
+        foreach (var pair in mUserData.BuildingDataMap)
+        {
+            if (pair.Value.BuildStatus == (int)status)
+            {
+                list.Add(pair.Value);
+            }
+        }
+    }
+
+    public int GetBuildingCount(int infoID)
+    {
+        int count = 0;
+        foreach (var pair in mUserData.BuildingDataMap)
+        {
+            if (pair.Value.InfoID == infoID)
+            {
+                count++;
+            }
+        }
+        return count;
+    }
+
+    /// <summary>
+    /// The first finished, unbroken building of the info ID, or -1.
+    /// </summary>
+    public int GetAvailableBuilding(int infoID)
+    {
+        foreach (var pair in mUserData.BuildingDataMap)
+        {
+            BuildingData data = pair.Value;
+            if (data.InfoID == infoID && data.BuildStatus == (int)CityBuildStatus.Finished && data.Durability > 0)
+            {
+                return data.ID;
+            }
+        }
+        return -1;
+    }
+
+    /// <summary>
+    /// Lays out a new building of the info ID; it waits for builders.
+    /// </summary>
+    public BuildingData AddBuilding(int infoID)
+    {
+        var data = new BuildingData
+        {
+            ID = mUserData.NextID++,
+            InfoID = infoID,
+            BuildStatus = (int)CityBuildStatus.Building,
+            BuildProgress = 0,
+            Durability = 100,
+            ChrList = new List<int>(),
+            DecorationList = new List<string>(),
+        };
+        mUserData.BuildingDataMap[data.ID] = data;
+        return data;
+    }
+
+    public bool HasDecoration(int buildingID, string itemInfoID)
+    {
+        return GetBuildingDataByID(buildingID).DecorationList.Contains(itemInfoID);
+    }
+
+    public int GetBuildingSelectedToggleIdx(int buildingID)
+    {
+        return GetBuildingDataByID(buildingID).SelectedToggleIdx;
+    }
+
+    public void SetBuildingSelectedToggleIdx(int buildingID, int idx)
+    {
+        GetBuildingDataByID(buildingID).SelectedToggleIdx = idx;
+    }
+
+    /// <summary>
+    /// A building under construction opens the construction screen, a finished one its own.
+    /// </summary>
+    public void OpenBuildingUI(int buildingID)
+    {
+        BuildingData data = GetBuildingDataByID(buildingID);
+        if (data.BuildStatus == (int)CityBuildStatus.Building)
+        {
+            UIManager.Instance.OpenUnique(PanelEnum.BuildingConstruction, buildingID);
+        }
+        else
+        {
+            UIManager.Instance.OpenUnique(GetBuildingInfoByID(data.InfoID).panelEnum, buildingID);
+        }
+    }
+}
