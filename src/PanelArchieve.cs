@@ -96,20 +96,16 @@ public class PanelArchieve : PanelBase
     {
         Action action = () =>
         {
-            LitJson.JsonMapper.static_writer.PrettyPrint = false;
             EventDispatcher.Broadcast<int>("SaveGame", index);
             UIManager.Instance.CloseUnique(PanelEnum.Archieve);
-            LitJson.JsonMapper.static_writer.PrettyPrint = true;
         };
         EventDispatcher.Broadcast<string, string, Action, bool>("Prompt.ShowPrompt", null, "确定覆盖该存档吗？", action, true);
     }
 
     public void OnNewBtn()
     {
-        LitJson.JsonMapper.static_writer.PrettyPrint = false;
         EventDispatcher.Broadcast<int>("SaveGame", ArchieveModel.Instance.mUserData.SaveDataList.Count);
         UIManager.Instance.CloseUnique(PanelEnum.Archieve);
-        LitJson.JsonMapper.static_writer.PrettyPrint = true;
     }
 
     public void OnCloseBtn()

@@ -79,6 +79,42 @@ public class UITests : GameTest
         Assert.False(blocker.gameObject.activeSelf);
     }
 
+    [Fact]
+    public void SayPassesTheTypedTextBackAndCloses()
+    {
+        StartGame();
+        string said = null;
+        var say = UI.OpenUnique(PanelEnum.Say, (System.Action<string>)(s => said = s));
+        say.Container["ContentInputField"].InputField.text = "hello";
+        say.Container["OKBtn"].Button.OnPointerClick(null);
+        Assert.Equal("hello", said);
+        Assert.False(say.isOpen);
+        Assert.Equal(0, GameTempValue.MapMoveHotKeyLock);
+    }
+
+    [Fact]
+    public void RecordLinesAppearInOrderAndTheLogKeepsSixtyRows()
+    {
+        StartGame();
+        var record = UI.OpenUnique(PanelEnum.Record);
+        var list = record.Container["RecordItemList"].ItemList;
+        EventDispatcher.Broadcast("Record.AddRecord", "red", "Title", "first");
+        EventDispatcher.Broadcast("Map.AddMessage", "", "second");
+        Assert.Equal(2, list.Count);
+        Assert.Equal("<color=red>Title<indent=6em>first</indent></color>", Text(list.GetItem(0)));
+        Assert.Equal("second", Text(list.GetItem(1)));
+        Assert.True(Y(list.GetItem(1)) < Y(list.GetItem(0)));
+
+        for (int i = 3; i <= 61; i++) EventDispatcher.Broadcast("Map.AddMessage", "", "line" + i);
+        // The oldest row is reused for line 61 and placed below the others.
+        Assert.Equal(60, list.Count);
+        Assert.Equal("line61", Text(list.GetItem(0)));
+        Assert.True(Y(list.GetItem(0)) < Y(list.GetItem(59)));
+    }
+
+    private static string Text(Transform t) => t.GetComponent<TMPro.TextMeshProUGUI>().text;
+    private static float Y(Transform t) => ((RectTransform)t).anchoredPosition.y;
+
     private static void PressEscape()
     {
         Input.SetKey(KeyCode.Escape, true);
