@@ -98,10 +98,11 @@ public class UITests : GameTest
         StartGame();
         var record = UI.OpenUnique(PanelEnum.Record);
         var list = record.Container["RecordItemList"].ItemList;
-        EventDispatcher.Broadcast("Record.AddRecord", "red", "Title", "first");
+        RecordModel.Instance.AddRecord(RecordType.System, "first", "red");
         EventDispatcher.Broadcast("Map.AddMessage", "", "second");
         Assert.Equal(2, list.Count);
-        Assert.Equal("<color=red>Title<indent=6em>first</indent></color>", Text(list.GetItem(0)));
+        var title = LocalizationManager.Instance.GetText(10000);
+        Assert.Equal("<color=red>" + title + "<indent=6em>first</indent></color>", Text(list.GetItem(0)));
         Assert.Equal("second", Text(list.GetItem(1)));
         Assert.True(Y(list.GetItem(1)) < Y(list.GetItem(0)));
 
