@@ -293,6 +293,7 @@ public enum EnvironmentObjText
 	SwitchOnMessage = 8,
 	[Description("关-消息")]
 	SwitchOffMessage = 9,
+	MaxCount = 10,
 	Count = 10,
 }
 
@@ -927,6 +928,7 @@ public enum MapPlayerState
 	Battle = 16,
 	NoEscape = 32,
 	NoDeath = 64,
+	Navigating = 128,
 }
 
 public enum MartialMoveTexts

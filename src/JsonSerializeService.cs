@@ -49,6 +49,11 @@ public class JsonSerializeService : ISerializeService
         }
         if (data.IsObject)
         {
+            if (type.IsAbstract)
+            {
+                // An abstract class names its concrete class from the data (MapEntityData by Type).
+                type = (Type)type.GetMethod("GetJsonType").Invoke(null, new object[] { data });
+            }
             var instance = Activator.CreateInstance(type, true);
             if (instance is IDictionary dict)
             {

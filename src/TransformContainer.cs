@@ -97,6 +97,7 @@ public class TransformContainer
     public ScrollRect ScrollRect => GetComponent<ScrollRect>();
     public ItemList ItemList => GetComponent<ItemList>();
     public TabGroup TabGroup => GetComponent<TabGroup>();
+    public TreeView TreeView => GetComponent<TreeView>();
 
     public bool Active
     {
