@@ -340,8 +340,7 @@ public class PanelEditorLocalization : PanelBase
     {
         Singleton<LocalizationManager>.Instance.AddClass();
         UpdateLocalizationClassList();
-        // Passes the count, not the count - 1, as the row index.
-        SelectClass(Singleton<LocalizationManager>.Instance.GetClassCount());
+        SelectClass(Singleton<LocalizationManager>.Instance.GetClassCount() - 1);
     }
 
     public void OnSaveBtnClick()

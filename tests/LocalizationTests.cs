@@ -50,4 +50,67 @@ public class LocalizationTests : GameTest
         string monk = L.GenerateMonkName(1);
         Assert.StartsWith(data.MonkGenerationNameMap[1], monk);
     }
+
+    [Fact]
+    public void EditorAddsAClassAndTextsChangesAnIDRemovesATextAndSaves()
+    {
+        StartGame();
+        ((PanelEditorMain)UIManager.Instance.OpenUnique(PanelEnum.EditorMain)).OnLocalizationEditorBtnClick();
+        var panel = UIManager.Instance.GetUniquePanel(PanelEnum.EditorLocalization);
+        var c = panel.Container;
+        Assert.True(panel.isOpen);
+        Assert.Equal(L.GetClassConfigList()[0].Count, c["TextItemlist"].ItemList.Count);
+
+        // The new class's row is selected: its range fills the class fields.
+        Click(c, "AddClassBtn");
+        Assert.Equal(4, L.GetClassCount());
+        Assert.Equal("30000", c["StartIndexInputField"].InputField.text);
+        Assert.Equal(0, c["TextItemlist"].ItemList.Count);
+
+        Click(c, "AddBtn");
+        Assert.Equal("30000", c["IDInputField"].InputField.text);
+        EndEdit(c, "TextInputField", "新文本");
+        EndEdit(c, "IDInputField", "30005");
+        Assert.Equal("新文本", L.GetText(30005));
+        Assert.False(L.ContainsText(30000));
+
+        // An ID that holds a text is refused and the field goes back.
+        EndEdit(c, "IDInputField", "1");
+        Assert.Equal("30005", c["IDInputField"].InputField.text);
+        Assert.Equal("新文本", L.GetText(30005));
+
+        Click(c, "AddBtn");
+        Assert.Equal("30006", c["IDInputField"].InputField.text);
+        Click(c, "RemoveBtn");
+        Assert.False(L.ContainsText(30006));
+        Assert.Equal(1, c["TextItemlist"].ItemList.Count);
+
+        Click(c, "SaveBtn");
+        L.Reset();
+        Assert.Equal("新文本", L.GetText(30005));
+        Assert.Equal(4, L.GetClassCount());
+        Assert.Equal(1, L.GetClassConfigByID(3).Count);
+        Assert.False(L.ContainsText(30006));
+    }
+
+    [Fact]
+    public void RecordLinesReachTheRecordPanelWithTheirTitles()
+    {
+        StartGame();
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.Record);
+        var rows = panel.Container["RecordItemList"].ItemList;
+        RecordModel.Instance.AddRecord(RecordType.Weather, "下雨了", "#00ff00");
+        EventDispatcher.Broadcast("Map.AddMessage", "", "到达渡口");
+        Assert.Equal(2, rows.Count);
+        Assert.Equal("<color=#00ff00>天气<indent=6em>下雨了</indent></color>", panel.Container[rows.GetItem(0)].TextMeshProUGUI.text);
+        Assert.Equal("到达渡口", panel.Container[rows.GetItem(1)].TextMeshProUGUI.text);
+    }
+
+    private static void Click(TransformContainer c, string name) => c[name].Button.OnPointerClick(null);
+
+    private static void EndEdit(TransformContainer c, string name, string text)
+    {
+        c[name].InputField.text = text;
+        c[name].InputField.onEndEdit.Invoke(text);
+    }
 }
