@@ -180,4 +180,5 @@ public static class ConstText
     public const int WeaponDroppedFloatingMsg = 289;
     public const int WinChallenge = 290;
     public const int WorkerInBuildingReachUpperLimit = 291;
+    public const int PrestigeChanged = 7200;
 }

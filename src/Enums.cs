@@ -729,6 +729,7 @@ public enum InjuryStatus
 	Treating = 1,
 	Treated = 2,
 	Count = 3,
+	Recover = Treated,
 }
 
 public enum InjuryType

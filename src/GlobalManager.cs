@@ -17,6 +17,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         PrologueModel.Instance.Init(logService);
         UIManager.Instance.Init();
         BuildingModel.Instance.Init(logService);
+        SchoolModel.Instance.Init(logService);
 
         EventDispatcher.Broadcast("LoadGameData");
         mGlobalState = GlobalState.DataLoaded;

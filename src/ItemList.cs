@@ -15,6 +15,11 @@ public class ItemList : MonoBehaviour
 
     public int Count => mItems.Count;
 
+    /// <summary>
+    /// The template row, also before Init.
+    /// </summary>
+    public Transform m_template => mTemplate != null ? mTemplate : transform.GetChild(0);
+
     public void Init(Action<Transform, int> initItem = null)
     {
         mInitItem = initItem;

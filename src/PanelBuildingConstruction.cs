@@ -1,7 +1,5 @@
-using Cinemachine;
 using UnityEngine;
 using UnityEngine.UI;
-using EPOOutline;
 using TMPro;
 using System.Collections.Generic;
 /// <summary>
@@ -127,9 +125,9 @@ public class PanelBuildingConstruction : PanelBase
     {
         System.Action<List<int>> callback = (chrIDList) =>
         {
-            // Selected characters are scheduled only while the building status is Idle; otherwise
+            // Selected characters are scheduled only while the building is under construction; otherwise
             // the selection is dropped.
-            if (mBuildingData.BuildStatus == (int)BuildingStatus.Idle)
+            if (mBuildingData.BuildStatus == (int)CityBuildStatus.Building)
             {
                 for (int i = 0; i < chrIDList.Count; i++)
                 {

@@ -1,5 +1,90 @@
 using System.Collections.Generic;
 
+/// <summary>
+/// The school: its name, prestige and level, and each member's work state (WorkData).
+/// </summary>
+public class SchoolModel : ModelBase<SchoolModel>
+{
+    private ILogService mLogService;
+    public SchoolUserData mUserData;
+    public SchoolGameData mGameData;
+
+    public void Init(ILogService logService)
+    {
+        base.Init();
+        mLogService = logService;
+        mName = "School";
+        EventDispatcher.AddListener<int>("SaveGame", Save);
+        EventDispatcher.AddListener("LoadGameData", LoadGameData);
+        EventDispatcher.AddListener<int>("LoadUserData", LoadUserData);
+    }
+
+    public void LoadGameData()
+    {
+        mGameData = DataManager.Instance.Load<SchoolGameData>(mName, DataType.Game);
+        if (mGameData == null)
+        {
+            mLogService.LogError(mName + "Model 游戏数据加载失败");
+        }
+    }
+
+    public void LoadUserData(int index)
+    {
+        mUserData = DataManager.Instance.Load<SchoolUserData>(mName, DataType.User, index);
+        if (mUserData == null)
+        {
+            mUserData = new SchoolUserData
+            {
+                EnrollChrIDList = new List<int>(),
+                EnrollEntityIDList = new List<string>(),
+                RelationMap = new Dictionary<int, AllianceRelation>(mGameData.InitRelationMap),
+                WorkDataMap = new Dictionary<int, WorkData>(),
+            };
+        }
+    }
+
+    public void Save(int index)
+    {
+        DataManager.Instance.Save(mName, mUserData, DataType.User, index);
+    }
+
+    /// <summary>
+    /// Saves the game data that the editors change (the school events).
+    /// </summary>
+    public void SaveByEditor()
+    {
+        DataManager.Instance.Save(mName, mGameData, DataType.Game);
+    }
+
+    /// <summary>
+    /// Null for a character that is not a member.
+    /// </summary>
+    public WorkData GetWorkData(int chrID)
+    {
+        WorkData workData;
+        mUserData.WorkDataMap.TryGetValue(chrID, out workData);
+        return workData;
+    }
+
+    public int GetPrestige()
+    {
+        return mUserData.Prestige;
+    }
+
+    /// <summary>
+    /// Prestige never falls below 0; with record the change is written to the record log.
+    /// </summary>
+    public void ChangePrestige(int value, bool record = false)
+    {
+        mUserData.Prestige = System.Math.Max(0, mUserData.Prestige + value);
+        if (record)
+        {
+            RecordModel.Instance.AddRecord(RecordType.School, LocalizationManager.Instance.Format(ConstText.PrestigeChanged, value));
+        }
+        EventDispatcher.Broadcast("School.UpdatePrestige");
+    }
+}
+
 public class IntruderInfo
 {
     public int Wealth;

@@ -136,7 +136,7 @@ public class TipsModel : ModelBase<TipsModel>
                     RemoveSubItem((int) TipType.Mood, chrID);
                 }
 
-                if (workData.Schedule == ScheduleType.None)
+                if (workData.Schedule == DispatchType.None)
                 {
                     noWorkCount++;
                     AddSubItem((int) TipType.NoWork, chrID);
@@ -269,9 +269,9 @@ public class TipsModel : ModelBase<TipsModel>
             foreach (KeyValuePair<int, BuildingData> pair in buildingMap)
             {
                 BuildingData buildingData = pair.Value;
-                // Completed buildings are checked for residents, and all others are checked for
+                // Buildings under construction are checked for builders, and finished ones for
                 // zero durability.
-                if (buildingData.BuildStatus == (int) BuildingStatus.Complete)
+                if (buildingData.BuildStatus == (int) CityBuildStatus.Building)
                 {
                     if (buildingData.ChrList.Count == 0)
                     {
