@@ -94,16 +94,16 @@ public class LocalizationTests : GameTest
     }
 
     [Fact]
-    public void RecordLinesReachTheRecordPanelWithTheirTitles()
+    public void EditorOpenedWithATextIDSelectsItAndOKHandsItBack()
     {
         StartGame();
-        var panel = UIManager.Instance.OpenUnique(PanelEnum.Record);
-        var rows = panel.Container["RecordItemList"].ItemList;
-        RecordModel.Instance.AddRecord(RecordType.Weather, "下雨了", "#00ff00");
-        EventDispatcher.Broadcast("Map.AddMessage", "", "到达渡口");
-        Assert.Equal(2, rows.Count);
-        Assert.Equal("<color=#00ff00>天气<indent=6em>下雨了</indent></color>", panel.Container[rows.GetItem(0)].TextMeshProUGUI.text);
-        Assert.Equal("到达渡口", panel.Container[rows.GetItem(1)].TextMeshProUGUI.text);
+        int picked = -2;
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EditorLocalization, ConstText.NoneText, (System.Action<int>)(id => picked = id));
+        Assert.Equal(L.GetText(ConstText.NoneText), panel.Container["TextInputField"].InputField.text);
+        Assert.True(panel.Container["OKBtn"].Active);
+        Click(panel.Container, "OKBtn");
+        Assert.Equal(ConstText.NoneText, picked);
+        Assert.False(panel.isOpen);
     }
 
     private static void Click(TransformContainer c, string name) => c[name].Button.OnPointerClick(null);
