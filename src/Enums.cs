@@ -402,17 +402,17 @@ public enum FormularItemType
 public enum FormularSymbolType
 {
 	[Description("+")]
-	Add = 0,
+	Plus = 0,
 	[Description("-")]
-	Subtract = 1,
+	Minus = 1,
 	[Description("*")]
-	Multiple = 2,
+	Multiply = 2,
 	[Description("/")]
 	Divide = 3,
 	[Description("(")]
-	LeftParenthesis = 4,
+	LeftBracket = 4,
 	[Description(")")]
-	RightParenthesis = 5,
+	RightBracket = 5,
 	Count = 6,
 }
 

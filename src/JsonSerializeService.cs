@@ -1,14 +1,77 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using LitJson;
 
 public class JsonSerializeService : ISerializeService
 {
+    /// <summary>
+    /// Public fields and properties, as LitJson writes them, less the [NonSerializedProperty] ones.
+    /// </summary>
     public string Serialize(object obj)
     {
-        return JsonMapper.ToJson(obj);
+        var writer = new JsonWriter();
+        Write(writer, obj);
+        return writer.ToString();
+    }
+
+    private static void Write(JsonWriter writer, object obj)
+    {
+        if (obj == null || obj is string || obj is bool || obj is IJsonWrapper || (obj.GetType().IsPrimitive && !(obj is float)) || obj is decimal)
+        {
+            JsonMapper.ToJson(obj, writer);
+            return;
+        }
+        var type = obj.GetType();
+        if (type.IsEnum)
+        {
+            writer.Write(Convert.ToInt32(obj));
+            return;
+        }
+        if (obj is float number)
+        {
+            // Written as its shortest decimal form, which LitJson marks as a decimal ("2.0").
+            writer.Write(double.Parse(number.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
+            return;
+        }
+        if (obj is IDictionary dict)
+        {
+            writer.WriteObjectStart();
+            foreach (DictionaryEntry entry in dict)
+            {
+                writer.WritePropertyName(entry.Key.ToString());
+                Write(writer, entry.Value);
+            }
+            writer.WriteObjectEnd();
+            return;
+        }
+        if (obj is IEnumerable list)
+        {
+            writer.WriteArrayStart();
+            foreach (var item in list)
+            {
+                Write(writer, item);
+            }
+            writer.WriteArrayEnd();
+            return;
+        }
+        writer.WriteObjectStart();
+        foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            writer.WritePropertyName(field.Name);
+            Write(writer, field.GetValue(obj));
+        }
+        foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (property.CanRead && property.GetIndexParameters().Length == 0 && !property.IsDefined(typeof(NonSerializedPropertyAttribute), true))
+            {
+                writer.WritePropertyName(property.Name);
+                Write(writer, property.GetValue(obj));
+            }
+        }
+        writer.WriteObjectEnd();
     }
 
     /// <summary>
@@ -20,6 +83,11 @@ public class JsonSerializeService : ISerializeService
         return (T)ToValue(JsonMapper.ToObject(json), typeof(T));
     }
 
+    public object Deserialize(string json, Type type)
+    {
+        return ToValue(JsonMapper.ToObject(json), type);
+    }
+
     private static object ToValue(JsonData data, Type type)
     {
         type = Nullable.GetUnderlyingType(type) ?? type;
@@ -27,8 +95,26 @@ public class JsonSerializeService : ISerializeService
         {
             return type.IsValueType ? Activator.CreateInstance(type) : null;
         }
-        if (type == typeof(object) || type == typeof(JsonData))
+        if (type == typeof(JsonData))
         {
+            return data;
+        }
+        if (type == typeof(object))
+        {
+            // The one untyped field of the data, FunctionArg.Value, holds a nested function or a
+            // plain value (the game's decimals are floats).
+            if (data.IsObject)
+            {
+                return ToValue(data, typeof(CustomFunction));
+            }
+            if (data.IsDouble)
+            {
+                return (float)(double)data;
+            }
+            if (!data.IsArray)
+            {
+                return ToValue(data, data.IsString ? typeof(string) : data.IsBoolean ? typeof(bool) : typeof(int));
+            }
             return data;
         }
         if (data.IsArray)

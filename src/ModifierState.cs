@@ -5,6 +5,7 @@ using System.ComponentModel;
 /// </summary>
 public enum ModifierState
 {
+    None                           = 0,
     /// <summary>
     /// 忙乱
     /// </summary>

@@ -232,7 +232,7 @@ public class PanelMartialInfo : PanelBase
                             // numbered by the modifier's position, so the second modifier fills
                             // "[DURATION1]". Other duration types leave their placeholder in the
                             // text.
-                            if (performModifier.Duration.Type == DurationType.FixedValue)
+                            if (performModifier.Duration.Type == VariableValueType.Value)
                             {
                                 Zstring zstring1 = Zstring.Format("[DURATION{0}]", index1);
                                 zstring = zstring.Replace(zstring1, performModifier.Duration.GetValue());

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Cinemachine;
 using UnityEngine;
 using Custom;
 

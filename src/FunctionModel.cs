@@ -1,0 +1,447 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+/// <summary>
+/// The configuration of the scripted functions and their argument kinds, the pool of return data,
+/// and the functions themselves: a private method named after a CustomFunctionType runs that
+/// function. Context functions without a method read the context slot of the same name.
+/// </summary>
+public class FunctionModel : ModelBase<FunctionModel>
+{
+    private ILogService mLogService;
+    public FunctionGameData mGameData;
+    public FunctionArgGameData mArgGameData;
+    private readonly Stack<FunctionReturnData> mReturnDataPool = new Stack<FunctionReturnData>();
+    private Dictionary<string, Func<CustomFunction, Context, FunctionReturnData>> mFuncMap;
+
+    public void Init(ILogService logService)
+    {
+        base.Init();
+        mLogService = logService;
+        mName = "Function";
+        mFuncMap = new Dictionary<string, Func<CustomFunction, Context, FunctionReturnData>>();
+        foreach (var method in typeof(FunctionModel).GetMethods(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+        {
+            var parameters = method.GetParameters();
+            if (method.ReturnType == typeof(FunctionReturnData) && parameters.Length == 2 &&
+                parameters[0].ParameterType == typeof(CustomFunction) && parameters[1].ParameterType == typeof(Context))
+            {
+                mFuncMap[method.Name] = (Func<CustomFunction, Context, FunctionReturnData>)Delegate.CreateDelegate(
+                    typeof(Func<CustomFunction, Context, FunctionReturnData>), this, method);
+            }
+        }
+        EventDispatcher.AddListener("LoadGameData", LoadGameData);
+    }
+
+    public void LoadGameData()
+    {
+        mGameData = Singleton<DataManager>.Instance.Load<FunctionGameData>(mName, DataType.Game);
+        mArgGameData = Singleton<DataManager>.Instance.Load<FunctionArgGameData>("FunctionArg", DataType.Game);
+        if (mGameData == null || mArgGameData == null)
+        {
+            mLogService.LogError(mName + "Model 游戏数据加载失败");
+        }
+    }
+
+    public FunctionConfig GetFunctionConfig(string funcType)
+    {
+        FunctionConfig config = null;
+        if (funcType != null)
+        {
+            mGameData.FunctionConfigMap.TryGetValue(funcType, out config);
+        }
+        return config;
+    }
+
+    /// <summary>
+    /// An unconfigured kind reads as an Int argument.
+    /// </summary>
+    public FunctionArgTypeConfig GetFunctionArgConfig(string argType)
+    {
+        if (argType == null || !mArgGameData.FunctionArgTypeConfigMap.TryGetValue(argType, out var config))
+        {
+            config = new FunctionArgTypeConfig { ValueType = (int)FunctionValueType.Int };
+        }
+        return config;
+    }
+
+    /// <summary>
+    /// Names of the functions that return the given kind, e.g. "TriggerEvent" for the events.
+    /// </summary>
+    public List<string> GetFuncListByReturnType(string returnType)
+    {
+        var list = new List<string>();
+        foreach (var pair in mGameData.FunctionConfigMap)
+        {
+            if (pair.Value.ReturnType == returnType)
+            {
+                list.Add(pair.Key);
+            }
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// A new argument of the kind holding its empty value.
+    /// </summary>
+    public FunctionArg CreateArg(string argType, int paramIndex)
+    {
+        var arg = new FunctionArg { ArgType = argType, ParamIndex = paramIndex };
+        arg.ValueType = GetFunctionArgConfig(argType).ValueType;
+        switch ((FunctionValueType)arg.ValueType)
+        {
+            case FunctionValueType.Int:
+                arg.Value = 0;
+                break;
+            case FunctionValueType.Float:
+                arg.Value = 0f;
+                break;
+            case FunctionValueType.String:
+                arg.Value = string.Empty;
+                break;
+            case FunctionValueType.Bool:
+                arg.Value = false;
+                break;
+        }
+        return arg;
+    }
+
+    public FunctionReturnData GetReturnData()
+    {
+        return mReturnDataPool.Count > 0 ? mReturnDataPool.Pop() : new FunctionReturnData();
+    }
+
+    public void RecycleReturnData(FunctionReturnData data)
+    {
+        if (data != null)
+        {
+            data.Reset();
+            mReturnDataPool.Push(data);
+        }
+    }
+
+    /// <summary>
+    /// a compared with b by a CompareType, e.g. Less is a &lt; b.
+    /// </summary>
+    public bool Compare(float a, float b, int compareType)
+    {
+        switch ((CompareType)compareType)
+        {
+            case CompareType.Less:
+                return a < b;
+            case CompareType.LessEqual:
+                return a <= b;
+            case CompareType.Larger:
+                return a > b;
+            case CompareType.LargerEqual:
+                return a >= b;
+            case CompareType.Equal:
+                return a == b;
+            default:
+                return a != b;
+        }
+    }
+
+    public FunctionReturnData Execute(CustomFunction function, Context context)
+    {
+        if (mFuncMap.TryGetValue(function.FuncType, out var func))
+        {
+            return func(function, context);
+        }
+        FunctionReturnData data = GetReturnData();
+        if (context != null && Enum.TryParse(function.FuncType, out ContextArgType argType))
+        {
+            FunctionConfig config = GetFunctionConfig(function.FuncType);
+            if (config != null && GetFunctionArgConfig(config.ReturnType).ValueType == (int)FunctionValueType.Int)
+                data.IntValue = context.GetIntArg(argType);
+            else
+                data.ObjectValue = context.GetObjectArg<object>(argType);
+        }
+        else
+        {
+            mLogService.LogWarning("函数未实现: " + function.FuncType);
+        }
+        return data;
+    }
+
+    #region 参数读取
+    private int Int(CustomFunction function, int index, Context context)
+    {
+        var data = function.GetArg(index).GetValue(context);
+        int value = data.ReturnType == FunctionReturnType.Float ? (int)data.FloatValue : data.IntValue;
+        RecycleReturnData(data);
+        return value;
+    }
+
+    private float Float(CustomFunction function, int index, Context context)
+    {
+        var data = function.GetArg(index).GetValue(context);
+        float value = data.ReturnType == FunctionReturnType.Int ? data.IntValue : data.FloatValue;
+        RecycleReturnData(data);
+        return value;
+    }
+
+    private bool Bool(CustomFunction function, int index, Context context)
+    {
+        var data = function.GetArg(index).GetValue(context);
+        bool value = data.BoolValue;
+        RecycleReturnData(data);
+        return value;
+    }
+
+    private object Object(CustomFunction function, int index, Context context)
+    {
+        var data = function.GetArg(index).GetValue(context);
+        object value = data.ReturnType == FunctionReturnType.Int ? data.IntValue : data.ObjectValue;
+        RecycleReturnData(data);
+        return value;
+    }
+
+    private FunctionReturnData ReturnInt(int value)
+    {
+        var data = GetReturnData();
+        data.IntValue = value;
+        return data;
+    }
+
+    private FunctionReturnData ReturnFloat(float value)
+    {
+        var data = GetReturnData();
+        data.FloatValue = value;
+        return data;
+    }
+
+    private FunctionReturnData ReturnBool(bool value)
+    {
+        var data = GetReturnData();
+        data.BoolValue = value;
+        return data;
+    }
+
+    private FunctionReturnData ReturnObject(object value)
+    {
+        var data = GetReturnData();
+        data.ObjectValue = value;
+        return data;
+    }
+
+    private static int Calculate(int a, int op, int b)
+    {
+        switch ((ArithmeticOperator)op)
+        {
+            case ArithmeticOperator.Minus:
+                return a - b;
+            case ArithmeticOperator.Times:
+                return a * b;
+            case ArithmeticOperator.Division:
+                return b == 0 ? 0 : a / b;
+            default:
+                return a + b;
+        }
+    }
+
+    private static float Calculate(float a, int op, float b)
+    {
+        switch ((ArithmeticOperator)op)
+        {
+            case ArithmeticOperator.Minus:
+                return a - b;
+            case ArithmeticOperator.Times:
+                return a * b;
+            case ArithmeticOperator.Division:
+                return a / b;
+            default:
+                return a + b;
+        }
+    }
+
+    private static int Alter(int oldValue, int mode, int value)
+    {
+        return (ValueAlterMode)mode == ValueAlterMode.Increase ? oldValue + value : value;
+    }
+    #endregion
+
+    #region 类型转换
+    private FunctionReturnData IntToFloat(CustomFunction f, Context c) { return ReturnFloat(Int(f, 0, c)); }
+    private FunctionReturnData FloatToInt(CustomFunction f, Context c) { return ReturnInt((int)Float(f, 0, c)); }
+    private FunctionReturnData VariableToFloat(CustomFunction f, Context c) { return ReturnFloat(TriggerModel.Instance.GetVariableValue(Int(f, 0, c))); }
+    private FunctionReturnData VariableToString(CustomFunction f, Context c) { return ReturnObject(TriggerModel.Instance.GetVariableValue(Int(f, 0, c)).ToString()); }
+    #endregion
+
+    #region 时间
+    private FunctionReturnData NowTimeTotalQuarter(CustomFunction f, Context c) { return ReturnInt(TimeModel.Instance.TotalQuarters); }
+    private FunctionReturnData NowTimeHours(CustomFunction f, Context c) { return ReturnInt(TimeModel.Instance.GameDateTime.Hours); }
+    private FunctionReturnData TimeSumQuarter(CustomFunction f, Context c) { return ReturnInt(Int(f, 0, c) + Int(f, 1, c)); }
+    #endregion
+
+    #region Int
+    private FunctionReturnData MinInt(CustomFunction f, Context c) { return ReturnInt(Math.Min(Int(f, 0, c), Int(f, 1, c))); }
+    private FunctionReturnData MaxInt(CustomFunction f, Context c) { return ReturnInt(Math.Max(Int(f, 0, c), Int(f, 1, c))); }
+
+    private FunctionReturnData SumInt(CustomFunction f, Context c)
+    {
+        int sum = 0;
+        for (int i = 0; i < f.ArgList.Count; i++)
+        {
+            sum += Int(f, i, c);
+        }
+        return ReturnInt(sum);
+    }
+
+    private FunctionReturnData MultiplyInt(CustomFunction f, Context c)
+    {
+        int product = 1;
+        for (int i = 0; i < f.ArgList.Count; i++)
+        {
+            product *= Int(f, i, c);
+        }
+        return ReturnInt(product);
+    }
+
+    private FunctionReturnData CalculateInt(CustomFunction f, Context c) { return ReturnInt(Calculate(Int(f, 0, c), Int(f, 1, c), Int(f, 2, c))); }
+    private FunctionReturnData Random(CustomFunction f, Context c) { return ReturnInt(UnityEngine.Random.Range(Int(f, 0, c), Int(f, 1, c) + 1)); }
+    private FunctionReturnData ConditionInt(CustomFunction f, Context c) { return ReturnInt(Bool(f, 0, c) ? Int(f, 1, c) : Int(f, 2, c)); }
+    private FunctionReturnData FloorValue(CustomFunction f, Context c) { return ReturnInt((int)Math.Floor(Float(f, 0, c))); }
+    private FunctionReturnData CeilValue(CustomFunction f, Context c) { return ReturnInt((int)Math.Ceiling(Float(f, 0, c))); }
+    private FunctionReturnData RoundValue(CustomFunction f, Context c) { return ReturnInt((int)Math.Round(Float(f, 0, c), MidpointRounding.AwayFromZero)); }
+    private FunctionReturnData Formular(CustomFunction f, Context c) { return ReturnFloat(FormularModel.Instance.GetFormular((string)Object(f, 0, c)).Calculate(c)); }
+    private FunctionReturnData VariableValue(CustomFunction f, Context c) { return ReturnInt(TriggerModel.Instance.GetVariableValue(Int(f, 0, c))); }
+    #endregion
+
+    #region 文本
+    private FunctionReturnData GetText(CustomFunction f, Context c) { return ReturnObject(Singleton<LocalizationManager>.Instance.GetText(Int(f, 0, c))); }
+
+    private FunctionReturnData GetTriggerText(CustomFunction f, Context c)
+    {
+        Trigger trigger = c.GetObjectArg<Trigger>(ContextArgType.CurTrigger);
+        string key = (string)Object(f, 0, c);
+        return ReturnObject(trigger != null && trigger.GetLanguageData() != null ? trigger.GetLanguageData().GetText(key) : key);
+    }
+
+    private FunctionReturnData Concat(CustomFunction f, Context c)
+    {
+        var sb = Custom.Util.GetStringBuilder();
+        for (int i = 0; i < f.ArgList.Count; i++)
+        {
+            sb.Append(Object(f, i, c));
+        }
+        string text = sb.ToString();
+        Custom.Util.RecycleStringBuiler(sb);
+        return ReturnObject(text);
+    }
+    #endregion
+
+    #region Float
+    private FunctionReturnData CalculateFloat(CustomFunction f, Context c) { return ReturnFloat(Calculate(Float(f, 0, c), Int(f, 1, c), Float(f, 2, c))); }
+    private FunctionReturnData FloorFloat(CustomFunction f, Context c) { return ReturnFloat((float)Math.Floor(Float(f, 0, c))); }
+    private FunctionReturnData CeilFloat(CustomFunction f, Context c) { return ReturnFloat((float)Math.Ceiling(Float(f, 0, c))); }
+    private FunctionReturnData MaxFloat(CustomFunction f, Context c) { return ReturnFloat(Math.Max(Float(f, 0, c), Float(f, 1, c))); }
+    private FunctionReturnData MinFloat(CustomFunction f, Context c) { return ReturnFloat(Math.Min(Float(f, 0, c), Float(f, 1, c))); }
+    private FunctionReturnData ClampFloat(CustomFunction f, Context c) { return ReturnFloat(UnityEngine.Mathf.Clamp(Float(f, 0, c), Float(f, 1, c), Float(f, 2, c))); }
+    private FunctionReturnData RandFloat(CustomFunction f, Context c) { return ReturnFloat(UnityEngine.Random.Range(Float(f, 0, c), Float(f, 1, c))); }
+    #endregion
+
+    #region 条件
+    private FunctionReturnData CompareValue(CustomFunction f, Context c) { return ReturnBool(Compare(Int(f, 0, c), Int(f, 2, c), Int(f, 1, c))); }
+    private FunctionReturnData CompareFloat(CustomFunction f, Context c) { return ReturnBool(Compare(Float(f, 0, c), Float(f, 2, c), Int(f, 1, c))); }
+    private FunctionReturnData Not(CustomFunction f, Context c) { return ReturnBool(!Bool(f, 0, c)); }
+    private FunctionReturnData CheckString(CustomFunction f, Context c) { return ReturnBool(((string)Object(f, 0, c) ?? string.Empty).Contains((string)Object(f, 1, c) ?? string.Empty)); }
+    private FunctionReturnData AndCondition(CustomFunction f, Context c) { return ReturnBool(Bool(f, 0, c) && Bool(f, 1, c)); }
+    private FunctionReturnData OrCondition(CustomFunction f, Context c) { return ReturnBool(Bool(f, 0, c) || Bool(f, 1, c)); }
+
+    private FunctionReturnData MultipleAndCondition(CustomFunction f, Context c)
+    {
+        bool result = true;
+        for (int i = 0; i < f.ArgList.Count && result; i++)
+        {
+            result = Bool(f, i, c);
+        }
+        return ReturnBool(result);
+    }
+
+    private FunctionReturnData MultipleOrCondition(CustomFunction f, Context c)
+    {
+        bool result = false;
+        for (int i = 0; i < f.ArgList.Count && !result; i++)
+        {
+            result = Bool(f, i, c);
+        }
+        return ReturnBool(result);
+    }
+
+    private FunctionReturnData CheckVariable(CustomFunction f, Context c)
+    {
+        return ReturnBool(Compare(TriggerModel.Instance.GetVariableValue(Int(f, 0, c)), Int(f, 2, c), Int(f, 1, c)));
+    }
+    #endregion
+
+    #region 行动
+    private FunctionReturnData SetTriggerState(CustomFunction f, Context c)
+    {
+        TriggerModel.Instance.SetTriggerState((string)Object(f, 0, c), Bool(f, 1, c));
+        return GetReturnData();
+    }
+
+    private FunctionReturnData AddDynamicTrigger(CustomFunction f, Context c)
+    {
+        return ReturnInt(TriggerModel.Instance.AddDynamicTrigger((string)Object(f, 0, c)).ID);
+    }
+
+    private FunctionReturnData RemoveDynamicTrigger(CustomFunction f, Context c)
+    {
+        TriggerModel.Instance.RemoveDynamicTrigger(Int(f, 0, c));
+        return GetReturnData();
+    }
+
+    private FunctionReturnData SetVariable(CustomFunction f, Context c)
+    {
+        int id = Int(f, 0, c);
+        TriggerModel.Instance.SetVariableValue(id, Alter(TriggerModel.Instance.GetVariableValue(id), Int(f, 1, c), Int(f, 2, c)));
+        return GetReturnData();
+    }
+
+    private FunctionReturnData SetVariableByFormular(CustomFunction f, Context c)
+    {
+        int id = Int(f, 0, c);
+        int value = (int)FormularModel.Instance.GetFormular((string)Object(f, 2, c)).Calculate(c);
+        TriggerModel.Instance.SetVariableValue(id, Alter(TriggerModel.Instance.GetVariableValue(id), Int(f, 1, c), value));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// Runs the second argument's action when the condition holds, else the third's (if set).
+    /// </summary>
+    private FunctionReturnData ConditionalControl(CustomFunction f, Context c)
+    {
+        FunctionArg branch = f.GetArg(Bool(f, 0, c) ? 1 : 2);
+        if (branch.FunctionValue != null)
+        {
+            RecycleReturnData(branch.FunctionValue.Execute(c));
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ShowPrompt(CustomFunction f, Context c)
+    {
+        EventDispatcher.Broadcast<string, string, Action, bool>("Prompt.ShowPrompt", string.Empty, Convert.ToString(Object(f, 0, c)), null, false);
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 修改器
+    private FunctionReturnData ModifierID(CustomFunction f, Context c) { return ReturnObject((Object(f, 0, c) as Modifier)?.InfoID); }
+    private FunctionReturnData ModifierStack(CustomFunction f, Context c) { return ReturnInt((Object(f, 0, c) as Modifier)?.Stack ?? 0); }
+    private FunctionReturnData ModifierMartialID(CustomFunction f, Context c) { return ReturnObject((Object(f, 0, c) as Modifier)?.MartialID); }
+    private FunctionReturnData GetModifier(CustomFunction f, Context c) { return ReturnObject(ModifierModel.Instance.GetModifier(Int(f, 0, c))); }
+
+    private FunctionReturnData SetModifierCacheValue(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Modifier modifier)
+        {
+            modifier.CacheValue = Int(f, 1, c);
+        }
+        return GetReturnData();
+    }
+    #endregion
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class ModifierGameData
+{
+    public Dictionary<ModifierState, ModifierStateInfo> ModifierStateInfoMap;
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public class ModifierUserData
+{
+    public Dictionary<int, Modifier> ModifierMap;
+    public int CurModifierID;
+}
