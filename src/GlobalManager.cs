@@ -31,5 +31,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
     /// </summary>
     public void StartGame()
     {
+        UIManager.Instance.OpenUnique(PanelEnum.Main);
+        UIManager.Instance.OpenUnique(PanelEnum.Record);
     }
 }

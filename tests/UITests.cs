@@ -26,6 +26,16 @@ public class UITests : GameTest
         var editor = UI.GetUniquePanel(PanelEnum.EditorMain);
         Assert.True(editor.isOpen);
         Assert.False(login.isOpen);
+        // The hub's rows open the editors that have a view.
+        var rows = editor.Container["EditorItemList"].ItemList;
+        for (int i = 0; i < rows.Count; i++)
+        {
+            if (editor.Container[rows.GetItem(i)]["Text"].Text.text == "本地化")
+            {
+                rows.GetItem(i).GetComponent<Button>().OnPointerClick(null);
+            }
+        }
+        Assert.True(UI.GetUniquePanel(PanelEnum.EditorLocalization).isOpen);
         editor.Container["BackBtn"].Button.OnPointerClick(null);
         Assert.False(editor.isOpen);
         Assert.True(login.isOpen);
