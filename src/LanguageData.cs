@@ -41,4 +41,9 @@ public class LanguageData
     {
         Map[key] = text;
     }
+
+    public void RemoveChild(string key)
+    {
+        ChildMap?.Remove(key);
+    }
 }

@@ -401,7 +401,7 @@ public class PanelTechEditor : PanelBase
                 {
                     if (curSelectResearch != null)
                     {
-                        List<TechResearchInfo> researchInfoList = TechnologyModel.Instance.mGameData.TreeInfo.ResearchInfoList;
+                        List<string> researchInfoList = TechnologyModel.Instance.mGameData.TreeInfo.ResearchInfoList;
                         // 添加一个前提，先检查前提两侧的依赖链还是不是一支闭合的环
                         List<TechResearchInfo> findList = new List<TechResearchInfo>();
                         // Walks the new prerequisite's own chain of prerequisites level by level.

@@ -40,6 +40,7 @@ namespace UnityEngine.EventSystems
         public int clickCount { get; set; }
         public float clickTime { get; set; }
         public int pointerId { get; set; }
+        public Camera pressEventCamera { get; set; }
         public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
         public GameObject pointerEnter { get; set; }
