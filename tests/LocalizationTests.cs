@@ -16,6 +16,14 @@ public class LocalizationTests : GameTest
         Assert.Null(L.Format(9999, 1));
         Assert.Equal("你打了李四一下", L.GetText(ConstText.HitMsg).ReplaceParam("ENTITY", "李四"));
         Assert.Equal("[Attacker]", L.FormatParamMap["Attacker"]);
+        // The editor lists a class's texts up to its Count: the config must match the language file.
+        for (int i = 0; i < L.GetClassCount(); i++)
+        {
+            var config = L.GetClassConfigByIndex(i);
+            int texts = 0;
+            for (int id = config.StartIndex; id < config.StartIndex + config.Capacity; id++) texts += L.ContainsText(id) ? 1 : 0;
+            Assert.True(texts == config.Count, $"LocalizationConfig.json: class {config.ID} has Count {config.Count}, the language file {texts} texts");
+        }
     }
 
     [Fact]
