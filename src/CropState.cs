@@ -10,6 +10,8 @@ public enum CropState
 
     StopGrowing,
 
+    NotEnoughTime = StopGrowing,
+
     /// <summary>
     /// Count equals 5; the stages above run 0 (WaitSeeding) to 4 (StopGrowing).
     /// </summary>

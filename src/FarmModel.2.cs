@@ -38,18 +38,18 @@ public class FarmModel : ModelBase<FarmModel>, IBuildingModel
 
     private void GameUpdate()
     {
+        // Added once per update, and the counters cleared once, so every farm takes the same step.
+        mElapsedTime += SingletonMonoBehaviour<TimeModel>.Instance.DeltaGameTime;
+        if (mElapsedTime >= 1f)
+        {
+            PendingCount = 0;
+            StopGrowingCount = 0;
+            LackSeed = false;
+        }
         foreach (FarmData farmData in mUserData.FarmDataMap.Values)
         {
-            // This is added once per farm inside the loop, so with two farms the timer fills twice
-            // as fast and the second farm can miss the step that resets it.
-            mElapsedTime += SingletonMonoBehaviour<TimeModel>.Instance.DeltaGameTime;
             if (mElapsedTime >= 1f)
             {
-                // The counters are cleared for each farm in turn, so after the loop they describe
-                // only the last farm that reached the step.
-                PendingCount = 0;
-                StopGrowingCount = 0;
-                LackSeed = false;
                 for (int i = 0; i < farmData.FieldDataList.Count; i++)
                 {
                     FieldData fieldData = farmData.FieldDataList[i];
@@ -127,9 +127,6 @@ public class FarmModel : ModelBase<FarmModel>, IBuildingModel
                         }
                     }
                 }
-
-                // Reset only after growth and work have used the accumulated delta.
-                mElapsedTime = 0;
             }
 
             // 蝗災判定
@@ -148,6 +145,11 @@ public class FarmModel : ModelBase<FarmModel>, IBuildingModel
                 // of 1000 gives a value between 900 and 1100 minutes from now.
                 mUserData.NextLocustPlagueTime = (Mathf.CeilToInt(mGameData.LocustPlagueInterval * Random.Range(0.9f, 1.1f)) + SingletonMonoBehaviour<TimeModel>.Instance.TotalMinutes);
             }
+        }
+        // Reset only after every farm's growth and work have used the accumulated delta.
+        if (mElapsedTime >= 1f)
+        {
+            mElapsedTime = 0;
         }
     }
 
@@ -663,7 +665,7 @@ public class FarmModel : ModelBase<FarmModel>, IBuildingModel
             farmData.DispatchedChrMap.Remove(chrID);
             SingletonMonoBehaviour<CharacterModel>.Instance.UnScheduleChr(chrID);
             EventDispatcher.Broadcast("Building.UpdateBuildingItem", buildingID);
-            EventDispatcher.Broadcast("Farm.UpdateChrList");
+            EventDispatcher.Broadcast("Farm.UpdateChrList", buildingID);
         }
     }
 

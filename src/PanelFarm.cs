@@ -543,7 +543,7 @@ public class PanelFarm : PanelBase
                     // to two thirds, with integer division applied before the multiply; an
                     // interval of 30 with a roll of 12 gives (42 / 3) * 2 = 28 minutes.
                     int nextCheckTimeID = (FarmModel.Instance.mGameData.RandomEventInterval + UnityEngine.Random.Range(0, FarmModel.Instance.mGameData.RandomEventInterval)) / 3 * 2;
-                    mFieldData.Crop.NextRandomEventCheckTime = TimeModel.Instance.GetTargetGameTime(nextCheckTimeID, TimeUnit.Minute);
+                    mFieldData.Crop.NextRandomEventCheckTime = TimeModel.Instance.TotalMinutes + nextCheckTimeID;
 
                     // All three refreshes run because the list item name, the detail view and the
                     // status icons are each updated separately.

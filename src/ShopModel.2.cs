@@ -161,7 +161,7 @@ public class ShopModel : ModelBase<ShopModel>
                             var probability = UnityEngine.Random.value;
                             if (probability <= info.Probability)
                             {
-                                var amount = UnityEngine.Random.Range(info.MinAmount, info.MaxAmount);
+                                var amount = UnityEngine.Random.Range(info.MinAmount, info.MaxAmount + 1);
                                 generateInfoList.Add(new WritableKeyValuePair<string, int>(info.InfoID, amount));
                             }
                         }
@@ -222,7 +222,7 @@ public class ShopModel : ModelBase<ShopModel>
                         using (ListPool<ItemData>.Block(out var generateItemList))
                         {
                             var itemInfo = ItemModel.Instance.GetItemInfoByID(info.InfoID);
-                            var amount = UnityEngine.Random.Range(info.MinAmount, info.MaxAmount);
+                            var amount = UnityEngine.Random.Range(info.MinAmount, info.MaxAmount + 1);
                             if (itemInfo.MaxStack > 1)
                             {
                                 ItemModel.Instance.GenerateItemDataFromInfo(info.InfoID, generateItemList, amount);

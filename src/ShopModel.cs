@@ -1,10 +1,11 @@
-using RootMotion.FinalIK;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
 
 public class RandomEvent
 {
+    // A crop's event type when it has no event (a FarmModel value).
+    public const int None = -1;
     /// <summary>
     /// Pairs a random quest with its status code; the meaning of each status value is not set here.
     /// </summary>
