@@ -121,11 +121,9 @@ public class BattleEntity
 	#region 战斗表现 
 	public void SetCurrentAction(BattleAction action, bool showActionUI = true) 
 	{
-		// A null action recycles the previous one from the private field, not from the
-		// CurrentAction property.
 		if (action == null)
 		{
-			BattleManager.Instance.RecycleBattleAction(currentAction);
+			BattleManager.Instance.RecycleBattleAction(CurrentAction);
 		}
 		
 		this.CurrentAction = action;

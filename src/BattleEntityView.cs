@@ -106,6 +106,15 @@ public class BattleEntityView : MachineBehaviour
     }
 
     /// <summary>
+    /// Plays the fighter's animation of that type from its attack skill.
+    /// </summary>
+    public void PlayAnim(AvatarAnimType animType)
+    {
+        MartialSkillInfo atkSkillInfo = SingletonMonoBehaviour<MartialSkillModel>.Instance.GetSkillInfoByID(mEntity.mChr.GetAtkMartialSkill().ID);
+        PlayAnim(atkSkillInfo.GetAnimInfo(atkSkillInfo.GetAnimID(animType)));
+    }
+
+    /// <summary>
     /// The entity starts in Idle; every state used during battle must be registered here before it
     /// can be entered.
     /// </summary>

@@ -308,7 +308,9 @@ public enum AvatarAnimType
     [System.ComponentModel.Description("受伤_上")]Hurt_Up,
     [System.ComponentModel.Description("受伤_中")]Hurt_Middle,
     [System.ComponentModel.Description("受伤_下")]Hurt_Down,
-    Count
+    Count,
+    Max = Count,
+    All = Count,
 }
 /// <summary>
 /// 目标筛选类型
@@ -316,11 +318,13 @@ public enum AvatarAnimType
 public enum BattleActionTargetType
 {
     [System.ComponentModel.Description("指定敌人")] SpecificEnemy,
+    OneEnemy = SpecificEnemy,
     [System.ComponentModel.Description("全体敌人")] AllEnemy,
     [System.ComponentModel.Description("自身")] Self,
     [System.ComponentModel.Description("指定队友")] Teammate,
     [System.ComponentModel.Description("全体队友")] AllTeammate,
-    Count
+    Count,
+    All = Count,
 }
 /// <summary>
 /// 战斗胜负/其他条件类型
@@ -340,13 +344,15 @@ public enum AvatarAnimProperty
     /// </summary>
     PreAtkDuration = 0,
     PostAtkDuration = 1,
-    Count
+    Count,
+    Max = Count,
 }
 /// <summary>
 /// 行动方式结果
 /// </summary>
 public enum BattleActionResult
 {
+    None = 0,
     /// <summary>
     /// Starts at 1 &lt;&lt; 0, so no outcome has the value 0.
     /// </summary>
@@ -366,7 +372,8 @@ public enum BattleEffectType
 {
 	Anim,	//动画
 	Audio,	//声音
-	Count    //计数
+	Count,    //计数
+	Max = Count,
 }
 /// <summary>
 /// 攻击效果类型
@@ -393,7 +400,8 @@ public enum BattleCastPosition
 	[System.ComponentModel.Description("释放者")]Caster,		//施法者身上
     [System.ComponentModel.Description("敌人全体")]AllEnemies,//敌人全体
     [System.ComponentModel.Description("队友全体")]AllTeammate,
-    Count           //计数
+    Count,           //计数
+    All = Count,
 }
 #endregion
 

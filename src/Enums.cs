@@ -22,6 +22,7 @@ public enum DamageType
 	[Description("咬伤")]
 	YaoShang = 7,
 	Count = 8,
+	All = Count,
 }
 
 public enum DataType
@@ -945,4 +946,5 @@ public enum MartialMoveTexts
 	[Description("未命中描述")]
 	MissDesc = 4,
 	Count = 5,
+	Max = Count,
 }

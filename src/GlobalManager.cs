@@ -18,6 +18,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         UIManager.Instance.Init();
         BuildingModel.Instance.Init(logService);
         SchoolModel.Instance.Init(logService);
+        ProjectileModel.Instance.Init(logService);
 
         EventDispatcher.Broadcast("LoadGameData");
         mGlobalState = GlobalState.DataLoaded;

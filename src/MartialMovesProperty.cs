@@ -64,6 +64,7 @@ public enum MartialMovesProperty
     /// One past the last value (17); keep it last when adding properties.
     /// </summary>
     Count,
+    All = Count,
 }
 
 // 排序属性列表

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Custom;
+using static Skill;
 
 public class MartialSkillModel : ModelBase<MartialSkillModel>
 {
@@ -239,7 +240,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
     public Dictionary<int, List<string>> GetAllSkillListMap()
     {
         Dictionary<int, List<string>> skillMap = new Dictionary<int, List<string>>();
-        for (int i = 0; i < (int)SkillTypeEnum.Max; i++)
+        for (int i = 0; i < (int)MartialSkillType.Count; i++)
         {
             skillMap[i] = new List<string>();
         }
@@ -262,7 +263,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
     {
         Dictionary<int, List<string>> skillMap = new Dictionary<int, List<string>>();
         CharacterInfo chrInfo = SingletonMonoBehaviour<CharacterModel>.Instance.GetChrInfoByID(chrInfoID);
-        for (int i = 0; i < (int)SkillTypeEnum.Max; i++)
+        for (int i = 0; i < (int)MartialSkillType.Count; i++)
         {
             skillMap.Add(i, new List<string>());
         }
@@ -460,8 +461,8 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
             ItemData weapon = self.mChr.GetWeapon();
             if (weapon == null || weapon.GetProperty(ItemProperty.EquipType) == 2) //手持空手判断
             {
-                int selfLevel = self.mChr.GetMartialSkillEffectiveLevel((int)SkillTypeEnum.NeiGong);
-                int targetLevel = target.mChr.GetMartialSkillEffectiveLevel((int)SkillTypeEnum.NeiGong);
+                int selfLevel = self.mChr.GetMartialSkillEffectiveLevel((int)MartialSkillType.Force);
+                int targetLevel = target.mChr.GetMartialSkillEffectiveLevel((int)MartialSkillType.Force);
                 // Range(int,int) excludes the upper bound, so the roll adds 0..selfLevel/3-1. When
                 // selfLevel is below 3, the range is (0,0) and returns 0. Recoil needs the
                 // attacker's inner-energy level plus that roll to stay strictly below the target's
@@ -671,7 +672,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
 
                 if (resultData.Result.CheckFlag(BattleActionResult.ForceEffect))
                 {
-                    if (movesInfo.SkillType != (int)SkillTypeEnum.HiddenWeapon)
+                    if (movesInfo.SkillType != (int)MartialSkillType.Hidden)
                     {
                         int index = UnityEngine.Random.Range(0, ConstText.BattleForceAtk.Length);
                         string forceText = Singleton<LocalizationManager>.Instance.GetText(ConstText.BattleForceAtk[index]);
@@ -686,7 +687,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
                 }
                 else if (resultData.Result.CheckFlag(BattleActionResult.ForceResist) && !resultData.SpecialForceTriggered)
                 {
-                    if (movesInfo.SkillType != (int)SkillTypeEnum.HiddenWeapon)
+                    if (movesInfo.SkillType != (int)MartialSkillType.Hidden)
                     {
                         int index = UnityEngine.Random.Range(0, ConstText.BattleForceDefence.Length);
                         string forceText = Singleton<LocalizationManager>.Instance.GetText(ConstText.BattleForceDefence[index]);
@@ -969,7 +970,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
                 int mainType = 0;
                 // The main type is the lowest type from LightSkill upward found in TypeList.
                 // Skills whose types all fall below LightSkill get no animations.
-                for (int i = (int)SkillTypeEnum.LightSkill; i < (int)SkillTypeEnum.Max; i++)
+                for (int i = (int)MartialSkillType.Dodge; i < (int)MartialSkillType.Count; i++)
                 {
                     if (skillInfo.TypeList.Contains(i))
                     {

@@ -26,4 +26,5 @@ public enum MartialSkillType
     Hidden,
 
     Count,
+    All = Count,
 }

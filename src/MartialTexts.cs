@@ -11,4 +11,5 @@ public enum MartialTexts
     /// Count equals 2, the number of text kinds listed above.
     /// </summary>
     Count,
+    Max = Count,
 }

@@ -1,6 +1,4 @@
-using Cinemachine;
 using DG.Tweening;
-using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

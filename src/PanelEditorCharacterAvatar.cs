@@ -480,10 +480,10 @@ public class PanelEditorCharacterAvatar : PanelBase {
     private void OnSelectAnimBtn() {
         System.Action<AvatarAnimInfo> callback = (animInfo) =>
         {
-            // After copying, the row whose ID equals the picked animation's ID is selected.
-            mMartialInfo.CopyAnim(animInfo);
+            // After copying, the copy's row is selected.
+            AvatarAnimInfo copy = mMartialInfo.CopyAnim(animInfo);
             UpdateAnimList();
-            SelectAnimByID(animInfo.ID);
+            SelectAnimByID(copy.ID);
         };
         SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.SelectMartialAnim, callback);
     }

@@ -179,9 +179,7 @@ public class PanelEditorMartialSkill : PanelBase
 
         mBodyPartList = mContainer["BodyPartList"].ItemList;
         mBodyPartList.Init();
-        // Body part toggles are created in BodyPartList order. Each listener stores bodyPart.ID,
-        // while UpdateMovesInfo tests the toggle's index, so the shown state matches only when
-        // each ID equals its position.
+        // Body part toggles are created in BodyPartList order; each listener stores bodyPart.ID.
         for (int i = 0; i < CharacterModel.Instance.mGameData.BodyPartList.Length; ++i)
         {
             BodyPart bodyPart = CharacterModel.Instance.mGameData.BodyPartList[i];
@@ -1204,7 +1202,7 @@ public class PanelEditorMartialSkill : PanelBase
             Action<string> selectCallback = (formularID) =>
             {
                 mCurrentMoves.PerformInfo.ComboCount.value = formularID;
-                mContainer["FormularID"]["Text"].Text.text = formularID;
+                mContainer["ComboCountRoot"]["FormularID"]["Text"].Text.text = formularID;
             };
             UIManager.Instance.Open(PanelEnum.EditorFormularList, mCurrentMoves.PerformInfo.ComboCount.value, selectCallback);
         });
@@ -1438,8 +1436,7 @@ public class PanelEditorMartialSkill : PanelBase
         for (int i = 0; i < mBodyPartList.Count; ++i)
         {
             Transform item = mBodyPartList.GetItem(i);
-            // The toggle index is tested against the stored body part IDs.
-            mContainer[item].Toggle.isOn = mCurrentMoves.BodyParts.Contains(i);
+            mContainer[item].Toggle.isOn = mCurrentMoves.BodyParts.Contains(CharacterModel.Instance.mGameData.BodyPartList[i].ID);
         }
 
         // proIdx advances only for shown properties, matching the rows created in InitMovesInfo. A

@@ -196,7 +196,7 @@ public class PanelMartialInfo : PanelBase
                     // A defence effect's name and description both depend on the map key it is
                     // listed under.
                     container["Name"].TextMeshProUGUI.text = defenceEffect.GetName(keyValuePair.Key);
-                    if (defenceEffect.EffectType == DefenceEffectType.AddModifier)
+                    if (defenceEffect.EffectType == DefenceEffectType.AddModifier || defenceEffect.EffectType == DefenceEffectType.AddSelfModifier)
                     {
                         using (var disposableZstring = Zstring.Block())
                         {

@@ -26,4 +26,5 @@ public enum PrerequisiteType
     /// Count equals 4, the number of prerequisite kinds above.
     /// </summary>
     Count,
+    All = Count,
 }

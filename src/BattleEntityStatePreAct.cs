@@ -1,0 +1,42 @@
+using ByTheTale.StateMachine;
+using UnityEngine;
+
+/// <summary>
+/// The attacker plays the move's animation; after its PreAtkDuration (ms) the move lands (Action),
+/// or first waits for its projectiles.
+/// </summary>
+public class BattleEntityStatePreAct : State
+{
+    BattleEntityView mEntityView;
+    float mTime;
+    float mDuration;
+
+    public override void Enter()
+    {
+        base.Enter();
+        mEntityView = GetMachine<BattleEntityView>();
+        BattleAction action = mEntityView.mEntity.CurrentAction;
+        AvatarAnimInfo animInfo = action.AtkMartialInfo.GetAnimInfo(action.AtkMovesInfo.GetAnimInfoID());
+        mEntityView.PlayAnim(animInfo);
+        BattleManager.Instance.SetTail(mEntityView, action.AtkMovesInfo);
+        mTime = 0;
+        mDuration = animInfo.GetProperty(AvatarAnimProperty.PreAtkDuration) * 0.001f;
+    }
+
+    public override void Execute()
+    {
+        base.Execute();
+        mTime += Time.deltaTime;
+        if (mTime >= mDuration)
+        {
+            if (mEntityView.mEntity.CurrentAction.ProjectileViewList.Count > 0)
+            {
+                machine.ChangeState<BattleEntityStateWaitProjectDone>();
+            }
+            else
+            {
+                machine.ChangeState<BattleEntityStateAction>();
+            }
+        }
+    }
+}
