@@ -1,4 +1,5 @@
 using System;
+using Custom;
 
 /// <summary>
 /// One stat modifier: a flat amount, or a percentage when IsFactor is set.

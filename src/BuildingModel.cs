@@ -167,4 +167,9 @@ public class BuildingModel : ModelBase<BuildingModel>
             UIManager.Instance.OpenUnique(GetBuildingInfoByID(data.InfoID).panelEnum, buildingID);
         }
     }
+
+    public string GetPropertyName(string propName)
+    {
+        return LocalizationManager.Instance.GetText(mGameData.PropertyNameMap[propName]);
+    }
 }

@@ -813,6 +813,7 @@ public enum ItemProperty
 	[ItemProperty(ItemPropertyType.Decoration)]
 	Beauty = 22,
 	Count = 23,
+	Max = Count,
 }
 
 /// <summary>

@@ -19,6 +19,8 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         BuildingModel.Instance.Init(logService);
         SchoolModel.Instance.Init(logService);
         ProjectileModel.Instance.Init(logService);
+        SkillModel.Instance.Init(logService);
+        InjuryModel.Instance.Init(logService);
 
         EventDispatcher.Broadcast("LoadGameData");
         mGlobalState = GlobalState.DataLoaded;

@@ -37,3 +37,85 @@ public class ItemGameData
     /// </summary>
     public string MoneyID;
 }
+
+/// <summary>
+/// One owned stack of an item kind: its own ID, the kind's ID, the amount and the properties that
+/// this copy sets over the kind's (quality, durability, wearer ...).
+/// </summary>
+public class ItemData
+{
+    public int ID;
+    public string InfoID;
+    public int Amount;
+    public Dictionary<string, int> Properties;
+    public SelfMadeData SelfMadeData;
+
+    public ItemInfo GetInfo()
+    {
+        return SingletonMonoBehaviour<ItemModel>.Instance.GetItemInfoByID(InfoID);
+    }
+
+    public string GetName()
+    {
+        if (SelfMadeData != null && !string.IsNullOrEmpty(SelfMadeData.CustomName))
+        {
+            return SelfMadeData.CustomName;
+        }
+        return GetInfo().GetName();
+    }
+
+    /// <summary>
+    /// The copy's own value, else the kind's.
+    /// </summary>
+    public int GetProperty(string propName)
+    {
+        if (Properties != null && Properties.TryGetValue(propName, out int value))
+        {
+            return value;
+        }
+        return GetInfo().GetProperty(propName);
+    }
+    public int GetProperty(ItemProperty propType)
+    {
+        return GetProperty(propType.FastToString((int)propType));
+    }
+    public T GetProperty<T>(ItemProperty propType)
+    {
+        return (T)(object)GetProperty(propType);
+    }
+    public void SetProperty(string propName, int value)
+    {
+        if (Properties == null)
+        {
+            Properties = new Dictionary<string, int>();
+        }
+        Properties[propName] = value;
+    }
+    public void SetProperty(ItemProperty propType, int value)
+    {
+        SetProperty(propType.FastToString((int)propType), value);
+    }
+
+    /// <summary>
+    /// An item with durability that has lost some of it.
+    /// </summary>
+    public bool CheckDamaged()
+    {
+        int max = GetProperty(ItemProperty.MaxDurability);
+        return max > 0 && GetProperty(ItemProperty.Durability) < max;
+    }
+
+    /// <summary>
+    /// The value of one unit, lowered in step with lost durability.
+    /// </summary>
+    public float GetPracticalValue()
+    {
+        float value = GetProperty(ItemProperty.Value);
+        int max = GetProperty(ItemProperty.MaxDurability);
+        if (max > 0)
+        {
+            value *= (float)GetProperty(ItemProperty.Durability) / max;
+        }
+        return value;
+    }
+}

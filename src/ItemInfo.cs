@@ -1,5 +1,4 @@
 using Config;
-using Config.BuildingAsset;
 using Config.ItemAsset;
 using Custom;
 using System;
@@ -70,7 +69,7 @@ public class ItemInfo : IModifierIDCheck, IFormularIDCheck
 
     public int GetProperty(ItemProperty propType)
     {
-        return GetProperty(propType.FastToString());
+        return GetProperty(propType.FastToString((int)propType));
     }
     public int GetProperty(string propName)
     {
@@ -84,7 +83,7 @@ public class ItemInfo : IModifierIDCheck, IFormularIDCheck
 
     public int GetBuildingProperty(ItemProperty propType)
     {
-        return GetBuildingProperty(propType.FastToString());
+        return GetBuildingProperty(propType.FastToString((int)propType));
     }
     public int GetBuildingProperty(string propName)
     {
@@ -315,7 +314,7 @@ public class ItemInfo : IModifierIDCheck, IFormularIDCheck
         {
             if (prop.CheckUsage(ItemPropertyType.Material))
             {
-                string propName = prop.FastToString();
+                string propName = prop.FastToString((int)prop);
                 if (Properties.TryGetValue(propName, out int value))
                 {
                     using (Zstring.Block())

@@ -65,9 +65,24 @@ public class ItemList : MonoBehaviour
         return index >= 0 && index < mItems.Count ? mItems[index] : null;
     }
 
-    public void RemoveItem(Transform item)
+    /// <summary>
+    /// Removes the row and returns where it was.
+    /// </summary>
+    public int RemoveItem(Transform item)
     {
-        RemoveAt(mItems.IndexOf(item));
+        int index = FindItem(item);
+        RemoveAt(index);
+        return index;
+    }
+
+    public int FindItem(Transform item)
+    {
+        return mItems.IndexOf(item);
+    }
+
+    public void RemoveDynamicItem(int index)
+    {
+        RemoveAt(index);
     }
 
     public void RemoveAt(int index)

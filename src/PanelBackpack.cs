@@ -1,7 +1,3 @@
-using Cysharp.Text;
-using EnhancedUI;
-using EnhancedUI.EnhancedScroller;
-using Proyecto26;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -19,11 +19,6 @@ public class PanelEditorNormalItemList:PanelBase
     private Action mCallback;
     public override void Init(params object[] args)
     {
-        // Expects args[0] to be the list to edit and args[1] the callback run after saving.
-        mOriginList = args[0] as List<NormalItem>;
-        mCallback = args[1] as Action;
-        // Works on a clone so adds and deletes are dropped if the panel is closed without OK.
-        mTempList = mOriginList.CloneObject();
         mItemList = mContainer["ItemList"].ItemList;
         mItemList.Init();
         mContainer["AddBtn"].SetButtonOnClick(OnAddBtn);
@@ -38,6 +33,11 @@ public class PanelEditorNormalItemList:PanelBase
 
     public override void Show(params object[] args)
     {
+        // Expects args[0] to be the list to edit and args[1] the callback run after saving.
+        mOriginList = args[0] as List<NormalItem>;
+        mCallback = args[1] as Action;
+        // Works on a clone so adds and deletes are dropped if the panel is closed without OK.
+        mTempList = mOriginList.CloneObject();
         ShowItemList();
     }
     public override void Refresh(params object[] args)
@@ -56,7 +56,7 @@ public class PanelEditorNormalItemList:PanelBase
     }
     private void AddNewItem(NormalItem normalItem)
     {
-        GameObject item=mItemList.InstantiateItem();
+        Transform item=mItemList.InstantiateItem();
         TransformContainer container=mContainer[item];
         ItemInfo itemInfo = SingletonMonoBehaviour<ItemModel>.Instance.GetItemInfoByID(normalItem.InfoID);
         container["Name"].Text.text = itemInfo.GetName();

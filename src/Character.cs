@@ -1,0 +1,260 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// 角色: one character (a disciple, the leader or anyone on the map), made from a CharacterInfo or
+/// at random: names, gender, age, nature, stats, crafts and equipment. Saved in CharacterModel's
+/// user data; Init joins the loaded stats to their property types.
+/// </summary>
+public class Character
+{
+	public int ID;
+	public string InfoID;
+	public string Surname;
+	public string Name;
+	public int gender;
+	public int age;
+	public int Nature;
+
+	public Dictionary<CharacterPropertyType, BaseCharacterStat> BaseStats;
+	public Dictionary<CharacterPropertyType, ComplexCharacterStat> ComplexStats;
+	public PlayerCharacterData playerCharacterData;
+	/// <summary>
+	/// Equipped item IDs by equipment position.
+	/// </summary>
+	public Dictionary<int, int> EquipMap;
+	public Dictionary<string, InjuryData> InjuryMap;
+
+	/// <summary>
+	/// Makes every stat of the property table (complex ones for ComplexStat properties) at its
+	/// start value, and the crafts at level 0.
+	/// </summary>
+	public void Create()
+	{
+		BaseStats = new Dictionary<CharacterPropertyType, BaseCharacterStat>();
+		ComplexStats = new Dictionary<CharacterPropertyType, ComplexCharacterStat>();
+		foreach (var prop in SingletonMonoBehaviour<CharacterModel>.Instance.mGameData.PropertyList)
+		{
+			if (prop.HasFlag(ChrPropertyFlags.ComplexStat))
+			{
+				ComplexStats[prop.property] = new ComplexCharacterStat() { statType = StatType.Complex, Base = prop.StartValue, valueRaw = prop.StartValue };
+			}
+			else
+			{
+				BaseStats[prop.property] = new BaseCharacterStat() { statType = StatType.Simple, valueRaw = prop.StartValue };
+			}
+		}
+		EquipMap = new Dictionary<int, int>();
+		playerCharacterData = new PlayerCharacterData()
+		{
+			skillDatas = new SkillData[(int)SkillType.Count],
+			ItemCooldownMap = new Dictionary<string, int>(),
+		};
+		for (int i = 0; i < (int)SkillType.Count; i++)
+		{
+			playerCharacterData.skillDatas[i] = new SkillData() { Type = i };
+		}
+		Init();
+	}
+
+	public void Init()
+	{
+		foreach (var pair in BaseStats)
+		{
+			pair.Value.SetPropertyType(pair.Key);
+		}
+		foreach (var pair in ComplexStats)
+		{
+			pair.Value.SetPropertyType(pair.Key);
+		}
+	}
+
+	public string GetName()
+	{
+		return Surname + Name;
+	}
+	public string GetFullName()
+	{
+		return Surname + Name;
+	}
+	public int GetGender()
+	{
+		return gender;
+	}
+	public int GetAge()
+	{
+		return age;
+	}
+	public int GetNature()
+	{
+		return Nature;
+	}
+
+	#region 属性
+	public ICharacterStat GetStat(CharacterPropertyType type)
+	{
+		if (ComplexStats.TryGetValue(type, out var complexStat))
+		{
+			return complexStat;
+		}
+		return BaseStats[type];
+	}
+	public int GetCurrentValue(CharacterPropertyType type)
+	{
+		return GetStat(type).CurrentValue;
+	}
+	public int GetMaxValue(CharacterPropertyType type)
+	{
+		return GetStat(type).MaxValue;
+	}
+	public int GetEffectiveMaxValue(CharacterPropertyType type)
+	{
+		return GetStat(type).EffectiveMaxValue;
+	}
+	public string GetStatValueZstring(CharacterPropertyType type)
+	{
+		return GetStat(type).ValueZstring;
+	}
+	public void ChangeStatRawValue(CharacterPropertyType type, int change)
+	{
+		GetStat(type).ChangeCurrentRawValue(change);
+	}
+	public void SetStatRawValue(CharacterPropertyType type, int value)
+	{
+		GetStat(type).SetCurrentRawValue(value);
+	}
+	#endregion
+
+	#region 技艺
+	public SkillData GetSkillData(int skillType)
+	{
+		return playerCharacterData.skillDatas[skillType];
+	}
+	public SkillData GetSkillData(SkillType skillType)
+	{
+		return GetSkillData((int)skillType);
+	}
+	/// <summary>
+	/// Adds amount * factor experience and the extra, then levels up while the level's need is met.
+	/// </summary>
+	public void UpdateSkillExp(SkillType skillType, float amount, float factor = 1f, int extra = 0)
+	{
+		var skillData = GetSkillData(skillType);
+		var skillInfo = SingletonMonoBehaviour<SkillModel>.Instance.GetSkillInfoByID((int)skillType);
+		skillData.Exp += amount * factor + extra;
+		while (skillData.Level < skillInfo.LevelExp.Length && skillData.Exp >= skillInfo.LevelExp[skillData.Level])
+		{
+			skillData.Exp -= skillInfo.LevelExp[skillData.Level];
+			skillData.Level++;
+		}
+		EventDispatcher.Broadcast("Character.UpdateSkill", ID);
+	}
+	public void ChangeSkillLevel(SkillType skillType, int value, ValueAlterMode mode)
+	{
+		var skillData = GetSkillData(skillType);
+		int level = mode == ValueAlterMode.Set ? value : skillData.Level + value;
+		skillData.Level = Mathf.Clamp(level, 0, SingletonMonoBehaviour<SkillModel>.Instance.mGameData.MaxLevel);
+		EventDispatcher.Broadcast("Character.UpdateSkill", ID);
+	}
+	/// <summary>
+	/// A job whose craft the character is forbidden to work is closed to them.
+	/// </summary>
+	public bool CanWork(int dispatchType)
+	{
+		var info = SingletonMonoBehaviour<CharacterModel>.Instance.GetDispatchInfo(dispatchType);
+		return info == null || info.requiredSkill < 0 || !GetSkillData(info.requiredSkill).Forbidden;
+	}
+	#endregion
+
+	#region 伤势
+	public void AddInjury(string injuryID, int value)
+	{
+		if (InjuryMap == null)
+		{
+			InjuryMap = new Dictionary<string, InjuryData>();
+		}
+		if (InjuryMap.TryGetValue(injuryID, out var injury))
+		{
+			injury.Value += value;
+			injury.Status = (int)InjuryStatus.Untreated;
+			EventDispatcher.Broadcast("Character.UpdateInjury", ID, injuryID);
+		}
+		else
+		{
+			InjuryMap[injuryID] = new InjuryData() { ID = injuryID, Value = value };
+			EventDispatcher.Broadcast("Character.AddInjury", ID, injuryID);
+		}
+	}
+	/// <summary>
+	/// Lowers the injury by a share in thousandths of a percent (25000 = 25%); a healed one is gone.
+	/// </summary>
+	public void HealInjury(string injuryID, int share)
+	{
+		if (InjuryMap != null && InjuryMap.TryGetValue(injuryID, out var injury))
+		{
+			injury.Value -= (int)((long)injury.Value * share / 100000);
+			if (injury.Value <= 0)
+			{
+				InjuryMap.Remove(injuryID);
+				EventDispatcher.Broadcast("Character.RemoveInjury", ID, injuryID);
+			}
+			else
+			{
+				EventDispatcher.Broadcast("Character.UpdateInjury", ID, injuryID);
+			}
+		}
+	}
+	#endregion
+
+	#region 物品
+	public ItemData GetWeapon()
+	{
+		return GetEquip(EquipmentItemType.Fist);
+	}
+	public ItemData GetCloth()
+	{
+		return GetEquip(EquipmentItemType.Cloth);
+	}
+	private ItemData GetEquip(EquipmentItemType position)
+	{
+		if (EquipMap != null && EquipMap.TryGetValue((int)position, out int itemID))
+		{
+			return SingletonMonoBehaviour<ItemModel>.Instance.GetItemDataByID(itemID);
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Uses one of a backpack item: its properties and cures take effect unless its success roll
+	/// fails; the item is spent either way.
+	/// </summary>
+	public void UseItem(ItemData itemData)
+	{
+		var itemModel = SingletonMonoBehaviour<ItemModel>.Instance;
+		var info = itemModel.GetItemInfoByID(itemData.InfoID);
+		if (!info.CheckAttributes(ItemInfoAttributes.Useable))
+		{
+			return;
+		}
+		int successRate = info.GetProperty(ItemProperty.SuccessRate);
+		if (successRate < 0 || Random.Range(0, 100) < successRate)
+		{
+			if (info.AddProperties != null)
+			{
+				foreach (var addProperty in info.AddProperties)
+				{
+					CharacterStatUtility.Instance.ApplyProperty(this, addProperty, 1);
+				}
+			}
+			if (info.HealInjuryMap != null)
+			{
+				foreach (var pair in info.HealInjuryMap)
+				{
+					HealInjury(pair.Key, pair.Value);
+				}
+			}
+		}
+		itemModel.ConsumeBackpackItemByDataID(itemData.ID, 1, true);
+	}
+	#endregion
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// 技艺信息: a craft's name and the experience that each level needs.
+/// </summary>
+public class SkillInfo
+{
+    public int Type;
+    public int NameID;
+    public int DescID;
+    public int[] LevelExp;
+
+    public string GetName()
+    {
+        return Singleton<LocalizationManager>.Instance.GetText(NameID);
+    }
+}
