@@ -109,8 +109,7 @@ public partial class LocalizationManager
             }
             else
             {
-                // This branch joins LeaderSurname rather than LeaderPersonalName.
-                return SchoolModel.Instance.mUserData.LeaderSurname + "大哥";
+                return SchoolModel.Instance.mUserData.LeaderPersonalName + "大哥";
             }
         }
         else
