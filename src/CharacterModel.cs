@@ -18,6 +18,7 @@ public class CharacterGameData
     public BodyPart[] BodyPartList;
     public List<List<string>> ClothList;
     public float MaxPotential;
+    public string RecruitInfoID;
 }
 
 /// <summary>
@@ -288,6 +289,75 @@ public class CharacterModel : ModelBase<CharacterModel>
             }
         }
         return chr;
+    }
+
+    /// <summary>
+    /// A new disciple of the gender: random name and nature, the point set's attribute points
+    /// spread over the talents and its skill points over the crafts, and one setting of each type
+    /// (an index per ChrSettingType, -1 for none) with its properties and crafts.
+    /// </summary>
+    public Character CreateRecruit(int gender, List<int> settingIDList, CharacterPointsSet pointSet)
+    {
+        var chr = CreateRandomCharacter(null, mGameData.RecruitInfoID, gender, Random.Range(0, (int)ChrNature.Count), null);
+        var talents = mGameData.TalentPropertyList;
+        var talentValues = SpreadPoints(pointSet.AttributePoint, talents.Count);
+        for (int i = 0; i < talents.Count; i++)
+        {
+            chr.SetStatRawValue(talents[i], talentValues[i]);
+        }
+        var skillLevels = SpreadPoints(pointSet.SkillPoint, (int)SkillType.Count);
+        for (int i = 0; i < (int)SkillType.Count; i++)
+        {
+            chr.GetSkillData(i).Level = skillLevels[i];
+        }
+        chr.playerCharacterData.characterSettings = new CharacterSettingData[settingIDList.Count];
+        for (int i = 0; i < settingIDList.Count; i++)
+        {
+            chr.playerCharacterData.characterSettings[i] = new CharacterSettingData() { type = (ChrSettingType)i, index = settingIDList[i] };
+            if (settingIDList[i] < 0)
+            {
+                continue;
+            }
+            var setting = GetChrSetting((ChrSettingType)i, settingIDList[i]);
+            if (setting.Properties != null)
+            {
+                foreach (var addProperty in setting.Properties)
+                {
+                    chr.ChangeStatRawValue(addProperty.property, addProperty.Value.GetValue());
+                }
+            }
+            if (setting.SkillMap != null)
+            {
+                foreach (var pair in setting.SkillMap)
+                {
+                    chr.GetSkillData(pair.Key).Level += pair.Value;
+                }
+            }
+        }
+        return chr;
+    }
+
+    /// <summary>
+    /// count values that start at the point info's Min and share its Amount one point at a time,
+    /// none going above Max.
+    /// </summary>
+    private int[] SpreadPoints(CharacterPointInfo pointInfo, int count)
+    {
+        var values = new int[count];
+        for (int i = 0; i < count; i++)
+        {
+            values[i] = pointInfo.Min;
+        }
+        for (int point = 0; point < pointInfo.Amount && count * pointInfo.Max > count * pointInfo.Min + point; point++)
+        {
+            int i = Random.Range(0, count);
+            while (values[i] >= pointInfo.Max)
+            {
+                i = (i + 1) % count;
+            }
+            values[i]++;
+        }
+        return values;
     }
 
     public void AddPlayerChr(Character chr)

@@ -432,6 +432,30 @@ public class ItemModel : ModelBase<ItemModel>
         }
     }
     /// <summary>
+    /// Whether the inventory holds every material of the recipe.
+    /// </summary>
+    public bool CheckRecipeMaterial(int recipeID)
+    {
+        foreach (var pair in RecipeModel.Instance.GetRecipeInfoByID(recipeID).Materials)
+        {
+            if (GetInventoryItemAmount(pair.Key) < pair.Value)
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+    /// <summary>
+    /// Takes the materials of count makes of the recipe from the inventory.
+    /// </summary>
+    public void SynthetizeItem(int recipeID, int count)
+    {
+        foreach (var pair in RecipeModel.Instance.GetRecipeInfoByID(recipeID).Materials)
+        {
+            ConsumeInventoryItemByInfoID(pair.Key, pair.Value * count);
+        }
+    }
+    /// <summary>
     /// The total held of the inventory's items of a resource type, with the amount of each kind.
     /// </summary>
     public int GetResourceDetail(int resourceType, Dictionary<string, int> itemDict)
