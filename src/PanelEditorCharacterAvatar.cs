@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Debug = UnityEngine.Debug;
 using UnityEngine.Events;
-using Cinemachine;
 using DG.Tweening;
 
 public class PanelEditorCharacterAvatar : PanelBase {
