@@ -24,6 +24,15 @@ public class Character
 	/// </summary>
 	public Dictionary<int, int> EquipMap;
 	public Dictionary<string, InjuryData> InjuryMap;
+	/// <summary>
+	/// Learned martial skills by ID, and the skill used in each slot (a MartialSkillType).
+	/// </summary>
+	public Dictionary<string, MartialSkillData> MartialSkillMap;
+	public Dictionary<int, string> EquipMartialSkillMap;
+	/// <summary>
+	/// The modifiers on the character: their IDs by modifier info ID.
+	/// </summary>
+	public Dictionary<string, List<int>> ModifierIDMap;
 
 	/// <summary>
 	/// Makes every stat of the property table (complex ones for ComplexStat properties) at its
@@ -255,6 +264,226 @@ public class Character
 			}
 		}
 		itemModel.ConsumeBackpackItemByDataID(itemData.ID, 1, true);
+	}
+	#endregion
+
+	#region 武学
+	public ItemData GetArmor()
+	{
+		return GetCloth();
+	}
+
+	public void UnEquipItem(ItemData itemData)
+	{
+		foreach (var pair in EquipMap)
+		{
+			if (pair.Value == itemData.ID)
+			{
+				EquipMap.Remove(pair.Key);
+				break;
+			}
+		}
+	}
+
+	public MartialSkillData GetMartialSkill(string skillID)
+	{
+		MartialSkillData data = null;
+		MartialSkillMap?.TryGetValue(skillID, out data);
+		return data;
+	}
+
+	/// <summary>
+	/// The skill equipped in the slot of that type, or null.
+	/// </summary>
+	public MartialSkillData GetEquipedMartialSkillByType(int skillType)
+	{
+		if (EquipMartialSkillMap != null && EquipMartialSkillMap.TryGetValue(skillType, out var skillID))
+		{
+			return GetMartialSkill(skillID);
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The equipped skill of that type; else, when useBasic, the type's basic skill at the
+	/// character's level in it (level 1 when not learned).
+	/// </summary>
+	public MartialSkillData GetMartialSkillByType(int skillType, bool useBasic)
+	{
+		var data = GetEquipedMartialSkillByType(skillType);
+		if (data == null && useBasic)
+		{
+			var basic = SingletonMonoBehaviour<MartialSkillModel>.Instance.GetDefaultBasicMartialSkill(skillType);
+			data = GetMartialSkill(basic.ID) ?? basic;
+		}
+		return data;
+	}
+
+	/// <summary>
+	/// The type of skill the weapon in hand calls for (fist when unarmed).
+	/// </summary>
+	public int GetAtkSkillType()
+	{
+		var weapon = GetWeapon();
+		if (weapon == null)
+		{
+			return (int)MartialSkillType.Fist;
+		}
+		return SingletonMonoBehaviour<MartialSkillModel>.Instance.GetTypeByWeaponType(weapon.GetProperty(ItemProperty.EquipType));
+	}
+
+	public MartialSkillData GetAtkMartialSkill()
+	{
+		return GetMartialSkillByType(GetAtkSkillType(), true);
+	}
+
+	public MartialSkillData GetUsingParrySkill()
+	{
+		return GetMartialSkillByType((int)MartialSkillType.Parry, true);
+	}
+
+	/// <summary>
+	/// The level of the skill used for that type; a modifier state of Silenced halves inner force.
+	/// </summary>
+	public int GetMartialSkillEffectiveLevel(int skillType)
+	{
+		var data = GetMartialSkillByType(skillType, true);
+		int level = data != null ? data.Level : 0;
+		if (skillType == (int)MartialSkillType.Force && CheckModifierState(ModifierState.Silenced))
+		{
+			level /= 2;
+		}
+		return level;
+	}
+
+	/// <summary>
+	/// The active moves of the equipped attack skill that its level has reached.
+	/// </summary>
+	public void GetEquipedActiveMoves(List<KeyValuePair<string, int>> result)
+	{
+		int skillType = GetAtkSkillType();
+		var data = GetEquipedMartialSkillByType(skillType);
+		if (data == null)
+		{
+			return;
+		}
+		using (ListPool<int>.Block(out var moves))
+		{
+			data.GetSpecialMoves(skillType, moves);
+			foreach (var moveID in moves)
+			{
+				result.Add(new KeyValuePair<string, int>(data.ID, moveID));
+			}
+		}
+	}
+
+	/// <summary>
+	/// The character's realm: the rank of its best martial skill level.
+	/// </summary>
+	public int GetRank()
+	{
+		int level = 0;
+		if (MartialSkillMap != null)
+		{
+			foreach (var data in MartialSkillMap.Values)
+			{
+				level = Mathf.Max(level, data.Level);
+			}
+		}
+		return SingletonMonoBehaviour<MartialSkillModel>.Instance.GetSkillRankByLevel(level);
+	}
+	#endregion
+
+	#region Modifier
+	/// <summary>
+	/// Puts a modifier of that info on the character; the same info again adds its stacks and
+	/// restarts its duration.
+	/// </summary>
+	public void AddModifier(BattleEntity caster, string martialID, int movesID, string modifierInfoID, int turn, int duration, int stack)
+	{
+		var modifierModel = SingletonMonoBehaviour<ModifierModel>.Instance;
+		ModifierIDMap ??= new Dictionary<string, List<int>>();
+		if (!ModifierIDMap.TryGetValue(modifierInfoID, out var idList))
+		{
+			idList = new List<int>();
+			ModifierIDMap[modifierInfoID] = idList;
+		}
+		Modifier modifier;
+		CustomFunctionType eventType;
+		if (idList.Count > 0)
+		{
+			modifier = modifierModel.GetModifier(idList[0]);
+			modifier.Stack += stack;
+			eventType = CustomFunctionType.ModifierStacked;
+		}
+		else
+		{
+			modifier = modifierModel.GenerateModifier();
+			modifier.InfoID = modifierInfoID;
+			modifier.TargetChrID = ID;
+			modifier.Stack = stack;
+			idList.Add(modifier.ID);
+			eventType = CustomFunctionType.ModifierAdded;
+		}
+		modifier.CasterChrID = caster != null ? caster.ChrID : ID;
+		modifier.MartialID = martialID;
+		modifier.MovesID = movesID;
+		modifier.StartTurn = turn;
+		modifier.Duration = duration;
+
+		var context = SingletonMonoBehaviour<ContextModel>.Instance.GetContext();
+		context.SetObjectArg(ContextArgType.Modifier, modifier);
+		context.SetObjectArg(ContextArgType.CasterBattleEntity, caster);
+		SingletonMonoBehaviour<TriggerModel>.Instance.TriggerEvent(eventType, context);
+		SingletonMonoBehaviour<ContextModel>.Instance.Recycle(context);
+	}
+
+	/// <summary>
+	/// True while a modifier on the character gives the state.
+	/// </summary>
+	public bool CheckModifierState(ModifierState state)
+	{
+		if (ModifierIDMap != null)
+		{
+			foreach (var pair in ModifierIDMap)
+			{
+				if (pair.Value.Count > 0 && (SingletonMonoBehaviour<ModifierModel>.Instance.GetModifierInfoByID(pair.Key).AdditionalState & state) != 0)
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Takes off the modifiers that give the state.
+	/// </summary>
+	public void RemoveState(ModifierState state)
+	{
+		if (ModifierIDMap == null)
+		{
+			return;
+		}
+		var modifierModel = SingletonMonoBehaviour<ModifierModel>.Instance;
+		using (ListPool<string>.Block(out var removeList))
+		{
+			foreach (var pair in ModifierIDMap)
+			{
+				if ((modifierModel.GetModifierInfoByID(pair.Key).AdditionalState & state) != 0)
+				{
+					removeList.Add(pair.Key);
+				}
+			}
+			foreach (var infoID in removeList)
+			{
+				foreach (var modifierID in ModifierIDMap[infoID])
+				{
+					modifierModel.RecycleModifier(modifierID);
+				}
+				ModifierIDMap.Remove(infoID);
+			}
+		}
 	}
 	#endregion
 }

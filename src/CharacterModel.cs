@@ -243,6 +243,15 @@ public class CharacterModel : ModelBase<CharacterModel>
                 chr.GetSkillData(pair.Key).Level = pair.Value;
             }
         }
+        chr.MartialSkillMap = new Dictionary<string, MartialSkillData>();
+        if (info.MartialSkillMap != null)
+        {
+            foreach (var pair in info.MartialSkillMap)
+            {
+                chr.MartialSkillMap[pair.Key] = new MartialSkillData { ID = pair.Key, Level = pair.Value.Level, Exp = pair.Value.Exp, Rank = pair.Value.Rank };
+            }
+        }
+        chr.EquipMartialSkillMap = info.EquipMartialSkillMap != null ? new Dictionary<int, string>(info.EquipMartialSkillMap) : new Dictionary<int, string>();
         if (info.EquipList != null)
         {
             using (ListPool<ItemData>.Block(out var itemList))

@@ -311,6 +311,7 @@ public enum AvatarAnimType
     Count,
     Max = Count,
     All = Count,
+    Standby,
 }
 /// <summary>
 /// 目标筛选类型

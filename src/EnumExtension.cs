@@ -37,4 +37,12 @@ public static class EnumExtension
         }
         return name;
     }
+
+    /// <summary>
+    /// True when every bit of flag is set in value (None: always).
+    /// </summary>
+    public static bool CheckFlag(this BattleActionResult value, BattleActionResult flag)
+    {
+        return (value & flag) == flag;
+    }
 }

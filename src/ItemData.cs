@@ -97,6 +97,34 @@ public class ItemData
     }
 
     /// <summary>
+    /// A blow against the other item (or a body) wears this one by one durability; true when that
+    /// breaks it. Items without durability never break.
+    /// </summary>
+    public bool OnCollision(ItemData other)
+    {
+        if (GetProperty(ItemProperty.MaxDurability) <= 0)
+        {
+            return false;
+        }
+        int durability = GetProperty(ItemProperty.Durability) - 1;
+        SetProperty(ItemProperty.Durability, durability);
+        return durability <= 0;
+    }
+
+    /// <summary>
+    /// One of the item's attack effects, chosen at random, on a hit (see AttackEffect).
+    /// </summary>
+    public (string desc, int extraDamage, int extraReturnHP) ApplyAttackEffect(BattleEntity attacker, BattleEntity target, BattleActionResultData resultData)
+    {
+        var effects = GetInfo().AttackEffectList;
+        if (effects == null || effects.Count == 0)
+        {
+            return (string.Empty, 0, 0);
+        }
+        return effects.GetRandomValue().ApplyAttackEffect(attacker, target, resultData);
+    }
+
+    /// <summary>
     /// An item with durability that has lost some of it.
     /// </summary>
     public bool CheckDamaged()

@@ -954,7 +954,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
         return martialSkillInfo;
     }
 
-    public void AddBasicAnims(string martialID, bool specialAnim)
+    public void AddBasicAnims(string martialID, bool specialAnim = false)
     {
         var skillInfo = GetSkillInfoByID(martialID);
         if (skillInfo != null)
@@ -1027,7 +1027,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
             mMartialInfoMap.Add(newID, martialSkillInfo);
             mMartialInfoMap.Remove(oldID);
             SaveMartialInfo(newID);
-            Singleton<DataManager>.Instance.DeleteDir(MartialInfoPath + oldID);
+            Singleton<DataManager>.Instance.DeleteDir(MartialInfoPath + oldID, DataType.Game);
 
             //修正人物的武功key
             foreach (var chrInfo in SingletonMonoBehaviour<CharacterModel>.Instance.mChrInfoMap.Values)

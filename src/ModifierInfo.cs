@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// A status effect definition, stored at ModifierInfo/&lt;ID&gt;/&lt;ID&gt;; its name and
 /// descriptions are its language data.
@@ -29,5 +31,10 @@ public class ModifierInfo
     public string GetName()
     {
         return mLanguageData != null ? mLanguageData.GetText("Name") : ID;
+    }
+
+    public string GetEffectDesc()
+    {
+        return mLanguageData != null ? mLanguageData.GetText("EffectDesc") : string.Empty;
     }
 }

@@ -40,6 +40,7 @@ public class TreeView : MonoBehaviour
         node.Parent = parent;
         node.mText = data.mContent.GetText();
         node.mEditInputField = go.AddComponent<UnityEngine.UI.InputField>();
+        node.mCollapseToggle = go.AddComponent<UnityEngine.UI.Toggle>();
         if (parent != null)
         {
             parent.Children.Add(node);
@@ -65,6 +66,13 @@ public class TreeView : MonoBehaviour
         if (mSelectedNode == node)
             mSelectedNode = null;
         Destroy(node.gameObject);
+    }
+
+    public void RemoveNode(TreeViewData data)
+    {
+        var node = GetNodeByData(data);
+        if (node != null)
+            RemoveNode(node);
     }
 
     public TreeViewNode GetSelectedNode()

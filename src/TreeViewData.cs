@@ -34,4 +34,9 @@ public class TreeViewData
         else
             parent.mChildren.Insert(index, this);
     }
+
+    public bool CheckAttributes(TreeViewAttributes attributes)
+    {
+        return (mAttributes & attributes) == attributes;
+    }
 }

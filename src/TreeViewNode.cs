@@ -16,6 +16,10 @@ public class TreeViewNode : MonoBehaviour
     /// Where the node's text is edited.
     /// </summary>
     public InputField mEditInputField;
+    /// <summary>
+    /// Expands (on) or collapses the node's children.
+    /// </summary>
+    public Toggle mCollapseToggle;
 
     /// <summary>
     /// The node's click: selects it.

@@ -63,12 +63,12 @@ namespace ByTheTale.StateMachine
 
         public bool IsCurrentState<T>() where T : State
         {
-            return m_Current is T;
+            return m_Current != null && m_Current.GetType() == typeof(T);
         }
 
         public bool IsChangingState<T>() where T : State
         {
-            return m_Next is T;
+            return m_Next != null && m_Next.GetType() == typeof(T);
         }
     }
 
