@@ -118,6 +118,11 @@ public class BuildingModel : ModelBase<BuildingModel>
         return -1;
     }
 
+    public string GetBuildingName(int infoID)
+    {
+        return LocalizationManager.Instance.GetText(GetBuildingInfoByID(infoID).NameID);
+    }
+
     /// <summary>
     /// Lays out a new building of the info ID; it waits for builders.
     /// </summary>

@@ -40,6 +40,8 @@ public class PanelSelectRecipe : PanelBase
         mDecorationItemList.Init();
         mContainer[UIs.ConfirmBtn].SetButtonOnClick(OnConfirmBtn);
         mContainer[UIs.CloseBtn].SetButtonOnClick(OnCloseBtn);
+        mContainer[UIs.IncreaseBtn].SetButtonOnClick(OnIncreaseBtn);
+        mContainer[UIs.ReduceBtn].SetButtonOnClick(OnReduceBtn);
     }
 
     public override void UnInit()
@@ -205,10 +207,9 @@ public class PanelSelectRecipe : PanelBase
                 }
                 else
                 {
-                    // The red highlight compares owned against the cost of a single craft, not
-                    // against the scaled total: owning 5 of a cost-3 material at amount 4 shows
-                    // 5/12 without red.
-                    if (haveAmount < pair.Value)
+                    // Red when the owned amount is short of the scaled total: owning 5 of a
+                    // cost-3 material at amount 4 shows 5/12 in red.
+                    if (haveAmount < consume)
                     {
                         container.TextMeshProUGUI.SetText(Zstring.Format("{0}  <color=#ff0000>{1}</color>/{2}", materialItemInfo.GetName(), haveAmount, consume));
                     }

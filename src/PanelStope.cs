@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Custom;
 using DG.Tweening;
-using Enums;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,7 @@ using CF;
 /// <summary>
 /// Owns every building's production state, updates it each game tick and handles worker scheduling.
 /// </summary>
-public class ProduceModel : ModelBase<ProduceModel>
+public class ProduceModel : ModelBase<ProduceModel>, IBuildingModel
 {
 	ILogService mLogService = null;
 	ProduceUserData mUserData = null;
@@ -25,6 +25,10 @@ public class ProduceModel : ModelBase<ProduceModel>
 		base.Init();
 		mLogService = logService;
 		mName = "Produce";
+		foreach (var type in new[] { CityBuildType.Kitchen, CityBuildType.Alchemy, CityBuildType.Workshop, CityBuildType.Smithy, CityBuildType.Forge })
+		{
+			BuildingModel.Instance.AddModel((int)type, this);
+		}
 
 		CF.Events.EventDispatcher.AddListener("GameUpdate", GameUpdate);
 		CF.Events.EventDispatcher.AddListener<int>("SaveGame", Save);

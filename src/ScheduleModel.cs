@@ -27,6 +27,21 @@ public class ScheduleModel : ModelBase<ScheduleModel>
         EventDispatcher.AddListener<int>("SaveGame", Save);
         EventDispatcher.AddListener("LoadGameData", LoadGameData);
         EventDispatcher.AddListener<int>("LoadUserData", LoadUserData);
+        EventDispatcher.AddListener<int>("Character.AddPlayerChr", AddChr);
+        EventDispatcher.AddListener<int>("Character.OnCharacterQuit", OnChrQuitSchool);
+        EventDispatcher.AddListener("Time.OnQuarterChanged", CheckAllSchedule);
+    }
+
+    /// <summary>
+    /// Every quarter each member's work is assigned anew.
+    /// </summary>
+    private void CheckAllSchedule()
+    {
+        List<int> chrIDList = SingletonMonoBehaviour<CharacterModel>.Instance.GetPlayerChrIDList();
+        for (int i = 0; i < chrIDList.Count; i++)
+        {
+            CheckSchedule(SingletonMonoBehaviour<CharacterModel>.Instance.GetChrByID(chrIDList[i]));
+        }
     }
     
     public void LoadGameData()
