@@ -305,7 +305,7 @@ public class FunctionModel : ModelBase<FunctionModel>
     private FunctionReturnData FloorValue(CustomFunction f, Context c) { return ReturnInt((int)Math.Floor(Float(f, 0, c))); }
     private FunctionReturnData CeilValue(CustomFunction f, Context c) { return ReturnInt((int)Math.Ceiling(Float(f, 0, c))); }
     private FunctionReturnData RoundValue(CustomFunction f, Context c) { return ReturnInt((int)Math.Round(Float(f, 0, c), MidpointRounding.AwayFromZero)); }
-    private FunctionReturnData Formular(CustomFunction f, Context c) { return ReturnFloat(FormularModel.Instance.GetFormular((string)Object(f, 0, c)).Calculate(c)); }
+    private FunctionReturnData Formular(CustomFunction f, Context c) { return ReturnInt((int)FormularModel.Instance.GetFormular((string)Object(f, 0, c)).Calculate(c)); }
     private FunctionReturnData VariableValue(CustomFunction f, Context c) { return ReturnInt(TriggerModel.Instance.GetVariableValue(Int(f, 0, c))); }
     #endregion
 

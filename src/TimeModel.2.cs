@@ -282,9 +282,7 @@ public class TimeModel : ModelBase<TimeModel>
         }
         else
         {
-            // Because day is a float, any nonzero duration passes this test, so "0天" can still be
-            // appended for durations under a day.
-            if (day > 0)
+            if (day >= 1)
             {
                 mBuilder.Append((int)day);
                 mBuilder.Append("天");
@@ -301,7 +299,7 @@ public class TimeModel : ModelBase<TimeModel>
         }
         else
         {
-            if (hour > 0)
+            if (hour >= 1)
             {
                 mBuilder.Append((int)hour);
                 mBuilder.Append("时");

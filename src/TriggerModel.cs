@@ -808,7 +808,7 @@ public class TriggerModel : ModelBase<TriggerModel>{
                 }
             }
             if (needSaveSpecInter) {
-                MapInteractionModel.Instance.SaveByEditor();
+                MapInteractionModel.Instance.SaveAllSpecialInteracion();
             }
             //修改门派事件触发器调用该触发器
             var schoolEventModified = false;
