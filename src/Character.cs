@@ -98,6 +98,24 @@ public class Character
 	{
 		return Nature;
 	}
+	public GenderTypeInfo GetGenderInfo()
+	{
+		return SingletonMonoBehaviour<CharacterModel>.Instance.mGameData.GenderTypeInfos[gender];
+	}
+	/// <summary>
+	/// The text of the first health band (highest first) that the HP share reaches.
+	/// </summary>
+	public string GetHealthDesc()
+	{
+		int percent = (int)(GetStat(CharacterPropertyType.HP).CurrentValueNormalized * 100);
+		var statusInfos = SingletonMonoBehaviour<CharacterModel>.Instance.mGameData.HPStatusInfos;
+		int i = 0;
+		while (i < statusInfos.Length - 1 && percent < statusInfos[i].HPPercent)
+		{
+			i++;
+		}
+		return Singleton<LocalizationManager>.Instance.GetText(statusInfos[i].DescID);
+	}
 
 	#region 属性
 	public ICharacterStat GetStat(CharacterPropertyType type)
@@ -164,6 +182,35 @@ public class Character
 		int level = mode == ValueAlterMode.Set ? value : skillData.Level + value;
 		skillData.Level = Mathf.Clamp(level, 0, SingletonMonoBehaviour<SkillModel>.Instance.mGameData.MaxLevel);
 		EventDispatcher.Broadcast("Character.UpdateSkill", ID);
+	}
+	/// <summary>
+	/// 1 when the character likes the craft (its interest stat, if any, is above 0), 2 when one of its
+	/// traits hates it, else 0.
+	/// </summary>
+	public int LikeSkillFlag(SkillType skillType)
+	{
+		if (playerCharacterData.CharacteristicUnlockMap != null)
+		{
+			foreach (var pair in playerCharacterData.CharacteristicUnlockMap)
+			{
+				if (SingletonMonoBehaviour<CharacterModel>.Instance.GetCharacteristic(pair.Key).HateSkill == (int)skillType)
+				{
+					return 2;
+				}
+			}
+		}
+		var interestMap = SingletonMonoBehaviour<CharacterModel>.Instance.mGameData.SkillInterestMap;
+		return interestMap.TryGetValue(skillType, out var interest) && GetCurrentValue(interest) > 0 ? 1 : 0;
+	}
+	/// <summary>
+	/// Work done per unit of game time at a job: one plus a tenth per level of its craft, raised
+	/// by the work efficiency percent.
+	/// </summary>
+	public float GetWorkSpeed(DispatchType dispatchType)
+	{
+		var info = SingletonMonoBehaviour<CharacterModel>.Instance.GetDispatchInfo((int)dispatchType);
+		float speed = info.requiredSkill < 0 ? 1f : 1f + GetSkillData(info.requiredSkill).Level * 0.1f;
+		return speed * (100 + GetCurrentValue(CharacterPropertyType.WorkEfficiency)) / 100f;
 	}
 	/// <summary>
 	/// A job whose craft the character is forbidden to work is closed to them.
@@ -273,6 +320,30 @@ public class Character
 		return GetCloth();
 	}
 
+	/// <summary>
+	/// Wears the item in its type's place and returns what was worn there (null if nothing); with
+	/// updateStat the stats are rebuilt from what is worn.
+	/// </summary>
+	public ItemData EquipItem(ItemData itemData, bool updateStat)
+	{
+		var itemModel = SingletonMonoBehaviour<ItemModel>.Instance;
+		int position = itemModel.GetEquipmentTypeInfo(itemData.GetProperty(ItemProperty.EquipType)).Position;
+		var origin = GetEquip((EquipmentItemType)position);
+		if (origin != null)
+		{
+			origin.SetProperty(ItemProperty.WearedChrID, -1);
+		}
+		EquipMap[position] = itemData.ID;
+		itemData.SetProperty(ItemProperty.WearedChrID, ID);
+		if (updateStat)
+		{
+			CharacterStatUtility.Instance.UpdateAllStat(this);
+		}
+		return origin;
+	}
+	/// <summary>
+	/// Takes the item off, if worn, and rebuilds the stats.
+	/// </summary>
 	public void UnEquipItem(ItemData itemData)
 	{
 		foreach (var pair in EquipMap)
@@ -280,7 +351,9 @@ public class Character
 			if (pair.Value == itemData.ID)
 			{
 				EquipMap.Remove(pair.Key);
-				break;
+				itemData.SetProperty(ItemProperty.WearedChrID, -1);
+				CharacterStatUtility.Instance.UpdateAllStat(this);
+				return;
 			}
 		}
 	}
@@ -377,6 +450,41 @@ public class Character
 		}
 	}
 
+	public void EquipMartialSkill(int martialType, string martialID)
+	{
+		EquipMartialSkillMap[martialType] = martialID;
+		EventDispatcher.Broadcast("Character.OnMartialChanged", ID);
+	}
+	/// <summary>
+	/// Learns the skill at the level if new; sets or raises its level within the highest rank's.
+	/// </summary>
+	public void ChangeMartialSkillLevel(string martialID, int value, ValueAlterMode mode = ValueAlterMode.Set)
+	{
+		if (!MartialSkillMap.TryGetValue(martialID, out var skillData))
+		{
+			skillData = new MartialSkillData() { ID = martialID };
+			MartialSkillMap[martialID] = skillData;
+		}
+		int level = mode == ValueAlterMode.Set ? value : skillData.Level + value;
+		skillData.Level = Mathf.Clamp(level, 0, SingletonMonoBehaviour<MartialSkillModel>.Instance.GetMaxSkillLevel());
+		skillData.Rank = SingletonMonoBehaviour<MartialSkillModel>.Instance.GetSkillRankByLevel(skillData.Level);
+		EventDispatcher.Broadcast("Character.OnMartialChanged", ID);
+	}
+	public void SetAllMartialSkillLevel(int level)
+	{
+		foreach (var martialID in new List<string>(MartialSkillMap.Keys))
+		{
+			ChangeMartialSkillLevel(martialID, level);
+		}
+	}
+	public string GetTrainingMartialID()
+	{
+		return playerCharacterData.mTrainingMartialID;
+	}
+	public void SetTrainingMartialID(string martialID)
+	{
+		playerCharacterData.mTrainingMartialID = martialID;
+	}
 	/// <summary>
 	/// The character's realm: the rank of its best martial skill level.
 	/// </summary>

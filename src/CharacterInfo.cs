@@ -17,6 +17,11 @@ public class CharacterInfo
     public Dictionary<CharacterPropertyType, int> Properties;
     public Dictionary<int, int> SkillMap;
     public List<string> EquipList;
+    public Dictionary<string, MartialSkillData> MartialSkillMap;
+    /// <summary>
+    /// The martial skill worn in each martial type (MartialSkillType).
+    /// </summary>
+    public Dictionary<int, string> EquipMartialSkillMap;
 
     private LanguageData mLanguageData;
     public void SetLanguageData(LanguageData languageData)

@@ -15,6 +15,8 @@ public class CharacterGameData
     public int[] CharacterSettingNameTable;
     public List<CharacterPropertyType> TalentPropertyList;
     public GenderTypeInfo[] GenderTypeInfos;
+    public CharacterHPStatusInfo[] HPStatusInfos;
+    public Dictionary<SkillType, CharacterPropertyType> SkillInterestMap;
     public BodyPart[] BodyPartList;
     public List<List<string>> ClothList;
     public float MaxPotential;
@@ -219,7 +221,7 @@ public class CharacterModel : ModelBase<CharacterModel>
     /// A character made from a template: its name, gender, age, nature, stats, crafts and
     /// equipment.
     /// </summary>
-    public Character CreateCharacter(string infoID)
+    public Character AddChrFromInfo(string infoID)
     {
         var info = GetChrInfoByID(infoID);
         var chr = NewCharacter(infoID, info.gender, info.age, info.Nature);
@@ -277,7 +279,7 @@ public class CharacterModel : ModelBase<CharacterModel>
     /// </summary>
     public Character CreateRandomCharacter(CharacterEntityPreset preset, string infoID, int gender, int nature, string clothID)
     {
-        var chr = CreateCharacter(infoID);
+        var chr = AddChrFromInfo(infoID);
         chr.gender = gender;
         chr.Nature = nature;
         chr.Surname = LocalizationManager.Instance.GenerateSurname();

@@ -7,12 +7,12 @@ public class CharacterStatUtility : Singleton<CharacterStatUtility>
     /// <summary>
     /// Add raises a max by a constant or a percent factor (nothing on a plain stat), AddEffective
     /// raises the effective max by a percent, Restore gives back current value (a percent of the
-    /// effective max with IsFactor). sign -1 takes an Add back.
+    /// effective max with IsFactor), times over (a negative count takes an Add back).
     /// </summary>
-    public void ApplyProperty(Character chr, AdditionalProperty addProperty, int sign)
+    public void ApplyProperty(Character chr, AdditionalProperty addProperty, int times)
     {
         var stat = chr.GetStat(addProperty.property);
-        int value = addProperty.Value.GetValue() * sign;
+        int value = addProperty.Value.GetValue() * times;
         switch (addProperty.effectType)
         {
             case PropertyEffectType.Add:

@@ -112,11 +112,16 @@ public class ItemData
     }
 
     /// <summary>
-    /// One of the item's attack effects, chosen at random, on a hit (see AttackEffect).
+    /// One of the item's attack effects, chosen at random, on a hit (see AttackEffect): its kind's,
+    /// else those of the first ore it was forged from (the forge puts ores with effects first).
     /// </summary>
     public (string desc, int extraDamage, int extraReturnHP) ApplyAttackEffect(BattleEntity attacker, BattleEntity target, BattleActionResultData resultData)
     {
         var effects = GetInfo().AttackEffectList;
+        if (effects == null && SelfMadeData != null && SelfMadeData.OreInfoList != null && SelfMadeData.OreInfoList.Count > 0)
+        {
+            effects = SingletonMonoBehaviour<ItemModel>.Instance.GetItemInfoByID(SelfMadeData.OreInfoList[0]).AttackEffectList;
+        }
         if (effects == null || effects.Count == 0)
         {
             return (string.Empty, 0, 0);
