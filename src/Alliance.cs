@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SimpleJSON;
 
 /// <summary>
 /// Per-save state for one alliance; RelationMap is keyed by the other alliance's ID.

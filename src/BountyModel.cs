@@ -1,5 +1,3 @@
-using Cinemachine;
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;

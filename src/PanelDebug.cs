@@ -1,4 +1,3 @@
-using Cinemachine;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;

@@ -13,6 +13,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
+        public Transform transform { get; set; }
     }
 
     public static class Physics
@@ -43,6 +44,7 @@ namespace UnityEngine
                 best = near;
                 hit = true;
                 hitInfo.point = origin + direction * near;
+                hitInfo.transform = box.transform;
             }
             return hit;
         }
