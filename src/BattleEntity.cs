@@ -314,12 +314,12 @@ public class BattleEntity
 			if (!this.IsAlive)
 			{
 				BattleManager.Instance.DieEntityList.Add(this);
-				// A defeated fighter is kept at 1 HP instead of 0.
-				if (mChr.GetCurrentValue(CharacterPropertyType.HP) == 0) // 避免导致0血
-				{
-					mChr.SetStatRawValue(CharacterPropertyType.HP,1);
-				}
 			}
+		}
+		// A defeated fighter is kept at 1 HP instead of 0, also when a later blow hits it.
+		if (!this.IsAlive && mChr.GetCurrentValue(CharacterPropertyType.HP) == 0) // 避免导致0血
+		{
+			mChr.SetStatRawValue(CharacterPropertyType.HP,1);
 		}
 	}
 }
