@@ -2,8 +2,8 @@ using ByTheTale.StateMachine;
 using UnityEngine;
 
 /// <summary>
-/// The attacker plays the move's animation; after its PreAtkDuration (ms) the move lands (Action),
-/// or first waits for its projectiles.
+/// The attacker plays the move's animation, with a clean result for the move; after its
+/// PreAtkDuration (ms) the move lands (Action), or first waits for its projectiles.
 /// </summary>
 public class BattleEntityStatePreAct : State
 {
@@ -16,6 +16,7 @@ public class BattleEntityStatePreAct : State
         base.Enter();
         mEntityView = GetMachine<BattleEntityView>();
         BattleAction action = mEntityView.mEntity.CurrentAction;
+        mEntityView.mEntity.ResultData.Reset();
         AvatarAnimInfo animInfo = action.AtkMartialInfo.GetAnimInfo(action.AtkMovesInfo.GetAnimInfoID());
         mEntityView.PlayAnim(animInfo);
         BattleManager.Instance.SetTail(mEntityView, action.AtkMovesInfo);
