@@ -111,6 +111,11 @@ public class PanelProduce : MonoBehaviour
 
     private void OnDispatchBtn()
     {
+        BuildingData buildingData = BuildingModel.Instance.GetBuildingDataByID(mBuildingID);
+        int recipeType = BuildingModel.Instance.GetBuildingInfoByID(buildingData.InfoID).RecipeType;
+        int dispatch = (int)RecipeModel.Instance.GetRecipeTypeInfo(recipeType).Dispatch;
+        System.Func<int, string> flagText = chrID =>
+            CharacterModel.Instance.GetChrByID(chrID).CanWork(dispatch) ? string.Empty : LocalizationManager.Instance.GetText(ConstText.BanWork);
         System.Action<List<int>> callback = chrIDList =>
         {
             for (int i = 0; i < chrIDList.Count; i++)
@@ -118,6 +123,6 @@ public class PanelProduce : MonoBehaviour
                 ProduceModel.Instance.ScheduleChr(mBuildingID, chrIDList[i]);
             }
         };
-        UIManager.Instance.OpenUnique(PanelEnum.SelectCharacter, int.MaxValue, callback, null, null, true);
+        UIManager.Instance.OpenUnique(PanelEnum.SelectCharacter, int.MaxValue, callback, flagText, (System.Comparison<int>)((a, b) => a.CompareTo(b)), true);
     }
 }

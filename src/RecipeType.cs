@@ -25,4 +25,6 @@ public enum RecipeType
     /// Count equals 5, one past Material.
     /// </summary>
     Count,
+
+    WorkBench = Cooking,
 }

@@ -77,30 +77,33 @@ public class StopeModel : ModelBase<StopeModel>, IBuildingModel
     }
 
     /// <summary>
-    /// A new worker starts prospecting.
+    /// A new worker starts prospecting; a returning one keeps their job.
     /// </summary>
     public void ScheduleChr(int buildingID, int chrID)
     {
         StopeData data = GetStopeData(buildingID);
-        if (data.WorkerMap.ContainsKey(chrID))
+        bool isNew = !data.WorkerMap.ContainsKey(chrID);
+        if (isNew)
         {
-            return;
+            Character chr = CharacterModel.Instance.GetChrByID(chrID);
+            if (!chr.CanWork((int)DispatchType.Mine))
+            {
+                RecordModel.Instance.AddRecord(RecordType.System, LocalizationManager.Instance.Format(ConstText.NoMatchedSkill, chr.GetName()));
+                return;
+            }
+            if (data.WorkerMap.Count >= (int)TechnologyModel.Instance.GetValue("stope_workercount"))
+            {
+                RecordModel.Instance.AddRecord(RecordType.System, LocalizationManager.Instance.GetText(ConstText.WorkerInBuildingReachUpperLimit));
+                return;
+            }
+            data.WorkerMap[chrID] = ProspectID;
+            data.JobDataMap[ProspectID].Workers.Add(chrID);
         }
-        Character chr = CharacterModel.Instance.GetChrByID(chrID);
-        if (!chr.CanWork((int)DispatchType.Mine))
-        {
-            RecordModel.Instance.AddRecord(RecordType.System, LocalizationManager.Instance.Format(ConstText.NoMatchedSkill, chr.GetName()));
-            return;
-        }
-        if (data.WorkerMap.Count >= (int)TechnologyModel.Instance.GetValue("stope_workercount"))
-        {
-            RecordModel.Instance.AddRecord(RecordType.System, LocalizationManager.Instance.GetText(ConstText.WorkerInBuildingReachUpperLimit));
-            return;
-        }
-        data.WorkerMap[chrID] = ProspectID;
-        data.JobDataMap[ProspectID].Workers.Add(chrID);
         CharacterModel.Instance.ScheduleChr(chrID, (int)DispatchType.Mine, buildingID);
-        EventDispatcher.Broadcast("Stope.InitWorkerItem", chrID);
+        if (isNew)
+        {
+            EventDispatcher.Broadcast("Stope.InitWorkerItem", chrID);
+        }
     }
 
     public void UnScheduleChr(int buildingID, int chrID)

@@ -14,6 +14,9 @@ namespace TMPro
 
         public void SetText(string sourceText) => text = sourceText;
 
+        /// <summary>The text with {0} replaced by the number.</summary>
+        public void SetText(string sourceText, float arg0) => text = sourceText.Replace("{0}", arg0.ToString());
+
         /// <summary>Lines (by '\n') times 1.2 × font size; the stand-in lays out no glyphs.</summary>
         public float preferredHeight => (m_text.Split('\n').Length) * m_fontSize * 1.2f;
 
