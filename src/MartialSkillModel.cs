@@ -7,6 +7,21 @@ using static Skill;
 
 public class MartialSkillModel : ModelBase<MartialSkillModel>
 {
+    /// <summary>
+    /// IDs of the skills the debug panel hands out.
+    /// </summary>
+    public static class MartialID
+    {
+        public const string BaguaXinfa = "baguaxinfa";
+        public const string DagouBang = "dagoubang";
+        public const string DuguJiujian = "dugujiujian";
+        public const string FeiyanHuixiang = "feiyanhuixiang";
+        public const string FeiyanZoubi = "feiyanzoubi";
+        public const string KuangfengJian = "kuangfengjian";
+        public const string QixingJianfa = "qixingjianfa";
+        public const string ZixiaShengong = "zixiashengong";
+    }
+
     #region 变量定义和Init
 
     readonly Dictionary<string, MartialSkillInfo> mMartialInfoMap = new Dictionary<string, MartialSkillInfo>();

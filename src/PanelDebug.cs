@@ -174,8 +174,8 @@ public class PanelDebug : PanelBase
             chr.EquipMartialSkill((int)MartialSkillType.Force, MartialSkillModel.MartialID.ZixiaShengong);
             chr.EquipMartialSkill((int)MartialSkillType.Sword, MartialSkillModel.MartialID.DuguJiujian);
             // The Stick slot is given the same skill ID as the Sword slot.
-            chr.EquipMartialSkill((int)MartialSkillType.Stick, MartialSkillModel.MartialID.DuguJiujian);
-            chr.EquipMartialSkill((int)MartialSkillType.Lightness, MartialSkillModel.MartialID.FeiyanHuixiang);
+            chr.EquipMartialSkill((int)MartialSkillType.Staff, MartialSkillModel.MartialID.DuguJiujian);
+            chr.EquipMartialSkill((int)MartialSkillType.Dodge, MartialSkillModel.MartialID.FeiyanHuixiang);
         }
     }
     private void SetHunger()
