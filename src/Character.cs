@@ -176,7 +176,7 @@ public class Character
 		}
 		EventDispatcher.Broadcast("Character.UpdateSkill", ID);
 	}
-	public void ChangeSkillLevel(SkillType skillType, int value, ValueAlterMode mode)
+	public void ChangeSkillLevel(int skillType, int value, ValueAlterMode mode)
 	{
 		var skillData = GetSkillData(skillType);
 		int level = mode == ValueAlterMode.Set ? value : skillData.Level + value;
@@ -219,6 +219,10 @@ public class Character
 	{
 		var info = SingletonMonoBehaviour<CharacterModel>.Instance.GetDispatchInfo(dispatchType);
 		return info == null || info.requiredSkill < 0 || !GetSkillData(info.requiredSkill).Forbidden;
+	}
+	public bool CanWork(DispatchType dispatchType)
+	{
+		return CanWork((int)dispatchType);
 	}
 	#endregion
 
