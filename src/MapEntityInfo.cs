@@ -174,13 +174,13 @@ public class MapEntityInfo : ITreeViewData
 	public string GetGeneralInteractionName(int type)
 	{
 		// 环境物体自定义名称
-		if ((int)MapInteractionType.SwitchOn == type)
+		if ((int)GeneralInteractionType.SwitchOn == type)
 		{
 			string text = SingletonMonoBehaviour<EnvironmentObjModel>.Instance.GetEnvObjInfo(TargetID).GetLanguageText("SwitchOnOperationName");
 			// An empty custom name falls back to the generic interaction name.
 			if (text.Length > 0) return text;
 		}
-		else if ((int)MapInteractionType.SwitchOff == type)
+		else if ((int)GeneralInteractionType.SwitchOff == type)
 		{
 			string text = SingletonMonoBehaviour<EnvironmentObjModel>.Instance.GetEnvObjInfo(TargetID).GetLanguageText("SwitchOffOperationName");
 			if (text.Length > 0) return text;

@@ -1006,7 +1006,8 @@ public class MapEntityModel : ModelBase<MapEntityModel>
                 }
             }
 
-            SingletonMonoBehaviour<TriggerModel>.Instance.ReplaceTriggerProperty(FunctionArgType.MapEntityInfo, srcID, targetID);
+            if (SingletonMonoBehaviour<TriggerModel>.Instance.ReplaceTriggerProperty(FunctionArgType.MapEntityInfo, srcID, targetID))
+                SingletonMonoBehaviour<TriggerModel>.Instance.SaveByEditor();
 
             //挑战
             var isChange = false;
@@ -1047,6 +1048,7 @@ public class MapEntityModel : ModelBase<MapEntityModel>
                             entityInfo.mEntityInfoWeightMap[targetID] = kvp.Value;
                             entityInfo.mEntityInfoWeightMap.Remove(srcID);
                             isChange1 = true;
+                            break;
                         }
                     }
                 }
@@ -1104,6 +1106,7 @@ public class MapEntityModel : ModelBase<MapEntityModel>
                             entityInfo.mEntityDataWeightMap[targetID] = kvp.Value;
                             entityInfo.mEntityDataWeightMap.Remove(srcID);
                             isChange = true;
+                            break;
                         }
                     }
                 }

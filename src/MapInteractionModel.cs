@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using Custom;
-using DSON;
 using UnityEngine;
 
 public class MapInteractionModel : ModelBase<MapInteractionModel> {
@@ -179,7 +178,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
         // short-circuit. The built-in reaction runs only when neither trigger handled the event.
         // The context is recycled right after the two calls, so it must not be used later.
         Context context = ContextModel.Instance.GetContext();
-        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Talk);
+        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Talk);
         context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
         context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
         bool isAnyEntityEvent =
@@ -352,7 +351,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
         Character leader = CharacterModel.Instance.GetLeader();
 
         Context context = ContextModel.Instance.GetContext();
-        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.WakeUp);
+        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.WakenUp);
         context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
         context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
         bool isAnyEntityEvent =
@@ -413,7 +412,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
         var target = MapModel.Instance.InteractingEntity;
 
         Context context = ContextModel.Instance.GetContext();
-        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Hit);
+        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Hit);
         context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
         context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
         bool isAnyEntityEvent =
@@ -539,7 +538,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
         var leader = CharacterModel.Instance.GetLeader();
 
         Context context = ContextModel.Instance.GetContext();
-        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Investigate);
+        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Investigate);
         context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
         context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
         bool isAnyEntityEvent =
@@ -602,7 +601,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
                 var leader = CharacterModel.Instance.GetLeader();
 
                 Context context = ContextModel.Instance.GetContext();
-                context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Gather);
+                context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Gather);
                 context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
                 context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
                 TriggerModel.Instance.TriggerEvent(CustomFunctionType.AnyEntityEvent, context);
@@ -663,7 +662,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
             var leader = CharacterModel.Instance.GetLeader();
 
             Context context = ContextModel.Instance.GetContext();
-            context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Ship);
+            context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Ship);
             context.SetObjectArg(ContextArgType.TriggerMapEntity, entity);
             context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
             TriggerModel.Instance.TriggerEvent(CustomFunctionType.AnyEntityEvent, context);
@@ -709,7 +708,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
             var player = CharacterModel.Instance.GetChrByID(chrIDList[0]);
 
             Context context = ContextModel.Instance.GetContext();
-            context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Compete);
+            context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Compete);
             context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
             context.SetObjectArg(ContextArgType.TriggerPlayer, player);
             bool isAnyEntityEvent =
@@ -892,7 +891,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
 
             if (!isMoney) {
                 Context context = ContextModel.Instance.GetContext();
-                context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Give);
+                context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Given);
                 context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
                 context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
                 context.SetObjectArg(ContextArgType.ManipulatedItem, givedItem);
@@ -921,7 +920,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
             }
             else {
                 Context context = ContextModel.Instance.GetContext();
-                context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Give);
+                context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Given);
                 context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
                 context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
                 context.SetIntArg(ContextArgType.GivedMoney, amount);
@@ -1061,7 +1060,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
         var targetEntity = MapEntityModel.Instance.GetEntityData(entityID);
 
         Context context = ContextModel.Instance.GetContext();
-        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Steal);
+        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Steal);
         context.SetObjectArg(ContextArgType.TriggerMapEntity, targetEntity);
         context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
         bool isAnyEntityEvent =
@@ -1156,7 +1155,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
             EventDispatcher.Broadcast(EventString.Map_AddMessage, "", text);
 
             Context context = ContextModel.Instance.GetContext();
-            context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.PutIn);
+            context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.PutIn);
             context.SetObjectArg(ContextArgType.TriggerMapEntity, target);
             context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
             context.SetObjectArg(ContextArgType.ManipulatedItem, itemData);
@@ -1202,7 +1201,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
         EventDispatcher.Broadcast(EventString.Map_AddMessage, "", text);
 
         Context context = ContextModel.Instance.GetContext();
-        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Reply);
+        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Reply);
         context.SetObjectArg(ContextArgType.TriggerMapEntity, entity);
         context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
         context.SetObjectArg(ContextArgType.TriggerReply, reply);
@@ -1236,7 +1235,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
         EventDispatcher.Broadcast(EventString.Map_AddMessage, "", text);
 
         Context context = ContextModel.Instance.GetContext();
-        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)MapEntityEventType.Ask);
+        context.SetIntArg(ContextArgType.TriggerMapEntityEvent, (int)EntityEvent.Ask);
         context.SetObjectArg(ContextArgType.TriggerMapEntity, entity);
         context.SetObjectArg(ContextArgType.TriggerPlayer, leader);
         context.SetObjectArg(ContextArgType.TriggerAsk, ask);

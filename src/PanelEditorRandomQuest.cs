@@ -1,14 +1,10 @@
-using Cinemachine;
 using DG.Tweening;
-using MapSystem;
 using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ZyGames.Framework.Game.Lang;
 using UnityEngine.Events;
-using UnityEngine.Networking;
 
 public class PanelEditorRandomQuest : PanelBase
 {
@@ -120,7 +116,7 @@ public class PanelEditorRandomQuest : PanelBase
 		// The dropdown index is used as the enum value, so options must be added in enum order
 		// from None.
 		List<string> zodiacNameList = ListPool<string>.Get();
-		for (RandomQuestItemPlaceType zodiac = RandomQuestItemPlaceType.None; zodiac < RandomQuestItemPlaceType.Max; ++zodiac)
+		for (RandomQuestItemPlaceType zodiac = RandomQuestItemPlaceType.None; zodiac < RandomQuestItemPlaceType.Count; ++zodiac)
 		{
 			zodiacNameList.Add(zodiac.ToChinese());
 		}
@@ -149,7 +145,7 @@ public class PanelEditorRandomQuest : PanelBase
 		mMapRegionTypeDropdown.ClearOptions();
 		List<string> zodiacNameList2 = ListPool<string>.Get();
 		// Options start at Entity, so dropdown index 0 maps to the Entity region type.
-		for (RandomQuestMapRegionType zodiac = RandomQuestMapRegionType.Entity; zodiac < RandomQuestMapRegionType.Max; ++zodiac)
+		for (RandomQuestMapRegionType zodiac = RandomQuestMapRegionType.Entity; zodiac < RandomQuestMapRegionType.Count; ++zodiac)
 		{
 			zodiacNameList2.Add(zodiac.ToChinese());
 		}
@@ -401,10 +397,9 @@ public class PanelEditorRandomQuest : PanelBase
 			Action<string> OnEndEdit = (newID) =>
 			{
 				RandomQuestInfo newInfo = RandomQuestModel.Instance.DuplicateQuestInfo(mCurQuest, newID);
-				// UpdateQuestList selects the first row, so the duplicate is not necessarily the
-				// quest shown afterwards.
-				mCurQuestID = newInfo.ID;
+				// UpdateQuestList selects the first row; the duplicate is selected after it.
 				UpdateQuestList();
+				OnQuestItem(newInfo);
 			};
 			UIManager.Instance.OpenUnique(PanelEnum.EditorString, "", OnEndEdit);
 		}
@@ -472,7 +467,7 @@ public class PanelEditorRandomQuest : PanelBase
 			mContainer["EntityInfoRoot"]["TypeDropdown"].SetDropdownOnValueChanged(null);
 			mContainer["EntityInfoRoot"]["TypeDropdown"].Dropdown.ClearOptions();
 			List<string> typeNameList = ListPool<string>.Get();
-			for (RandomQuestEntityType type = RandomQuestEntityType.RandomIdleMan; type < RandomQuestEntityType.Max; ++type)
+			for (RandomQuestEntityType type = RandomQuestEntityType.RandomIdleMan; type < RandomQuestEntityType.Count; ++type)
 			{
 				typeNameList.Add(type.ToChinese());
 			}
@@ -1168,7 +1163,7 @@ public class PanelEditorRandomQuest : PanelBase
 			// back through the callback.
 			dropdown.onValueChanged.RemoveAllListeners();
 			List<string> typeNameList = new List<string>();
-			for (RandomQuestInteractionType type = RandomQuestInteractionType.Talk; type < RandomQuestInteractionType.Max; ++type)
+			for (RandomQuestInteractionType type = RandomQuestInteractionType.Talk; type < RandomQuestInteractionType.Count; ++type)
 			{
 				typeNameList.Add(type.ToChinese());
 			}

@@ -265,7 +265,7 @@ public class PanelEnvironmentObjEditor : PanelBase
             List<string> interactionList;
             // The Idle status maps to the Off list and every other status maps to the On list. A
             // null list shows no rows.
-            if (mCurStatus == EnvironmentObjStatus.Idle)
+            if (mCurStatus == EnvironmentObjStatus.Off)
             {
                 interactionList = mEnvironmentObjInfo.OffSpecialInteractions;
             }
@@ -300,7 +300,7 @@ public class PanelEnvironmentObjEditor : PanelBase
                         // empty. OnAddInteractionBtn recreates the list when needed.
                         if (interactionList.Count == 0)
                         {
-                            if (mCurStatus == EnvironmentObjStatus.Idle)
+                            if (mCurStatus == EnvironmentObjStatus.Off)
                             {
                                 mEnvironmentObjInfo.OffSpecialInteractions = null;
                             }
@@ -324,7 +324,7 @@ public class PanelEnvironmentObjEditor : PanelBase
         Action<List<string>> finishCallBack = (List<string> addInteractionList) =>
         {
             List<string> interactionList = null;
-            if (mCurStatus == EnvironmentObjStatus.Idle)
+            if (mCurStatus == EnvironmentObjStatus.Off)
             {
                 if (mEnvironmentObjInfo.OffSpecialInteractions == null)
                 {

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CodesmithTable;
-using DS.Vector;
-using Veldenix;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,4 @@
 using System;
-using CodesmithTable;
-using DS.Vector;
-using Veldenix;
 using UnityEngine;
 
 /// <summary>

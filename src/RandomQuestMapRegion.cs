@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cysharp.Text;
-using DS.Vector;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

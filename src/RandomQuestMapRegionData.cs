@@ -1,5 +1,4 @@
 using System;
-using DS.Vector;
 using UnityEngine;
 
 /// <summary>

@@ -1,0 +1,4 @@
+public class CriminalUserData
+{
+    public int CriminalValue;
+}
