@@ -21,6 +21,16 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         ProjectileModel.Instance.Init(logService);
         SkillModel.Instance.Init(logService);
         InjuryModel.Instance.Init(logService);
+        EnvironmentObjModel.Instance.Init(logService);
+        CorpseModel.Instance.Init(logService);
+        CriminalModel.Instance.Init(logService);
+        GambleModel.Instance.Init(logService);
+        WeiqiModel.Instance.Init(logService);
+        MapModel.Instance.Init(logService);
+        MapEntityModel.Instance.Init(logService);
+        MapInteractionModel.Instance.Init(logService);
+        QuestModel.Instance.Init(logService);
+        RandomQuestModel.Instance.Init(logService);
 
         EventDispatcher.Broadcast("LoadGameData");
         mGlobalState = GlobalState.DataLoaded;
