@@ -198,7 +198,7 @@ public abstract class MapEntityData : IEntity
         var mapModel = MapModel.Instance;
         if (!mapModel.IsPlayerPosition(LocationID, RegionID) || (mapModel.CurrentState & MapPlayerState.Attacked) != 0)
             return;
-        mapModel.mPlayerEnemyList.Add(ID);
+        mapModel.mPlayerEnemyList.Add(this);
         mapModel.AddState(MapPlayerState.Attacked);
         UIManager.Instance.OpenUnique(PanelEnum.MapEnemyMessage, battleType);
     }

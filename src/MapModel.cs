@@ -15,9 +15,9 @@ public class MapModel : ModelBase<MapModel>
     public Dictionary<string, List<string>> mSpawnPositionMap = new Dictionary<string, List<string>>();
     public MapEntityData InteractingEntity;
     /// <summary>
-    /// IDs of the entities that attack the player, handed to the battle.
+    /// The entities that attack the player, handed to the battle.
     /// </summary>
-    public List<string> mPlayerEnemyList = new List<string>();
+    public List<MapEntityData> mPlayerEnemyList = new List<MapEntityData>();
     public int mCompetePlayerChrID;
     private MapPlayerState mState = MapPlayerState.Idle;
     private string mEditorLocationID;

@@ -1010,7 +1010,7 @@ public class PanelEditorRandomQuest : PanelBase
 			};
 			// The first map entry and its start region are read here but not passed on.
 			string startMapID = string.Empty;
-			int startRegionID = 0;
+			string startRegionID = string.Empty;
 			foreach (var item in MapModel.Instance.GetAllMapDatas())
 			{
 				startMapID = item.Key;

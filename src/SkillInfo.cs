@@ -7,6 +7,10 @@ public class SkillInfo
     public int NameID;
     public int DescID;
     public int[] LevelExp;
+    /// <summary>
+    /// The interest (a CharacterPropertyType) that this craft pleases.
+    /// </summary>
+    public int RelateInrest;
 
     public string GetName()
     {

@@ -11,6 +11,11 @@ public static class StringExtension
         return text.Replace(Singleton<LocalizationManager>.Instance.FormatParamMap[key], value);
     }
 
+    public static Zstring ReplaceParam(this Zstring text, string key, string value)
+    {
+        return ((string)text).ReplaceParam(key, value);
+    }
+
     public static StringBuilder ReplaceParam(this StringBuilder builder, string key, string value)
     {
         return builder.Replace(Singleton<LocalizationManager>.Instance.FormatParamMap[key], value);
