@@ -15,6 +15,11 @@ public class Character
 	public int gender;
 	public int age;
 	public int Nature;
+	public int AllianceID;
+	/// <summary>
+	/// Who this character is, as the map shows it (a bounty target's deeds ...).
+	/// </summary>
+	public string Desc;
 
 	public Dictionary<CharacterPropertyType, BaseCharacterStat> BaseStats;
 	public Dictionary<CharacterPropertyType, ComplexCharacterStat> ComplexStats;

@@ -47,6 +47,11 @@ public abstract class MapEntityData : IEntity
         }
     }
 
+    public MapEntityType GetEntityType()
+    {
+        return (MapEntityType)Type;
+    }
+
     public MapEntityInfo GetInfo()
     {
         return MapEntityModel.Instance.GetEntityInfo(InfoID);
