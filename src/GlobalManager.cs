@@ -21,6 +21,9 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         ProjectileModel.Instance.Init(logService);
         SkillModel.Instance.Init(logService);
         InjuryModel.Instance.Init(logService);
+        AllianceModel.Instance.Init(logService);
+        ChallengeModel.Instance.Init(logService);
+        BountyModel.Instance.Init(logService);
         EnvironmentObjModel.Instance.Init(logService);
         CorpseModel.Instance.Init(logService);
         CriminalModel.Instance.Init(logService);
