@@ -649,7 +649,8 @@ public class PanelMapEditor : PanelBase
             int i = 0;
             foreach (string s in mRegionIDList)
             {
-                if (regionInfo.ID.CompareTo(s) == -1)
+                // The same order as UpdateRegionList: numbers by value first, then other IDs.
+                if (int.TryParse(regionInfo.ID, out var n1) ? !int.TryParse(s, out var n2) || n1 < n2 : !int.TryParse(s, out _) && regionInfo.ID.CompareTo(s) < 0)
                 {
                     break;
                 }

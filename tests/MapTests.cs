@@ -1,0 +1,199 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The world map: moving, entities, interactions (through the entity screen), the map editor,
+/// random quests and the enemy message.
+/// </summary>
+public class MapTests : GameTest
+{
+    private readonly List<string> mMessages = new List<string>();
+
+    private void NewGame()
+    {
+        StartGame();
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        EventDispatcher.Broadcast("NewGameStepOne");
+        EventDispatcher.AddListener<string, string>("Map.AddMessage", (color, text) => mMessages.Add(text));
+        Frames(1);
+    }
+
+    private static MapEntityData Entity(string id)
+    {
+        return MapEntityModel.Instance.GetEntityData(id);
+    }
+
+    /// <summary>
+    /// Opens the entity's screen and clicks the interaction of that name.
+    /// </summary>
+    private static void Interact(string entityID, string name)
+    {
+        MapModel.Instance.InteractingEntity = Entity(entityID);
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EntityDetail);
+        var list = panel.Container["CommonInteractionList"].ItemList;
+        for (int i = 0; i < list.Count; i++)
+        {
+            var item = panel.Container[list.GetItem(i)];
+            if (item["Name"].TextMeshProUGUI.text == name)
+            {
+                item.Button.OnPointerClick(null);
+                Frames(1);
+                return;
+            }
+        }
+        Assert.Fail(name + " is not offered");
+    }
+
+    [Fact]
+    public void PlayerMovesThroughTheRegionPickerAndTakesTheFerryForItsFare()
+    {
+        NewGame();
+        var map = MapModel.Instance;
+        Assert.True(map.IsPlayerPosition("0", "0"));
+        Assert.Contains("Wanderer_0", map.GetRegionInfo("0", "0").EntityIDList);
+
+        // The region picker: map 0, region 2 (the ferry), OK moves the player there.
+        var picker = UIManager.Instance.OpenUnique(PanelEnum.SelectAllRegion, "0", "0", (System.Action<string, string>)((loc, reg) => map.MoveTo(loc, reg, false)));
+        picker.Container["RegionDropdown"].Dropdown.value = 2;
+        picker.Container["OKBtn"].Button.OnPointerClick(null);
+        Assert.True(map.IsPlayerPosition("0", "2"));
+
+        var preview = UIManager.Instance.OpenUnique(PanelEnum.RegionPreview, "0", "2");
+        Assert.Equal("渡口", preview.Container["RegionNameText"].TextMeshProUGUI.text);
+        Assert.Equal(1, preview.Container["EntityList"].ItemList.Count);
+
+        ItemModel.Instance.AddMoney(15 - ItemModel.Instance.GetMoney());
+        Interact("Boatman_0", "乘船");
+        Assert.True(map.IsPlayerPosition("1", "0"));
+        Assert.Equal(5, ItemModel.Instance.GetMoney());
+
+        // Too poor for a second crossing: the player stays.
+        map.MoveTo("0", "2", true);
+        Interact("Boatman_0", "乘船");
+        Assert.True(map.IsPlayerPosition("0", "2"));
+        Assert.Equal(5, ItemModel.Instance.GetMoney());
+    }
+
+    [Fact]
+    public void EntitiesKeepTheirTimetableAndGoWhenPickedOrKilled()
+    {
+        NewGame();
+        var info = MapEntityModel.Instance.GetEntityInfo("Wanderer");
+        info.TimeTableList.Add(new TimeTable { DateTime = new GameDateTime { Years = 1, Months = 1, Days = 1, Hours = 0 }, Duration = 1, Probability = 100 });
+        EventDispatcher.Broadcast("Time.OnQuarterChanged");
+        Assert.Equal(EntityState.Hide, Entity("Wanderer_0").State);
+        info.TimeTableList[0].Duration = int.MaxValue / 2;
+        EventDispatcher.Broadcast("Time.OnQuarterChanged");
+        Assert.Equal(EntityState.Normal, Entity("Wanderer_0").State);
+
+        MapModel.Instance.MoveTo("0", "1", true);
+        Interact("Rice_0", "拾取");
+        Assert.Null(Entity("Rice_0"));
+        Assert.DoesNotContain("Rice_0", MapModel.Instance.GetRegionInfo("0", "1").EntityIDList);
+
+        // A fainted guard is killed by a hit and leaves a corpse.
+        Entity("Guard_0").State = EntityState.Comatose;
+        Interact("Guard_0", "攻击");
+        Assert.Null(Entity("Guard_0"));
+        var corpseID = MapModel.Instance.GetRegionInfo("0", "1").EntityIDList.Find(id => Entity(id) is CorpseEntity);
+        Assert.NotNull(corpseID);
+        MapModel.Instance.InteractingEntity = Entity(corpseID);
+        MapInteractionModel.Instance.GeneralInteraction((int)GeneralInteractionType.Decapitate);
+        Assert.True(Entity(corpseID).GetTarget<CorpseData>().Decapitated);
+    }
+
+    [Fact]
+    public void TalkSwitchAndSpecialInteractionDoTheirWork()
+    {
+        NewGame();
+        MapModel.Instance.MoveTo("0", "1", true);
+        Interact("Guard_0", "交谈");
+        Assert.Contains(mMessages, m => m.Contains("此处不许逗留"));
+
+        MapModel.Instance.MoveTo("1", "10", true);
+        Interact("Chest_0", "打开");
+        Assert.True(Entity("Chest_0").GetTarget<EnvironmentObjData>().IsOn);
+        Assert.Contains("你打开了木箱。", mMessages);
+        Interact("Chest_0", "合上");
+        Assert.False(Entity("Chest_0").GetTarget<EnvironmentObjData>().IsOn);
+
+        MapModel.Instance.MoveTo("0", "0", true);
+        MapModel.Instance.InteractingEntity = Entity("Wanderer_0");
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EntityDetail);
+        var special = panel.Container[panel.Container["SpecialInteractionList"].ItemList.GetItem(0)];
+        Assert.Equal("请教", special["Name"].TextMeshProUGUI.text);
+        special.Button.OnPointerClick(null);
+        Assert.Equal(1, TriggerModel.Instance.GetVariableValue(3));
+
+        // Recruiting the idle man puts him on the school's enrol list.
+        panel = UIManager.Instance.OpenUnique(PanelEnum.EntityDetail);
+        panel.Container["Enroll"].Button.OnPointerClick(null);
+        Assert.Contains("Wanderer_0", SchoolModel.Instance.mUserData.EnrollEntityIDList);
+    }
+
+    [Fact]
+    public void HitGuardAttacksAndTheEnemyMessageStartsTheBattle()
+    {
+        NewGame();
+        MapModel.Instance.MoveTo("0", "1", true);
+        Interact("Guard_0", "攻击");
+        Assert.Equal(1, CriminalModel.Instance.mUserData.CriminalValue);
+        var message = UIManager.Instance.GetUniquePanel(PanelEnum.MapEnemyMessage);
+        Assert.True(message.isOpen);
+        Assert.Contains(Entity("Guard_0"), MapModel.Instance.mPlayerEnemyList);
+
+        message.Container["BattleBtn"].Button.OnPointerClick(null);
+        Frames(2);
+        Assert.False(message.isOpen);
+        Assert.Empty(MapModel.Instance.mPlayerEnemyList);
+        Assert.Equal(MapPlayerState.Idle, MapModel.Instance.CurrentState);
+    }
+
+    [Fact]
+    public void RandomQuestIsGeneratedAndTalkingToItsEntityFinishesIt()
+    {
+        NewGame();
+        var quests = RandomQuestModel.Instance;
+        var quest = quests.GenerateQuestData();
+        Assert.Equal(new[] { "Guard_0" }, quest.EntityIDList);
+        Assert.Contains("Guard_0托人带话，想见你一面。".Replace("Guard_0", Entity("Guard_0").GetName()), mMessages);
+        int prestige = SchoolModel.Instance.mUserData.Prestige;
+
+        MapModel.Instance.MoveTo("0", "1", true);
+        Interact("Guard_0", "交谈");
+        Assert.Empty(quests.GetAllQuestDataMap());
+        Assert.Equal(prestige + 5, SchoolModel.Instance.mUserData.Prestige);
+        Assert.Contains(Entity("Guard_0").GetName() + "道：多谢你来看我。", mMessages);
+    }
+
+    [Fact]
+    public void MapEditorAddsRenamesAndSavesARegionThatAReloadShows()
+    {
+        StartGame();
+        var editor = (PanelMapEditor)UIManager.Instance.OpenUnique(PanelEnum.MapEditor);
+        editor.OnRegionBtnClick("1", "0");
+        editor.OnNewRegionBtnClick();
+        // Regions are listed in number order: the new "2" goes before "10".
+        var options = editor.Container["RegionDropdown"].Dropdown.options;
+        Assert.Equal(new[] { "0", "2", "10" }, options.ConvertAll(o => o.text.Split('-')[0]));
+        Assert.True(MapModel.Instance.SetRegionID("1", "2", "Hut"));
+        editor.OnSaveMapBtnClick();
+
+        MapModel.Instance.LoadGameData();
+        Assert.NotNull(MapModel.Instance.GetRegionInfo("1", "Hut"));
+        Assert.Null(MapModel.Instance.GetRegionInfo("1", "2"));
+    }
+
+    [Fact]
+    public void RenamingAnEntityInfoUpdatesRandomQuestWeightsAndSaves()
+    {
+        StartGame();
+        var quest = RandomQuestModel.Instance.GetQuestInfo("Visit");
+        quest.EntityInfoList[0].mEntityInfoWeightMap["Guard"] = 2;
+        Assert.True(MapEntityModel.Instance.SetEntityInfoID("Guard", "Watchman"));
+        Assert.Equal(2, quest.EntityInfoList[0].mEntityInfoWeightMap["Watchman"]);
+        RandomQuestModel.Instance.Revert();
+        Assert.True(RandomQuestModel.Instance.GetQuestInfo("Visit").EntityInfoList[0].mEntityInfoWeightMap.ContainsKey("Watchman"));
+    }
+}
