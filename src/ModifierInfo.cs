@@ -10,6 +10,10 @@ public class ModifierInfo
     public int Group;
     public int Flags;
     public ModifierState AdditionalState;
+    /// <summary>
+    /// The property changes the modifier makes while it lasts.
+    /// </summary>
+    public List<AdditionalProperty> Properties;
 
     private LanguageData mLanguageData;
 
