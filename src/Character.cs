@@ -63,6 +63,7 @@ public class Character
 		{
 			skillDatas = new SkillData[(int)SkillType.Count],
 			ItemCooldownMap = new Dictionary<string, int>(),
+			characterSettings = new CharacterSettingData[0],
 		};
 		for (int i = 0; i < (int)SkillType.Count; i++)
 		{

@@ -226,6 +226,7 @@ public class CharacterModel : ModelBase<CharacterModel>
         var info = GetChrInfoByID(infoID);
         var chr = NewCharacter(infoID, info.gender, info.age, info.Nature);
         chr.Name = info.GetName();
+        chr.AllianceID = info.AllianceID;
         if (info.Properties != null)
         {
             foreach (var pair in info.Properties)

@@ -14,6 +14,7 @@ public class MapTests : GameTest
     {
         StartGame();
         EventDispatcher.Broadcast("LoadUserData", 0);
+        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("hero"));
         EventDispatcher.Broadcast("NewGameStepOne");
         EventDispatcher.AddListener<string, string>("Map.AddMessage", (color, text) => mMessages.Add(text));
         Frames(1);
