@@ -74,30 +74,6 @@ public class SchoolModel : ModelBase<SchoolModel>
     /// <summary>
     /// Prestige never falls below 0; with record the change is written to the record log.
     /// </summary>
-    /// <summary>
-    /// An idle man on the map agrees to join: he waits in the enroll lists until the school takes
-    /// him in.
-    /// </summary>
-    public void EnrollChr(string entityID)
-    {
-        if (mUserData.EnrollEntityIDList.Contains(entityID))
-            return;
-        mUserData.EnrollEntityIDList.Add(entityID);
-        mUserData.EnrollChrIDList.Add(MapEntityModel.Instance.GetEntityData(entityID).TargetID);
-    }
-
-    /// <summary>
-    /// An idle man's entity is gone: he no longer waits to join.
-    /// </summary>
-    public void RemoveIdleMan(string entityID)
-    {
-        int index = mUserData.EnrollEntityIDList.IndexOf(entityID);
-        if (index < 0)
-            return;
-        mUserData.EnrollEntityIDList.RemoveAt(index);
-        mUserData.EnrollChrIDList.RemoveAt(index);
-    }
-
     public void ChangePrestige(int value, bool record = false)
     {
         mUserData.Prestige = System.Math.Max(0, mUserData.Prestige + value);
