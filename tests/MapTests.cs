@@ -125,7 +125,7 @@ public class MapTests : GameTest
         var special = panel.Container[panel.Container["SpecialInteractionList"].ItemList.GetItem(0)];
         Assert.Equal("请教", special["Name"].TextMeshProUGUI.text);
         special.Button.OnPointerClick(null);
-        Assert.Equal(1, TriggerModel.Instance.GetVariableValue(3));
+        Assert.Equal(1, TriggerModel.Instance.GetVariableValue(4));
 
         // Recruiting the idle man puts him on the school's enrol list.
         panel = UIManager.Instance.OpenUnique(PanelEnum.EntityDetail);
