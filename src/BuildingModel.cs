@@ -16,6 +16,7 @@ public class BuildingModel : ModelBase<BuildingModel>
         base.Init();
         mLogService = logService;
         mName = "Building";
+        EventDispatcher.AddListener("GameUpdate", GameUpdate);
         EventDispatcher.AddListener<int>("SaveGame", Save);
         EventDispatcher.AddListener("LoadGameData", LoadGameData);
         EventDispatcher.AddListener<int>("LoadUserData", LoadUserData);
@@ -140,6 +141,100 @@ public class BuildingModel : ModelBase<BuildingModel>
         };
         mUserData.BuildingDataMap[data.ID] = data;
         return data;
+    }
+
+    public void CancelConstruct(int buildingID)
+    {
+        BuildingData data = GetBuildingDataByID(buildingID);
+        for (int i = 0; i < data.ChrList.Count; i++)
+        {
+            CharacterModel.Instance.UnScheduleChr(data.ChrList[i]);
+        }
+        data.ChrList.Clear();
+        mUserData.BuildingDataMap.Remove(buildingID);
+    }
+
+    public void ScheduleConstruction(int buildingID, int chrID)
+    {
+        BuildingData data = GetBuildingDataByID(buildingID);
+        if (!data.ChrList.Contains(chrID))
+        {
+            data.ChrList.Add(chrID);
+        }
+        CharacterModel.Instance.ScheduleChr(chrID, (int)DispatchType.Build, buildingID);
+        EventDispatcher.Broadcast("Building.UpdateChrList", buildingID);
+    }
+
+    public void UnScheduleConstruction(int buildingID, int chrID)
+    {
+        BuildingData data = GetBuildingDataByID(buildingID);
+        data.ChrList.Remove(chrID);
+        CharacterModel.Instance.UnScheduleChr(chrID);
+        EventDispatcher.Broadcast("Building.UpdateChrList", buildingID);
+    }
+
+    /// <summary>
+    /// Builders add their build speed times the game time passed; a building whose progress
+    /// reaches its total is finished and handed to its model.
+    /// </summary>
+    private void GameUpdate()
+    {
+        using (ListPool<BuildingData>.Block(out List<BuildingData> buildList))
+        {
+            GetBuildingDataListByStatus(buildList, CityBuildStatus.Building);
+            for (int i = 0; i < buildList.Count; i++)
+            {
+                BuildingData data = buildList[i];
+                for (int j = 0; j < data.ChrList.Count; j++)
+                {
+                    WorkData workData = SchoolModel.Instance.GetWorkData(data.ChrList[j]);
+                    if (workData != null && workData.Dispatch == DispatchType.Build)
+                    {
+                        Character chr = CharacterModel.Instance.GetChrByID(data.ChrList[j]);
+                        data.BuildProgress += chr.GetWorkSpeed(DispatchType.Build) * (float)TimeModel.Instance.DeltaGameTime;
+                    }
+                }
+
+                if (data.BuildProgress >= GetBuildingInfoByID(data.InfoID).TotalProgress)
+                {
+                    FinishBuilding(data);
+                }
+            }
+        }
+    }
+
+    private void FinishBuilding(BuildingData data)
+    {
+        data.BuildStatus = (int)CityBuildStatus.Finished;
+        data.BuildProgress = GetBuildingInfoByID(data.InfoID).TotalProgress;
+        for (int i = 0; i < data.ChrList.Count; i++)
+        {
+            CharacterModel.Instance.UnScheduleChr(data.ChrList[i]);
+        }
+        data.ChrList.Clear();
+        GetModel(data.InfoID)?.AddBuilding(data.ID);
+        EventDispatcher.Broadcast("Building.FinishBuilding", data.ID);
+        EventDispatcher.Broadcast("Building.UpdateBuildingItem", data.ID);
+    }
+
+    /// <summary>
+    /// Repairs the building to full durability if the inventory holds the materials.
+    /// </summary>
+    public void FixBuild(BuildingData data, Dictionary<string, int> materialMap)
+    {
+        foreach (var pair in materialMap)
+        {
+            if (ItemModel.Instance.GetInventoryItemAmount(pair.Key) < pair.Value)
+            {
+                return;
+            }
+        }
+        foreach (var pair in materialMap)
+        {
+            ItemModel.Instance.ConsumeInventoryItemByInfoID(pair.Key, pair.Value);
+        }
+        data.Durability = 100;
+        EventDispatcher.Broadcast("Building.UpdateDurability", data.ID, data.Durability);
     }
 
     public bool HasDecoration(int buildingID, string itemInfoID)

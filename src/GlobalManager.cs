@@ -6,6 +6,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
 {
     public GlobalState mGlobalState = GlobalState.LoadData;
     public Services mServices;
+    private static bool sFunctionArgInited;
 
     protected override void Awake()
     {
@@ -19,8 +20,20 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         BuildingModel.Instance.Init(logService);
         SchoolModel.Instance.Init(logService);
         ProjectileModel.Instance.Init(logService);
+        ItemModel.Instance.Init(logService);
+        CharacterModel.Instance.Init(logService);
         SkillModel.Instance.Init(logService);
         InjuryModel.Instance.Init(logService);
+
+        FunctionModel.Instance.Init(logService);
+        FormularModel.Instance.Init(logService);
+        TriggerModel.Instance.Init(logService);
+        ModifierModel.Instance.Init(logService);
+        TimeModel.Instance.Init(logService);
+        TimerManager.Instance.Init(16);
+        BattleModel.Instance.Init(logService);
+        MartialSkillModel.Instance.Init(logService);
+        ShopModel.Instance.Init(logService);
         AllianceModel.Instance.Init(logService);
         ChallengeModel.Instance.Init(logService);
         BountyModel.Instance.Init(logService);
@@ -36,6 +49,13 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         RandomQuestModel.Instance.Init(logService);
 
         EventDispatcher.Broadcast("LoadGameData");
+        // The argument handlers are static: bound once per run.
+        if (!sFunctionArgInited)
+        {
+            sFunctionArgInited = true;
+            FunctionArg.Init();
+        }
+        TriggerModel.Instance.AddTriggerFunction();
         mGlobalState = GlobalState.DataLoaded;
         EventDispatcher.Broadcast("GameDataLoaded");
         logService.LogInfo("Open " + PanelEnum.Login);

@@ -103,11 +103,15 @@ public class JsonSerializeService : ISerializeService
         {
             // The one untyped field of the data, FunctionArg.Value, holds a nested function or a
             // plain value (the game's decimals are floats).
+            if (data.IsObject)
+            {
+                return ToValue(data, typeof(CustomFunction));
+            }
             if (data.IsDouble)
             {
                 return (float)(double)data;
             }
-            if (!data.IsArray && !data.IsObject)
+            if (!data.IsArray)
             {
                 return ToValue(data, data.IsString ? typeof(string) : data.IsBoolean ? typeof(bool) : typeof(int));
             }

@@ -83,6 +83,75 @@ public class SchoolModel : ModelBase<SchoolModel>
         }
         EventDispatcher.Broadcast("School.UpdatePrestige");
     }
+
+    /// <summary>
+    /// An idle man of the map signs up to join the school.
+    /// </summary>
+    public void EnrollChr(string entityID)
+    {
+        if (!mUserData.EnrollEntityIDList.Contains(entityID))
+        {
+            mUserData.EnrollEntityIDList.Add(entityID);
+            EventDispatcher.Broadcast("MainHall.UpdateEnrollList");
+        }
+    }
+
+    /// <summary>
+    /// An idle man who leaves the map is no longer signed up.
+    /// </summary>
+    public void RemoveIdleMan(string entityID)
+    {
+        if (mUserData.EnrollEntityIDList.Remove(entityID))
+        {
+            EventDispatcher.Broadcast("MainHall.UpdateEnrollList");
+        }
+    }
+
+    /// <summary>
+    /// The school's moral stand is its leader's.
+    /// </summary>
+    public int Moral
+    {
+        get { return CharacterModel.Instance.GetLeader().GetCurrentValue(CharacterPropertyType.Moral); }
+    }
+
+    /// <summary>
+    /// Sets or raises the school's relation value with an alliance; its level is the first whose
+    /// cap holds the value.
+    /// </summary>
+    public void ChangeAllianceRelationValue(int allianceID, int value, ValueAlterMode mode, bool notify)
+    {
+        AllianceRelation relation;
+        mUserData.RelationMap.TryGetValue(allianceID, out relation);
+        relation.RelationValue = mode == ValueAlterMode.Set ? value : relation.RelationValue + value;
+        AllianceRelationInfo[] infos = AllianceModel.Instance.mGameData.RelationInfos;
+        relation.Level = infos[infos.Length - 1].Level;
+        for (int i = 0; i < infos.Length; i++)
+        {
+            if (relation.RelationValue <= infos[i].MaxValue)
+            {
+                relation.Level = infos[i].Level;
+                break;
+            }
+        }
+        mUserData.RelationMap[allianceID] = relation;
+    }
+
+    /// <summary>
+    /// The level of the first prestige step whose maximum the prestige has not passed.
+    /// </summary>
+    public int GetSchoolLevel()
+    {
+        PrestigeInfo[] infos = AllianceModel.Instance.mGameData.PrestigeInfoArray;
+        for (int i = 0; i < infos.Length; i++)
+        {
+            if (mUserData.Prestige < infos[i].MaxPrestige)
+            {
+                return infos[i].Level;
+            }
+        }
+        return infos[infos.Length - 1].Level;
+    }
 }
 
 public class IntruderInfo
