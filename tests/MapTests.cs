@@ -197,4 +197,40 @@ public class MapTests : GameTest
         RandomQuestModel.Instance.Revert();
         Assert.True(RandomQuestModel.Instance.GetQuestInfo("Visit").EntityInfoList[0].mEntityInfoWeightMap.ContainsKey("Watchman"));
     }
+
+    [Fact]
+    public void EnvironmentObjEditorShowsTheCatalogAndAddsASavedObject()
+    {
+        StartGame();
+        var editor = UIManager.Instance.OpenUnique(PanelEnum.EnvironmentObjEditor);
+        var tree = editor.Container["CatalogTree"].TreeView;
+        var catalog = tree.mRootNodes[0];
+        Assert.Equal("容器", catalog.mText);
+        tree.Select(catalog.Children[0]);
+        Assert.Equal("Chest", editor.Container["InfoRoot"]["ID"].InputField.text);
+
+        editor.Container["NewObjBtn"].Button.OnPointerClick(null);
+        Assert.Equal(2, catalog.Children.Count);
+        Assert.Equal("容器", EnvironmentObjModel.Instance.GetEnvObjInfo("1").Catalog);
+        MapEntityModel.Instance.LoadGameData();
+        Assert.Equal(MapEntityType.EnvironmentObj, MapEntityModel.Instance.GetEntityInfo("1").Type);
+    }
+
+    [Fact]
+    public void QuestEditorAddsAStageThatIsSavedAndTheWellInformedTellOfRandomQuests()
+    {
+        NewGame();
+        var editor = UIManager.Instance.OpenUnique(PanelEnum.EditorQuest);
+        editor.Container["AddTextItemBtn"].Button.OnPointerClick(null);
+        editor.Container["SaveBtn"].Button.OnPointerClick(null);
+        QuestModel.Instance.LoadGameData();
+        Assert.Equal(3, QuestModel.Instance.GetQuestInfo("Q1").QuestStages.Count);
+
+        RandomQuestModel.Instance.GenerateQuestData();
+        var ask = UIManager.Instance.OpenUnique(PanelEnum.AskRandomQuest, Entity("Wanderer_0"));
+        var list = ask.Container["RandomQuestList"].ItemList;
+        Assert.Equal(1, list.Count);
+        ask.Container[list.GetItem(0)].Button.OnPointerClick(null);
+        Assert.Contains(mMessages, m => m.StartsWith("听说") && m.EndsWith("清河镇集市"));
+    }
 }
