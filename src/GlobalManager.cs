@@ -47,6 +47,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         MapInteractionModel.Instance.Init(logService);
         QuestModel.Instance.Init(logService);
         RandomQuestModel.Instance.Init(logService);
+        ArchieveModel.Instance.Init();
 
         EventDispatcher.Broadcast("LoadGameData");
         // The argument handlers are static: bound once per run.
@@ -58,6 +59,8 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         TriggerModel.Instance.AddTriggerFunction();
         mGlobalState = GlobalState.DataLoaded;
         EventDispatcher.Broadcast("GameDataLoaded");
+        // The prompt panel stays open so that its "Prompt.ShowPrompt" listener is live.
+        UIManager.Instance.OpenUnique(PanelEnum.Prompt);
         logService.LogInfo("Open " + PanelEnum.Login);
         UIManager.Instance.OpenUnique(PanelEnum.Login);
     }
@@ -67,6 +70,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
     /// </summary>
     public void StartGame()
     {
+        UIManager.Instance.OpenUnique(PanelEnum.Prompt);
         UIManager.Instance.OpenUnique(PanelEnum.Main);
         UIManager.Instance.OpenUnique(PanelEnum.Record);
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -125,6 +126,35 @@ public class UITests : GameTest
 
     private static string Text(Transform t) => t.GetComponent<TMPro.TextMeshProUGUI>().text;
     private static float Y(Transform t) => ((RectTransform)t).anchoredPosition.y;
+
+    [Fact]
+    public void PromptsShowInOrderAndOnlyConfirmRunsTheCallback()
+    {
+        StartGame();
+        var prompt = UI.GetUniquePanel(PanelEnum.Prompt);
+        var ran = new List<string>();
+        int stop = TimeModel.Instance.TimeStop;
+        Prompt("one", () => ran.Add("one"));
+        Prompt("two", () => ran.Add("two"));
+        Frames(10);
+        Assert.Equal("one", prompt.Container["Content"].TextMeshProUGUI.text);
+        Assert.Equal(stop + 1, TimeModel.Instance.TimeStop);
+
+        // Slide out, then the next prompt slides in.
+        prompt.Container["ConfirmBtn"].Button.OnPointerClick(null);
+        Frames(20);
+        Assert.Equal(new[] { "one" }, ran);
+        Assert.Equal("two", prompt.Container["Content"].TextMeshProUGUI.text);
+
+        prompt.Container["CancelBtn"].Button.OnPointerClick(null);
+        Frames(10);
+        Assert.Equal(new[] { "one" }, ran);
+        Assert.Equal(stop, TimeModel.Instance.TimeStop);
+        Assert.Equal(0, GameTempValue.EscKeyLock);
+    }
+
+    private static void Prompt(string content, System.Action callback) =>
+        EventDispatcher.Broadcast<string, string, System.Action, bool>("Prompt.ShowPrompt", null, content, callback, true);
 
     private static void PressEscape()
     {
