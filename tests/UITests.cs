@@ -156,6 +156,53 @@ public class UITests : GameTest
     private static void Prompt(string content, System.Action callback) =>
         EventDispatcher.Broadcast<string, string, System.Action, bool>("Prompt.ShowPrompt", null, content, callback, true);
 
+    [Fact]
+    public void SaveSlotsAreMadeOverwrittenAndLoadedAndEveryModelRoundTrips()
+    {
+        StartGame();
+        UI.GetUniquePanel(PanelEnum.Login).Container["LoadBtn"].Button.OnPointerClick(null);
+        var archieve = UI.GetUniquePanel(PanelEnum.Archieve);
+        Assert.True(archieve.isOpen);
+        Assert.Equal(0, archieve.Container["DataList"].ItemList.Count);
+        archieve.Container["CloseBtn"].Button.OnPointerClick(null);
+
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("hero"));
+        SchoolModel.Instance.mUserData.SchoolName = "First";
+        UI.OpenUnique(PanelEnum.Archieve, ArchieveType.Save).Container["NewBtn"].Button.OnPointerClick(null);
+        Assert.False(archieve.isOpen);
+        var slots = ArchieveModel.Instance.mUserData.SaveDataList;
+        Assert.Equal("First", Assert.Single(slots).SchoolName);
+
+        // Overwriting asks first; the slot is rewritten once confirmed.
+        SchoolModel.Instance.mUserData.SchoolName = "Second";
+        UI.OpenUnique(PanelEnum.Archieve, ArchieveType.Save);
+        archieve.Container[archieve.Container["DataList"].ItemList.GetItem(0)].Button.OnPointerClick(null);
+        Frames(10);
+        Assert.Equal("First", slots[0].SchoolName);
+        UI.GetUniquePanel(PanelEnum.Prompt).Container["ConfirmBtn"].Button.OnPointerClick(null);
+        Frames(10);
+        Assert.Equal("Second", Assert.Single(slots).SchoolName);
+        Assert.False(archieve.isOpen);
+
+        SchoolModel.Instance.mUserData.SchoolName = "Changed";
+        UI.OpenUnique(PanelEnum.Archieve, ArchieveType.Load);
+        archieve.Container[archieve.Container["DataList"].ItemList.GetItem(0)].Button.OnPointerClick(null);
+        Assert.Equal("Second", SchoolModel.Instance.mUserData.SchoolName);
+        Assert.True(UI.GetUniquePanel(PanelEnum.Record).isOpen);
+
+        // What each model loaded from slot 0 it writes back unchanged to slot 1.
+        EventDispatcher.Broadcast("SaveGame", 1);
+        var slot0 = System.IO.Path.Combine(Root, "Saves", "Archive0");
+        var files = System.IO.Directory.GetFiles(slot0, "*.json", System.IO.SearchOption.AllDirectories);
+        Assert.NotEmpty(files);
+        foreach (var file in files)
+        {
+            var copy = System.IO.Path.Combine(Root, "Saves", "Archive1", System.IO.Path.GetRelativePath(slot0, file));
+            Assert.True(System.IO.File.ReadAllText(file) == System.IO.File.ReadAllText(copy), file);
+        }
+    }
+
     private static void PressEscape()
     {
         Input.SetKey(KeyCode.Escape, true);
