@@ -34,6 +34,11 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         BattleModel.Instance.Init(logService);
         MartialSkillModel.Instance.Init(logService);
         ShopModel.Instance.Init(logService);
+        TechnologyModel.Instance.Init();
+        StopeModel.Instance.Init(logService);
+        FarmModel.Instance.Init(logService);
+        ForestModel.Instance.Init(logService);
+        SmithyModel.Instance.Init(logService);
         AllianceModel.Instance.Init(logService);
         ChallengeModel.Instance.Init(logService);
         BountyModel.Instance.Init(logService);
