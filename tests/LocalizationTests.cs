@@ -74,6 +74,8 @@ public class LocalizationTests : GameTest
         Assert.Equal(4, L.GetClassCount());
         Assert.Equal("30000", c["StartIndexInputField"].InputField.text);
         Assert.Equal(0, c["TextItemlist"].ItemList.Count);
+        EndEdit(c, "ClassNameInputField", "新类");
+        Assert.Equal("新类", c[c["ClassItemlist"].ItemList.GetItem(3)]["NameText"].Text.text);
 
         Click(c, "AddBtn");
         Assert.Equal("30000", c["IDInputField"].InputField.text);
@@ -98,6 +100,7 @@ public class LocalizationTests : GameTest
         Assert.Equal("新文本", L.GetText(30005));
         Assert.Equal(4, L.GetClassCount());
         Assert.Equal(1, L.GetClassConfigByID(3).Count);
+        Assert.Equal("新类", L.GetClassConfigByID(3).Name);
         Assert.False(L.ContainsText(30006));
     }
 
