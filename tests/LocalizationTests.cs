@@ -60,6 +60,43 @@ public class LocalizationTests : GameTest
     }
 
     [Fact]
+    public void AppellationsFollowAgeGenderAndClass()
+    {
+        StartGame();
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        SchoolModel.Instance.mUserData.LeaderSurname = "林";
+        SchoolModel.Instance.mUserData.LeaderPersonalName = "平之";
+        var young = CharacterModel.Instance.AddChrFromInfo("hero");
+        var old = CharacterModel.Instance.AddChrFromInfo("farmer");
+        young.age = 20;
+        old.age = 35;
+
+        // Speaker 15 years younger / older than a man.
+        Assert.Equal("林大哥", L.GetSurnameRespectAppellation(young, old));
+        Assert.Equal("平之大哥", L.GetPersonalNameRespectAppellation(young, old));
+        Assert.Equal("大哥哥", L.GetRespectAppellation(young, old));
+        Assert.Equal("直娘贼", L.GetRudeAppellation(young, old));
+        Assert.Equal("林少侠", L.GetSurnameRespectAppellation(old, young));
+        Assert.Equal("平之少侠", L.GetPersonalNameRespectAppellation(old, young));
+        Assert.Equal("小王八蛋", L.GetRudeAppellation(old, young));
+        // Nearly of an age: brother to a man, young master from a woman; an older woman is a sister.
+        old.age = 25;
+        Assert.Equal("林兄弟", L.GetSurnameRespectAppellation(old, young));
+        old.gender = 1;
+        Assert.Equal("林公子", L.GetSurnameRespectAppellation(old, young));
+        Assert.Equal("平之姐姐", L.GetPersonalNameRespectAppellation(young, old));
+        Assert.Equal("臭娘们", L.GetRudeAppellation(young, old));
+
+        // How one names oneself: by gender, class and age.
+        Assert.Equal("奴家", L.GetSelfPoliteAppellation(old));
+        Assert.Equal("老娘", L.GetSelfRudeAppellation(old));
+        Assert.Equal("在下", L.GetSelfPoliteAppellation(young));
+        young.age = 60;
+        Assert.Equal("老夫", L.GetSelfPoliteAppellation(young));
+        Assert.Equal("老子", L.GetSelfRudeAppellation(young));
+    }
+
+    [Fact]
     public void EditorAddsAClassAndTextsChangesAnIDRemovesATextAndSaves()
     {
         StartGame();
