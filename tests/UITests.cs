@@ -27,16 +27,18 @@ public class UITests : GameTest
         var editor = UI.GetUniquePanel(PanelEnum.EditorMain);
         Assert.True(editor.isOpen);
         Assert.False(login.isOpen);
-        // The hub's rows open the editors that have a view.
+        // Every row of the hub is clicked: the editors in the build open, the others have no view.
         var rows = editor.Container["EditorItemList"].ItemList;
         for (int i = 0; i < rows.Count; i++)
         {
-            if (editor.Container[rows.GetItem(i)]["Text"].Text.text == "本地化")
-            {
-                rows.GetItem(i).GetComponent<Button>().OnPointerClick(null);
-            }
+            rows.GetItem(i).GetComponent<Button>().OnPointerClick(null);
         }
-        Assert.True(UI.GetUniquePanel(PanelEnum.EditorLocalization).isOpen);
+        foreach (var e in new[] { PanelEnum.EditorLocalization, PanelEnum.EditorMartialSkill, PanelEnum.EditorProjectile,
+            PanelEnum.MapEditor, PanelEnum.EnvironmentObjEditor, PanelEnum.EditorQuest, PanelEnum.EditorRandomQuest })
+        {
+            Assert.True(UI.GetUniquePanel(e).isOpen, e.ToString());
+        }
+        Assert.Null(UI.GetUniquePanel(PanelEnum.EditorCharacter));
         editor.Container["BackBtn"].Button.OnPointerClick(null);
         Assert.False(editor.isOpen);
         Assert.True(login.isOpen);
