@@ -5,7 +5,7 @@ using System.Reflection;
 public static class ObjectExtension
 {
     /// <summary>
-    /// A copy of the object: its fields (private ones too) and its collections' elements. deep also
+    /// A copy of the object: its fields (private ones too), with collections of its own. deep also
     /// copies the objects it refers to; otherwise the copy shares them. Computed properties
     /// ([NonClonedProperty]) have no fields and are not copied.
     /// </summary>
@@ -49,11 +49,15 @@ public static class ObjectExtension
             return listCopy;
         }
         var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(obj, null);
-        for (var t = type; deep && t != null; t = t.BaseType)
+        for (var t = type; t != null; t = t.BaseType)
         {
             foreach (var field in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
-                field.SetValue(copy, Clone(field.GetValue(obj), true));
+                var value = field.GetValue(obj);
+                if (deep || value is ICollection)
+                {
+                    field.SetValue(copy, Clone(value, deep));
+                }
             }
         }
         return copy;

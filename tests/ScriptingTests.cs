@@ -72,5 +72,220 @@ public class ScriptingTests : GameTest
         Click(panel, "OKBtn");
         Assert.True(called);
         Assert.Equal(new[] { (int)Season.Winter }, list);
+
+        // A function's argument is edited through the editor of its kind.
+        var setState = new CustomFunction { FuncType = "SetTriggerState" };
+        setState.InitArgs();
+        setState.GetArg(1).EditValue(setState);
+        panel = UI.GetUniquePanel(PanelEnum.EditorBoolean);
+        panel.Container["Toggle"].Toggle.isOn = true;
+        Click(panel, "OKBtn");
+        Assert.True(setState.GetArg(1).BoolValue);
+        Assert.Equal("设置 <color=#ff0000>未选择</color> 激活 True", setState.ToDesc(false));
+    }
+
+    private static void NewGame()
+    {
+        StartGame();
+        EventDispatcher.Broadcast<int>("LoadUserData", 0);
+    }
+
+    [Fact]
+    public void FormulaConvertsAndCalculatesWithAContext()
+    {
+        NewGame();
+        var context = ContextModel.Instance.GetContext();
+        // The shipped (VariableValue(1) + 3) * 2.
+        var formular = FormularModel.Instance.GetFormular("CounterDouble");
+        TriggerModel.Instance.SetVariableValue(1, 4);
+        Assert.Equal(14f, formular.Calculate(context));
+
+        formular.Init();
+        formular.Add(FormularItemType.Constant, 8f);
+        formular.Add(FormularItemType.Symbol, (int)FormularSymbolType.Minus);
+        formular.Add(FormularItemType.Constant, 3f);
+        formular.Add(FormularItemType.Symbol, (int)FormularSymbolType.Minus);
+        formular.Add(FormularItemType.IntFunction, null);
+        formular.GetItem(4).Function = new CustomFunction { FuncType = "Damage" };
+        Assert.Equal(new[] { 0, 2, 1, 4, 3 }, formular.PostStack);
+        context.SetIntArg(ContextArgType.Damage, 2);
+        Assert.Equal(3f, formular.Calculate(context));
+
+        formular.Add(FormularItemType.Symbol, (int)FormularSymbolType.Multiply);
+        formular.Add(FormularItemType.Constant, 2f);
+        Assert.Equal(1f, formular.Calculate(context));
+        formular.Backspace();
+        formular.Backspace();
+        Assert.Equal(3f, formular.Calculate(context));
+        Assert.Equal("8\u00A0\u00A0-\u00A0\u00A03\u00A0\u00A0-\u00A0\u00A0当前造成的伤害", formular.ToString());
+        ContextModel.Instance.Recycle(context);
+    }
+
+    [Fact]
+    public void TriggersRunTheirActionsOnTheirEventWhileTheirConditionsHold()
+    {
+        NewGame();
+        var triggers = TriggerModel.Instance;
+        // HourBell counts every quarter from 06:00 while the count is under 3; Dawn sets variable
+        // 2 from the formula at quarter 28.
+        for (int quarter = 25; quarter <= 29; quarter++)
+        {
+            Frames(1, 15f);
+            Assert.Equal(quarter, TimeModel.Instance.TotalQuarters);
+            Assert.Equal(System.Math.Min(quarter - 24, 3), triggers.GetVariableValue(1));
+        }
+        Assert.Equal(12, triggers.GetVariableValue(2));
+
+        // A failed condition shows its text in a prompt when asked to.
+        var context = ContextModel.Instance.GetContext();
+        Assert.False(triggers.ExecuteIgnoreEvent("HourBell", true, context));
+        var prompt = UI.GetUniquePanel(PanelEnum.Prompt);
+        Frames(10);
+        Assert.Equal("钟声已经响过三次", prompt.Container["Content"].TextMeshProUGUI.text);
+        prompt.Container["ConfirmBtn"].Button.OnPointerClick(null);
+        Frames(20);
+        Assert.Equal(0, TimeModel.Instance.TimeStop);
+        Assert.True(triggers.ExecuteIgnoreEvent("HourBell", true, context, true));
+        Assert.Equal(4, triggers.GetVariableValue(1));
+
+        // A switched-off trigger no longer runs.
+        triggers.SetVariableValue(1, 0);
+        triggers.SetTriggerState("HourBell", false);
+        Frames(1, 15f);
+        Assert.Equal(0, triggers.GetVariableValue(1));
+        ContextModel.Instance.Recycle(context);
+    }
+
+    [Fact]
+    public void VariablesAndDynamicTriggersRoundTripThroughTheSave()
+    {
+        NewGame();
+        var triggers = TriggerModel.Instance;
+        triggers.SetVariableValue(1, 5);
+        var dynamicTrigger = triggers.AddDynamicTrigger("Dawn");
+        triggers.SetTriggerState("Dawn", false);
+        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("hero"));
+        EventDispatcher.Broadcast<int>("SaveGame", 0);
+        triggers.SetVariableValue(1, 0);
+
+        EventDispatcher.Broadcast<int>("LoadUserData", 0);
+        Assert.Equal(5, triggers.GetVariableValue(1));
+        var loaded = triggers.GetDynamicTrigger(dynamicTrigger.ID);
+        Assert.Equal(28, loaded.mEvents[0].GetArg(0).IntValue);
+        // The dynamic copy of Dawn still fires at quarter 28 though Dawn itself is off.
+        triggers.SetTriggerState("HourBell", false);
+        Frames(4, 15f);
+        Assert.Equal(16, triggers.GetVariableValue(2));
+    }
+
+    [Fact]
+    public void ModifiersAreGeneratedReadByFunctionsAndRecycled()
+    {
+        NewGame();
+        var model = ModifierModel.Instance;
+        var info = model.GetModifierInfoByID("Weakened");
+        Assert.Equal("虚弱", info.GetName());
+        Assert.True(info.HasFlag(ModifierFlags.IsBuff));
+        Assert.False(info.HasFlag(ModifierFlags.RemoveAfterCombat));
+
+        var modifier = model.GenerateModifier();
+        modifier.InfoID = info.ID;
+        modifier.Stack = 3;
+        Assert.Same(modifier, model.GetModifier(1));
+        var context = ContextModel.Instance.GetContext();
+        context.SetObjectArg(ContextArgType.Modifier, modifier);
+        var stack = new CustomFunction { FuncType = "ModifierStack" };
+        stack.InitArgs();
+        stack.GetArg(0).ValueType = (int)FunctionValueType.Function;
+        stack.GetArg(0).Value = new CustomFunction { FuncType = "Modifier", ArgList = new List<FunctionArg>() };
+        var result = stack.Execute(context);
+        Assert.Equal(3, result.IntValue);
+        FunctionModel.Instance.RecycleReturnData(result);
+
+        model.RecycleModifier(modifier.ID);
+        Assert.Null(model.GetModifier(1));
+        var next = model.GenerateModifier();
+        Assert.Same(modifier, next);
+        Assert.Equal(2, next.ID);
+        Assert.Null(next.InfoID);
+        ContextModel.Instance.Recycle(context);
+    }
+
+    [Fact]
+    public void TriggerAndModifierEditorsCreateCopyRenameRemoveAndSave()
+    {
+        NewGame();
+        var triggers = TriggerModel.Instance;
+        var created = triggers.CreateTrigger();
+        Assert.Equal("New0", created.ID);
+        var copy = triggers.CopyTrigger("HourBell", "Bell2");
+        Assert.NotSame(triggers.GetTrigger("HourBell").mActions[0], copy.mActions[0]);
+        Assert.Equal("Bell2", copy.GetLanguageData().ID);
+        Assert.Null(triggers.CopyTrigger("HourBell", "Dawn"));
+        Assert.True(triggers.SetTriggerID("Bell2", "Bell3"));
+        Assert.False(triggers.SetTriggerID("Bell3", "Dawn"));
+        triggers.RemoveTrigger("New0");
+        triggers.SaveByEditor();
+        var files = System.IO.Path.Combine(Root, "Assets/StreamingAssets/GameData/Trigger");
+        Assert.True(System.IO.File.Exists(files + "/Bell3/Bell3.json"));
+        Assert.False(System.IO.Directory.Exists(files + "/Bell2"));
+        Assert.False(System.IO.Directory.Exists(files + "/New0"));
+        var saved = triggers.LoadTriggerByID("Bell3");
+        Assert.Equal("报时钟声", saved.TriggerName);
+        Assert.Equal("VariableValue", saved.mConditions[0].GetArg(0).FunctionValue.FuncType);
+
+        var modifiers = ModifierModel.Instance;
+        var info = modifiers.AddModifierInfo();
+        Assert.Equal("modifier1", info.ID);
+        Assert.True(modifiers.SetModifierID("modifier1", "Dazed"));
+        Assert.NotNull(modifiers.CloneModifierInfo(info, "Dazed2"));
+        Assert.Null(modifiers.CloneModifierInfo(info, "Weakened"));
+        Assert.Equal("name modifier1", modifiers.LoadModifierInfoByID("Dazed").GetName());
+    }
+
+    [Fact]
+    public void ModifiersOnACharacterStackGiveTheirStateFireTheirEventsAndAreRecycled()
+    {
+        NewGame();
+        var chr = CharacterModel.Instance.AddChrFromInfo("hero");
+        // The Weakness trigger copies the modifier's stack into variable 3 when it is added or stacked.
+        chr.AddModifier(null, null, -1, "Weakened", 0, 3, 2);
+        Assert.Equal(2, TriggerModel.Instance.GetVariableValue(3));
+        Assert.True(chr.CheckModifierState(ModifierState.Weak));
+        Assert.False(chr.CheckModifierState(ModifierState.Busy));
+        int id = chr.ModifierIDMap["Weakened"][0];
+        chr.AddModifier(null, null, -1, "Weakened", 1, 3, 1);
+        Assert.Equal(3, TriggerModel.Instance.GetVariableValue(3));
+        Assert.Single(chr.ModifierIDMap["Weakened"]);
+        Assert.Equal(chr.ID, ModifierModel.Instance.GetModifier(id).TargetChrID);
+
+        chr.RemoveState(ModifierState.Weak);
+        Assert.False(chr.CheckModifierState(ModifierState.Weak));
+        Assert.Null(ModifierModel.Instance.GetModifier(id));
+    }
+
+    [Fact]
+    public void PrerequisiteEditorEditsACopyAndReturnsItOnOK()
+    {
+        StartGame();
+        var prerequisite = new MartialPrerequisite { Type = PrerequisiteType.Property, DataMap = new Dictionary<string, int> { { "1", 5 } } };
+        MartialPrerequisite edited = null;
+        var panel = UI.OpenUnique(PanelEnum.EditorPrerequisite, null, prerequisite, (Action<MartialPrerequisite>)(p => edited = p));
+        var rows = panel.Container["ItemList"].ItemList;
+        Assert.Equal(((CharacterPropertyType)1).ToChinese(), panel.Container[rows.GetItem(0)]["Name"].Text.text);
+        var field = panel.Container[rows.GetItem(0)]["InputField"].InputField;
+        field.text = "8";
+        field.onEndEdit.Invoke("8");
+        // Add opens the enum picker; the picked property joins with 0.
+        Click(panel, "AddBtn");
+        var picker = UI.GetUniquePanel(PanelEnum.EditorEnum);
+        picker.Container["TypeDropdown"].Dropdown.value = 0;
+        Click(picker, "OKBtn");
+        Assert.Equal(2, rows.Count);
+        Click(panel, "OKBtn");
+        Assert.Equal(8, edited.DataMap["1"]);
+        Assert.Equal(2, edited.DataMap.Count);
+        Assert.Equal(5, prerequisite.DataMap["1"]);
+        Assert.False(panel.isOpen);
     }
 }
