@@ -65,7 +65,8 @@ public abstract class MapEntityData : IEntity
     }
 
     /// <summary>
-    /// A new entity starts where it was placed.
+    /// A new entity starts where it was placed, carrying what its item pool gives (each item by
+    /// its chance in percent).
     /// </summary>
     public virtual void Init(bool isCreated)
     {
@@ -73,6 +74,20 @@ public abstract class MapEntityData : IEntity
         {
             OriginLocationID = LocationID;
             OriginRegionID = RegionID;
+        }
+        var backpack = GetBackpackList();
+        var itemPool = GetInfo().ItemPool;
+        if (!isCreated || backpack == null || itemPool == null)
+            return;
+        using (ListPool<ItemData>.Block(out var itemList))
+        {
+            foreach (var randomItem in itemPool.Values)
+            {
+                if (UnityEngine.Random.Range(0f, 100f) < randomItem.Probability)
+                    ItemModel.Instance.GenerateItemDataFromInfo(randomItem.InfoID, itemList, UnityEngine.Random.Range(randomItem.MinAmount, randomItem.MaxAmount + 1));
+            }
+            foreach (var itemData in itemList)
+                backpack.Add(itemData.ID);
         }
     }
 

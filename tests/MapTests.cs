@@ -105,7 +105,7 @@ public class MapTests : GameTest
     }
 
     [Fact]
-    public void TalkSwitchAndSpecialInteractionDoTheirWork()
+    public void TalkSwitchGiveRecruitAndSpecialInteractionDoTheirWork()
     {
         NewGame();
         MapModel.Instance.MoveTo("0", "1", true);
@@ -127,10 +127,44 @@ public class MapTests : GameTest
         special.Button.OnPointerClick(null);
         Assert.Equal(1, TriggerModel.Instance.GetVariableValue(4));
 
+        // A gift of money pleases the idle man: 20 gives 2 favour.
+        ItemModel.Instance.AddMoney(100 - ItemModel.Instance.GetMoney());
+        var wanderer = Entity("Wanderer_0").GetTarget<Character>();
+        int favor = wanderer.GetCurrentValue(CharacterPropertyType.Favor);
+        Interact("Wanderer_0", "给予");
+        var give = (PanelSelectBackpack)UIManager.Instance.GetUniquePanel(PanelEnum.SelectBackpack);
+        give.MoneyToggle.isOn = true;
+        give.mInput.text = "20";
+        give.Container["ConfirmBtn"].Button.OnPointerClick(null);
+        Assert.Equal(80, ItemModel.Instance.GetMoney());
+        Assert.Equal(favor + 2, wanderer.GetCurrentValue(CharacterPropertyType.Favor));
+
         // Recruiting the idle man puts him on the school's enrol list.
         panel = UIManager.Instance.OpenUnique(PanelEnum.EntityDetail);
         panel.Container["Enroll"].Button.OnPointerClick(null);
         Assert.Contains("Wanderer_0", SchoolModel.Instance.mUserData.EnrollEntityIDList);
+    }
+
+    [Fact]
+    public void StealingFromAFaintedGuardEitherTakesTheItemOrIsCaught()
+    {
+        NewGame();
+        MapModel.Instance.MoveTo("0", "1", true);
+        var guard = (CharacterEntity)Entity("Guard_0");
+        int swordID = guard.BackPackList[0];
+        guard.State = EntityState.Comatose;
+        Interact("Guard_0", "偷窃");
+        var panel = UIManager.Instance.GetUniquePanel(PanelEnum.SelectStolenItem);
+        var item = panel.Container[panel.Container["ItemList"].ItemList.GetItem(0)];
+        Assert.Contains("铁剑", item["Name"].Text.text);
+        item.Toggle.isOn = true;
+        Assert.EndsWith("%", panel.Container["RateText"].Text.text);
+        panel.Container["ConfirmBtn"].Button.OnPointerClick(null);
+
+        bool stolen = !guard.BackPackList.Contains(swordID);
+        Assert.Equal(stolen, ItemModel.Instance.mUserData.BackpackDict[ItemModel.Instance.GetItemInfoByID("iron_sword").Type].Contains(swordID));
+        Assert.Equal(stolen ? 0 : 1, CriminalModel.Instance.mUserData.CriminalValue);
+        Assert.Equal(0, (int)(MapModel.Instance.CurrentState & MapPlayerState.Stealing));
     }
 
     [Fact]
@@ -144,8 +178,12 @@ public class MapTests : GameTest
         Assert.True(message.isOpen);
         Assert.Contains(Entity("Guard_0"), MapModel.Instance.mPlayerEnemyList);
 
+        int guardChrID = Entity("Guard_0").TargetID;
         message.Container["BattleBtn"].Button.OnPointerClick(null);
         Frames(2);
+        Assert.Equal(BattleType.Kill, BattleManager.Instance.BattleType);
+        Assert.NotNull(BattleManager.Instance.GetEntityByChrID(guardChrID));
+        Assert.NotNull(BattleManager.Instance.GetEntityByChrID(CharacterModel.Instance.mUserData.LeaderChrID));
         Assert.False(message.isOpen);
         Assert.Empty(MapModel.Instance.mPlayerEnemyList);
         Assert.Equal(MapPlayerState.Idle, MapModel.Instance.CurrentState);
