@@ -224,6 +224,9 @@ public class ScriptingTests : GameTest
         Assert.Null(triggers.CopyTrigger("HourBell", "Dawn"));
         Assert.True(triggers.SetTriggerID("Bell2", "Bell3"));
         Assert.False(triggers.SetTriggerID("Bell3", "Dawn"));
+        // A renamed trigger's special interaction is saved with the new ID.
+        Assert.True(triggers.SetTriggerID("Pray", "Prayer"));
+        Assert.Equal("Prayer", MapInteractionModel.Instance.LoadSpecialInteraction("Pray").TriggerID);
         triggers.RemoveTrigger("New0");
         triggers.SaveByEditor();
         var files = System.IO.Path.Combine(Root, "Assets/StreamingAssets/GameData/Trigger");
