@@ -63,6 +63,8 @@ public class FarmTests : GameTest
         Plant(panel);
         FieldData field = FarmModel.Instance.GetFarmData(farmID).FieldDataList[0];
         Assert.Equal((int)CropState.WaitSeeding, field.Crop.Status);
+        // The first event check comes in game minutes, 2/3 of one to two intervals (1440) away.
+        Assert.InRange(field.Crop.NextRandomEventCheckTime - TimeModel.Instance.TotalMinutes, 960, 1920);
 
         Minutes(2);
         Dispatch(panel);
