@@ -192,6 +192,7 @@ public class UITests : GameTest
         archieve.Container[archieve.Container["DataList"].ItemList.GetItem(0)].Button.OnPointerClick(null);
         Assert.Equal("Second", SchoolModel.Instance.mUserData.SchoolName);
         Assert.True(UI.GetUniquePanel(PanelEnum.Record).isOpen);
+        Assert.True(UI.GetUniquePanel(PanelEnum.Prompt).isOpen);
 
         // What each model loaded from slot 0 it writes back unchanged to slot 1.
         EventDispatcher.Broadcast("SaveGame", 1);
