@@ -86,13 +86,14 @@ public class MapModel : ModelBase<MapModel>
     }
 
     /// <summary>
-    /// A new game starts at the start region of the start map, with the leader in the party.
+    /// A new game starts at the start region of the start map, with the leader (once there is one)
+    /// in the party.
     /// </summary>
     private void NewGameStepOne()
     {
         PlaceAtStart();
         int leaderID = CharacterModel.Instance.mUserData.LeaderChrID;
-        if (!mUserData.DispatchedChrIDList.Contains(leaderID))
+        if (leaderID != -1 && !mUserData.DispatchedChrIDList.Contains(leaderID))
             mUserData.DispatchedChrIDList.Add(leaderID);
     }
 

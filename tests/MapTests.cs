@@ -217,6 +217,14 @@ public class MapTests : GameTest
         var options = editor.Container["RegionDropdown"].Dropdown.options;
         Assert.Equal(new[] { "0", "2", "10" }, options.ConvertAll(o => o.text.Split('-')[0]));
         Assert.True(MapModel.Instance.SetRegionID("1", "2", "Hut"));
+        // The last region (10) stays selected; linking north of it to a new region through the
+        // region picker adds both exits.
+        editor.OnExitEditBtn(1);
+        var picker = UIManager.Instance.GetUniquePanel(PanelEnum.SelectRegion);
+        Assert.Equal(3, picker.Container["RegionList"].ItemList.Count);
+        picker.Container["NewBtn"].Button.OnPointerClick(null);
+        var exit = MapModel.Instance.GetRegionInfo("1", "10").GetExitInfo(1, null);
+        Assert.Equal("10", MapModel.Instance.GetRegionInfo("1", exit.RegionID).GetExitInfo(6, null).RegionID);
         editor.OnSaveMapBtnClick();
 
         MapModel.Instance.LoadGameData();
