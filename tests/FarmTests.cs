@@ -119,6 +119,29 @@ public class FarmTests : GameTest
     }
 
     [Fact]
+    public void ACropEventStopsGrowthUntilAFarmerResolvesIt()
+    {
+        Character chr = NewGame();
+        int farmID = Build(0);
+        FieldData field = FarmModel.Instance.GetFarmData(farmID).FieldDataList[0];
+        field.Crop = new CropData { ChrID = -1, Status = (int)CropState.Growing, WorkProgress = new float[5], EventType = RandomEvent.None };
+        FarmModel.Instance.mGameData.RandomEventTable[0].Weight = 100;
+        Minutes(3);
+        Assert.Equal(0, field.Crop.EventType);
+        float grown = field.Crop.GrowedTime;
+        Minutes(3);
+        Assert.Equal(grown, field.Crop.GrowedTime);
+        Assert.Equal(1, FarmModel.Instance.PendingCount);
+
+        FarmModel.Instance.mGameData.RandomEventTable[0].Weight = 0;
+        Assert.True(FarmModel.Instance.ScheduleChr(farmID, chr.ID));
+        Minutes(40);
+        Assert.Equal(RandomEvent.None, field.Crop.EventType);
+        Assert.True(field.Crop.GrowedTime > grown);
+        Assert.Equal(-1, field.Crop.ChrID);
+    }
+
+    [Fact]
     public void ExplorerWithFoodGathersAndComesBack()
     {
         Character chr = NewGame();
