@@ -429,6 +429,13 @@ public class FunctionModel : ModelBase<FunctionModel>
     }
     #endregion
 
+    #region 上下文
+    private FunctionReturnData ClickedDialogButtonIndex(CustomFunction f, Context c) { return ReturnInt(c.GetIntArg(ContextArgType.ClickedButtonIndex)); }
+    private FunctionReturnData TriggerCharacterEntity(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<MapEntityData>(ContextArgType.TriggerMapEntity)); }
+    private FunctionReturnData TriggerItemEntity(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<MapEntityData>(ContextArgType.TriggerMapEntity)); }
+    private FunctionReturnData TriggerEnvObjEntity(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<MapEntityData>(ContextArgType.TriggerMapEntity)); }
+    #endregion
+
     #region 修改器
     private FunctionReturnData ModifierID(CustomFunction f, Context c) { return ReturnObject((Object(f, 0, c) as Modifier)?.InfoID); }
     private FunctionReturnData ModifierStack(CustomFunction f, Context c) { return ReturnInt((Object(f, 0, c) as Modifier)?.Stack ?? 0); }
