@@ -19,6 +19,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         UIManager.Instance.Init();
         BuildingModel.Instance.Init(logService);
         SchoolModel.Instance.Init(logService);
+        TechnologyModel.Instance.Init();
         ProjectileModel.Instance.Init(logService);
         ItemModel.Instance.Init(logService);
         CharacterModel.Instance.Init(logService);
