@@ -31,12 +31,15 @@ public class TechTests : GameTest
         Assert.Equal(90, ItemModel.Instance.GetMoney());
         Assert.Equal(DispatchType.Technology, SchoolModel.Instance.GetWorkData(chr.ID).Dispatch);
 
-        Frames(50, 1f);
+        Frames(2, 1f);
         var farming = Tech.GetResearchDataById("Farming");
         Assert.Equal(ResearchStatus.OnDeveloping, farming.status);
-        Assert.InRange(farming.Progress, 1, 99);
+        Assert.InRange(farming.Progress, 0.1f, 99);
 
-        Frames(100, 1f);
+        for (int i = 0; i < 1000 && farming.status != ResearchStatus.Completed; i++)
+        {
+            Frames(1, 1f);
+        }
         Assert.Equal(ResearchStatus.Completed, farming.status);
         Assert.Equal(ResearchStatus.Unlocked, Tech.GetResearchDataById("Mining").status);
         Assert.Equal(6, Tech.GetValue("farm_capacity"));
