@@ -54,15 +54,20 @@ public class MapTests : GameTest
         Assert.True(map.IsPlayerPosition("0", "0"));
         Assert.Contains("Wanderer_0", map.GetRegionInfo("0", "0").EntityIDList);
 
-        // The region picker: map 0, region 2 (the ferry), OK moves the player there.
+        // The region picker: map 0, region 2 (the ferry), OK moves the player there, with the
+        // follower.
+        MapEntityModel.Instance.SetFollower("Wanderer_0", true);
         var picker = UIManager.Instance.OpenUnique(PanelEnum.SelectAllRegion, "0", "0", (System.Action<string, string>)((loc, reg) => map.MoveTo(loc, reg, false)));
         picker.Container["RegionDropdown"].Dropdown.value = 2;
         picker.Container["OKBtn"].Button.OnPointerClick(null);
         Assert.True(map.IsPlayerPosition("0", "2"));
+        Assert.Equal("2", Entity("Wanderer_0").RegionID);
+        Assert.DoesNotContain("Wanderer_0", map.GetRegionInfo("0", "0").EntityIDList);
+        MapEntityModel.Instance.SetFollower("Wanderer_0", false);
 
         var preview = UIManager.Instance.OpenUnique(PanelEnum.RegionPreview, "0", "2");
         Assert.Equal("渡口", preview.Container["RegionNameText"].TextMeshProUGUI.text);
-        Assert.Equal(1, preview.Container["EntityList"].ItemList.Count);
+        Assert.Equal(2, preview.Container["EntityList"].ItemList.Count);
 
         ItemModel.Instance.AddMoney(15 - ItemModel.Instance.GetMoney());
         Interact("Boatman_0", "乘船");
