@@ -1,24 +1,170 @@
+using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
 public class BattleTests : GameTest
 {
     private static UIManager UI => UIManager.Instance;
+    private static BattleManager BM => BattleManager.Instance;
 
-    [Fact]
-    public void ProjectileEditorAddsRenamesAndSavesAProjectile()
+    /// <summary>
+    /// A new save with one of ours (the hero) against one enemy (a farmer), in battle.
+    /// </summary>
+    private static (Character my, Character enemy) EnterBattle(BattleType type = BattleType.Kill)
     {
         StartGame();
-        var panel = UI.OpenUnique(PanelEnum.EditorProjectile);
-        panel.Container["AddBtn"].Button.OnPointerClick(null);
-        var name = panel.Container["NameInputField"].InputField;
-        name.text = "袖箭";
-        name.onEndEdit.Invoke(name.text);
-        panel.Container["SaveBtn"].Button.OnPointerClick(null);
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        var my = CharacterModel.Instance.AddChrFromInfo("hero");
+        var enemy = CharacterModel.Instance.AddChrFromInfo("farmer");
+        BM.SetEnemyMapEntities(new List<MapEntityData> { new CharacterEntity { TargetID = enemy.ID } });
+        BM.EnterBattle(type, new List<int> { my.ID });
+        return (my, enemy);
+    }
 
-        // Revert reloads the saved file: the new projectile stays, an unsaved edit goes.
-        ProjectileModel.Instance.GetProjectileInfo(1).Name = "x";
-        panel.Container["RevertBtn"].Button.OnPointerClick(null);
-        Assert.Equal("袖箭", ProjectileModel.Instance.GetProjectileInfo(1).Name);
-        Assert.Equal(2, ProjectileModel.Instance.mGameData.NextID);
+    [Fact]
+    public void TheEnemyMessagesBattleRunsOnFramesToItsEndAndPanelBattleOverPaysExperience()
+    {
+        // A new game on the map: the hero is out, a farmer attacks him.
+        StartGame();
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        var my = CharacterModel.Instance.AddChrFromInfo("hero");
+        CharacterModel.Instance.AddPlayerChr(my);
+        EventDispatcher.Broadcast("NewGameStepOne");
+        Frames(1);
+        var enemy = CharacterModel.Instance.AddChrFromInfo("farmer");
+        MapModel.Instance.mPlayerEnemyList.Add(new CharacterEntity { TargetID = enemy.ID });
+        var message = UI.OpenUnique(PanelEnum.MapEnemyMessage, BattleType.Kill);
+        my.SetStatRawValue(CharacterPropertyType.AtkSpeed, 3000);
+        var actors = new List<int>();
+        EventDispatcher.AddListener<int, bool>("Battle.Action", (id, start) => { if (start) actors.Add(id); });
+        message.Container["BattleBtn"].Button.OnPointerClick(null);
+        Assert.Equal(2, BM.GetAllEntitiesMap().Count);
+        Assert.True(BM.gameObject.activeInHierarchy);
+
+        for (int i = 0; i < 20000 && !BM.IsOver; i++)
+        {
+            Frames(1);
+        }
+        Assert.True(BM.IsOver);
+        // Gauges fill by speed: ours (150 a second) acts first and more often than the farmer (50).
+        Assert.Equal(BM.GetEntityByChrID(my.ID).ID, actors[0]);
+        Assert.True(actors.FindAll(id => id == actors[0]).Count * 2 > actors.Count);
+        var loser = BM.Result == BattleResult.PlayerWin ? enemy : my;
+        Assert.Equal(1, loser.GetCurrentValue(CharacterPropertyType.HP));
+        Assert.Contains(BM.GetEntityByChrID(loser.ID), BM.DieEntityList);
+
+        var panel = (PanelBattleOver)UI.GetUniquePanel(PanelEnum.BattleOver);
+        Assert.True(panel.isOpen);
+        Assert.True(my.GetCurrentValue(CharacterPropertyType.Experience) > 0);
+        Assert.True(enemy.GetCurrentValue(CharacterPropertyType.Experience) > 0);
+        Assert.Equal(1, panel.Container["MsgList"].ItemList.Count);
+        panel.Container["CloseBtn"].Button.OnPointerClick(null);
+        Assert.False(panel.isOpen);
+        Assert.False(BM.gameObject.activeSelf);
+        Assert.Empty(BM.GetAllEntitiesMap());
+    }
+
+    [Fact]
+    public void MovesAreDodgedParriedOrHitByTheStatsAndOnlyHitsDoDamage()
+    {
+        var (my, enemy) = EnterBattle();
+        var attacker = BM.GetEntityByChrID(my.ID);
+        var target = BM.GetEntityByChrID(enemy.ID);
+        Random.InitState(7);
+        int Count(BattleActionResult result)
+        {
+            int n = 0;
+            for (int i = 0; i < 100; i++)
+            {
+                BM.AutoBattleCommand(attacker);
+                var data = attacker.CurrentAction.AtkMovesInfo.Perform(attacker, target);
+                n += data.Result.CheckFlag(result) ? 1 : 0;
+                if (data.Result.CheckFlag(BattleActionResult.Dodge) || data.Result.CheckFlag(BattleActionResult.Parry))
+                {
+                    Assert.Equal(0, data.PhysicalDamage);
+                }
+                data.Reset();
+                attacker.SetCurrentAction(null, false);
+            }
+            return n;
+        }
+        // A nimble target dodges nine times in ten (the hit chance never falls under 10%).
+        enemy.SetStatRawValue(CharacterPropertyType.DodgeChance, 9999);
+        Assert.InRange(Count(BattleActionResult.Dodge), 80, 99);
+        // An accurate attacker is never dodged; a strong parry then stops nine blows in ten.
+        enemy.SetStatRawValue(CharacterPropertyType.DodgeChance, 0);
+        my.SetStatRawValue(CharacterPropertyType.HitChance, 9999);
+        enemy.SetStatRawValue(CharacterPropertyType.ParryChance, 9999);
+        Assert.Equal(0, Count(BattleActionResult.Dodge));
+        Assert.InRange(Count(BattleActionResult.Parry), 80, 99);
+        // Against no guard a skilled attacker breaks through every time.
+        enemy.SetStatRawValue(CharacterPropertyType.ParryChance, 0);
+        my.SetStatRawValue(CharacterPropertyType.PoZhao, 9999);
+        Assert.Equal(100, Count(BattleActionResult.PoZhao));
+
+        // An action that is done with goes back to the pool.
+        var action = BM.GetBattleAction();
+        attacker.SetCurrentAction(action, false);
+        attacker.SetCurrentAction(null, false);
+        Assert.Same(action, BM.GetBattleAction());
+    }
+
+    [Fact]
+    public void DamageDefeatsAtZeroHPOrAtHalfInACompetitionAndEndsTheBattle()
+    {
+        var (my, enemy) = EnterBattle(BattleType.Compete);
+        var target = BM.GetEntityByChrID(enemy.ID);
+        int max = enemy.GetMaxValue(CharacterPropertyType.HP);
+        target.RecieveDamage(max / 2 - 1, BattleDamageType.WaiGong);
+        Assert.True(target.IsAlive);
+        Assert.True(target.SP > 0);
+        target.RecieveDamage(1, BattleDamageType.WaiGong);
+        Assert.False(target.IsAlive);
+        Assert.Single(BM.DieEntityList);
+        Assert.True(BM.CheckOver());
+        Assert.Equal(BattleResult.PlayerWin, BM.Result);
+
+        (my, enemy) = EnterBattle();
+        var mine = BM.GetEntityByChrID(my.ID);
+        mine.RecieveDamage(my.GetMaxValue(CharacterPropertyType.HP) - 1, BattleDamageType.NeiGong);
+        Assert.True(mine.IsAlive);
+        Assert.False(BM.CheckOver());
+        mine.RecieveDamage(10, BattleDamageType.NeiGong);
+        // A defeated fighter keeps 1 HP.
+        Assert.Equal(1, my.GetCurrentValue(CharacterPropertyType.HP));
+        Assert.True(BM.CheckOver());
+        Assert.Equal(BattleResult.PlayerLose, BM.Result);
+    }
+
+    [Fact]
+    public void ADodgeSkillsCounterAttackStrikesBackBeforeTheTurnGoesOn()
+    {
+        var (my, enemy) = EnterBattle();
+        Random.InitState(3);
+        my.SetStatRawValue(CharacterPropertyType.AtkSpeed, 3000);
+        // The farmer wears the basic skill as his dodge skill: a dodge answers with a counter.
+        enemy.MartialSkillMap["jichuwugong"] = new MartialSkillData { ID = "jichuwugong", Level = 1 };
+        enemy.EquipMartialSkillMap[(int)MartialSkillType.Dodge] = "jichuwugong";
+        enemy.SetStatRawValue(CharacterPropertyType.DodgeChance, 9999);
+        var mineView = BM.GetEntityViewByID(BM.GetEntityByChrID(my.ID).ID);
+        var enemyEntity = BM.GetEntityByChrID(enemy.ID);
+        int i = 0;
+        while (!mineView.IsCurrentState<BattleEntityStateBeCounterAttack>() && i++ < 300)
+        {
+            Frames(1);
+        }
+        Assert.True(mineView.IsCurrentState<BattleEntityStateBeCounterAttack>());
+        Frames(1);
+        Assert.Equal(BattleActionType.CounterAttack, enemyEntity.CurrentAction.ActionType);
+        while (BM.CounterEntity != null && i++ < 600)
+        {
+            Frames(1);
+        }
+        Assert.False(BM.GetEntityByChrID(my.ID).BeCounterAttack);
+        for (i = 0; i < 20000 && !BM.IsOver; i++)
+        {
+            Frames(1);
+        }
+        Assert.True(BM.IsOver);
     }
 }

@@ -1,0 +1,97 @@
+using Xunit;
+
+public class MartialEditorTests : GameTest
+{
+    private static MartialSkillModel M => MartialSkillModel.Instance;
+
+    private static void Click(TransformContainer c, string name) => c[name].Button.OnPointerClick(null);
+
+    [Fact]
+    public void SkillEditorAddsASkillWithATypeAndAMoveAndSavesIt()
+    {
+        StartGame();
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EditorMartialSkill);
+        var c = panel.Container;
+        Click(c, "AddSkillBtn");
+        var list = c["MartialSkillItemList"].ItemList;
+        Assert.Equal(3, list.Count);
+        var item = c[list.GetItem(2)];
+        Assert.Equal("martial2", item["MartialSkillID"].Text.text);
+        item["Toggle"].Toggle.isOn = true;
+        Assert.Equal("martial2", c["IDInputField"].InputField.text);
+
+        // Ticking the fist type adds its move trees; a move is added under the normal root.
+        c[c["TypeItemList"].ItemList.GetItem((int)MartialSkillType.Fist)].Toggle.isOn = true;
+        var tree = c["NormalMovesTree"].GetComponent<TreeView>();
+        tree.Select(Assert.Single(tree.mRootNodes));
+        Click(c, "AddNormalMovesBtn");
+        Click(c, "SaveMartialBtn");
+
+        M.Reset();
+        var info = M.GetSkillInfoByID("martial2");
+        Assert.Equal(new[] { (int)MartialSkillType.Fist }, info.TypeList);
+        int moveID = Assert.Single(info.NormalMovesListMap[(int)MartialSkillType.Fist]);
+        Assert.Equal((int)MartialSkillType.Fist, info.GetMovesInfo(moveID).SkillType);
+        Assert.Equal("招式名称" + moveID, info.GetMovesText(moveID, "Name"));
+    }
+
+    [Fact]
+    public void AvatarEditorAddsAnAnimationWithAnEffectAndOKReturnsIt()
+    {
+        StartGame();
+        int picked = -1;
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EditorCharacterAvatar, (System.Action<int>)(id => picked = id), "changquan");
+        var c = panel.Container;
+        Assert.Equal(10, c["AnimItemList"].ItemList.Count);
+        Click(c, "AnimAddBtn");
+        Assert.Equal("11", c["AnimIDInputField"].InputField.text);
+        var clip = c["ClipNameInputField"].InputField;
+        clip.onEndEdit.Invoke("changquan_kick");
+        Click(c, "AddEffectBtn");
+        Click(c, "SaveBtn");
+        Click(c, "OKBtn");
+        Assert.Equal(11, picked);
+
+        var info = M.LoadSkillInfoByID("changquan");
+        Assert.Equal("changquan_kick", info.GetAnimInfo(11).ClipName);
+        Assert.Equal("changquan_kick_fx.prefab", Assert.Single(info.GetAnimInfo(11).EffectList).Name);
+    }
+
+    [Fact]
+    public void AttackEffectEditorReturnsTheEditedCopyOnOK()
+    {
+        StartGame();
+        var effect = M.GetSkillInfoByID("changquan").AttackEffectList[0];
+        AttackEffect edited = null;
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EditorAttackEffect, effect, (System.Action<AttackEffect>)(e => edited = e));
+        var c = panel.Container;
+        c["TypeRoot"]["Dropdown"].Dropdown.value = (int)AttackEffectType.Disarm;
+        var level = c["LevelInputField"].InputField;
+        level.text = "3";
+        level.onEndEdit.Invoke(level.text);
+        Click(c, "OKBtn");
+        Assert.NotSame(effect, edited);
+        Assert.Equal(AttackEffectType.HPDamage, effect.EffectType);
+        Assert.Equal(AttackEffectType.Disarm, edited.EffectType);
+        Assert.Null(edited.EffectValue);
+        Assert.Null(edited.ModifierID);
+        Assert.Equal(3, edited.RequiredLevel);
+    }
+
+    [Fact]
+    public void ProjectileEditorAddsRenamesAndSavesAProjectile()
+    {
+        StartGame();
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EditorProjectile);
+        Click(panel.Container, "AddBtn");
+        var name = panel.Container["NameInputField"].InputField;
+        name.onEndEdit.Invoke("袖箭");
+        Click(panel.Container, "SaveBtn");
+
+        // Revert reloads the saved file: the new projectile stays, an unsaved edit goes.
+        ProjectileModel.Instance.GetProjectileInfo(1).Name = "x";
+        Click(panel.Container, "RevertBtn");
+        Assert.Equal("袖箭", ProjectileModel.Instance.GetProjectileInfo(1).Name);
+        Assert.Equal(2, ProjectileModel.Instance.mGameData.NextID);
+    }
+}
