@@ -20,6 +20,14 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         BuildingModel.Instance.Init(logService);
         SchoolModel.Instance.Init(logService);
         TechnologyModel.Instance.Init();
+        ScheduleModel.Instance.Init(logService);
+        ProduceModel.Instance.Init(logService);
+        RecipeModel.Instance.Init(logService);
+        StopeModel.Instance.Init(logService);
+        QuietroomModel.Instance.Init(logService);
+        ClinicModel.Instance.Init(logService);
+        HouseModel.Instance.Init(logService);
+        TipsModel.Instance.Init(logService);
         ProjectileModel.Instance.Init(logService);
         ItemModel.Instance.Init(logService);
         CharacterModel.Instance.Init(logService);
@@ -35,8 +43,6 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         BattleModel.Instance.Init(logService);
         MartialSkillModel.Instance.Init(logService);
         ShopModel.Instance.Init(logService);
-        TechnologyModel.Instance.Init();
-        StopeModel.Instance.Init(logService);
         FarmModel.Instance.Init(logService);
         ForestModel.Instance.Init(logService);
         SmithyModel.Instance.Init(logService);
