@@ -145,6 +145,8 @@ public class FarmTests : GameTest
     public void ExplorerWithFoodGathersAndComesBack()
     {
         Character chr = NewGame();
+        // Sent by hand: the quarterly auto schedule leaves the member alone.
+        ScheduleModel.Instance.GetScheduleData(chr.ID).Auto = false;
         int forestID = Build(15);
         ItemModel.Instance.CreateItemInInventory("rice", 1);
         ForestModel forest = ForestModel.Instance;

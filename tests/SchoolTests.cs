@@ -94,17 +94,17 @@ public class SchoolTests : GameTest
         Assert.True(stope.Container["MainRoot"].Active);
         Assert.False(stope.Container["SummaryRoot"].Active);
 
-        // Repair: the cost (a material of 10 at 40% durability, school level 0: 3) is asked, then paid.
+        // Repair: the cost (a material of 10 at 40% durability, school level 1: 4) is asked, then paid.
         data.Durability = 40;
         ItemModel.Instance.CreateItemInInventory("iron_ore", 10);
-        string content = null;
-        System.Action confirm = null;
-        EventDispatcher.AddListener<string, string, System.Action, bool>("Prompt.ShowPrompt", (t, c, a, b) => (content, confirm) = (c, a));
         Click(stope, "FixBtn");
-        Assert.Contains("铁矿×3", content);
-        confirm();
+        Frames(10);
+        var prompt = Panel<PanelPrompt>(PanelEnum.Prompt);
+        Assert.Contains("铁矿×4", prompt.Container["Content"].TextMeshProUGUI.text);
+        Click(prompt, "ConfirmBtn");
+        Frames(10);
         Assert.Equal(100, data.Durability);
-        Assert.Equal(7, ItemModel.Instance.GetInventoryItemAmount("iron_ore"));
+        Assert.Equal(6, ItemModel.Instance.GetInventoryItemAmount("iron_ore"));
         Assert.Equal("100%", stope.Container["Durability"].TextMeshProUGUI.text);
     }
 
