@@ -246,12 +246,10 @@ public class PanelFarm : PanelBase
                     return;
                 }
 
+                // The model's "Farm.UpdateChrList" rebuilds the rows with each character it schedules.
                 foreach (int chrID in chrIDList)
                 {
-                    if (FarmModel.Instance.ScheduleChr(mFarmData.ID, chrID))
-                    {
-                        InitChrItem(chrID);
-                    }
+                    FarmModel.Instance.ScheduleChr(mFarmData.ID, chrID);
                 }
 
                 // The building item is refreshed once after the whole batch instead of once per

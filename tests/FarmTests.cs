@@ -69,6 +69,7 @@ public class FarmTests : GameTest
         Minutes(2);
         Dispatch(panel);
         Assert.Equal(chr.ID, field.Crop.ChrID);
+        Assert.Equal(1, panel.Container["ChrList"].ItemList.Count);
         Assert.Equal(1, ItemModel.Instance.GetInventoryItemAmount("rice_seed"));
         Assert.Equal(DispatchType.Cultivate, SchoolModel.Instance.GetWorkData(chr.ID).Dispatch);
 
