@@ -59,6 +59,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         MapInteractionModel.Instance.Init(logService);
         QuestModel.Instance.Init(logService);
         RandomQuestModel.Instance.Init(logService);
+        StealthGameModel.Instance.Init(logService);
         ArchieveModel.Instance.Init();
 
         EventDispatcher.Broadcast("LoadGameData");

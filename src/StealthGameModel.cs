@@ -82,6 +82,10 @@ public class StealthGameModel : ModelBase<StealthGameModel>
 		base.Init();
 		mLogService = logService;
 		mName = "StealthGame";
+		EventDispatcher.AddListener("LoadGameData", LoadGameData);
+		EventDispatcher.AddListener<int>("LoadUserData", LoadUserData);
+		EventDispatcher.AddListener<int>("SaveGame", Save);
+		EventDispatcher.AddListener("Time.OnQuarterChanged", OnQuarterChanged);
 	}
 
 	public void LoadGameData()
@@ -260,9 +264,9 @@ public class StealthGameModel : ModelBase<StealthGameModel>
 						foreach (var itemdata in list)
 						{
 							using var tempEntity = ListPool<MapEntityData>.Block(out var entityList);
-							// Each generated item gets its own entity, created with the full
+							// Each generated item gets its own entity, created with that item's
 							// amount and linked by item ID.
-							SingletonMonoBehaviour<MapEntityModel>.Instance.CreateEntityData(randomItem.InfoID,amount,entityList,itemdata.ID);
+							SingletonMonoBehaviour<MapEntityModel>.Instance.CreateEntityData(randomItem.InfoID,itemdata.Amount,entityList,itemdata.ID);
 							foreach (var iter in entityList)
 							{
 								SingletonMonoBehaviour<MapModel>.Instance.MoveEntity(info.TargetLocationID,info.TargetRegionID,iter);

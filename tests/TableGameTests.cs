@@ -105,3 +105,52 @@ public class TableGameTests : GameTest
         Assert.Null(map.nodes);
     }
 }
+
+public class StealthGameTests : GameTest
+{
+    private static StealthGameModel Stealth => StealthGameModel.Instance;
+
+    [Fact]
+    public void SneakingStartsOnlyAtItsEntryStopsTheClockAndBackReturnsThere()
+    {
+        StartGame();
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        var chr = CharacterModel.Instance.AddChrFromInfo("hero");
+        CharacterModel.Instance.AddPlayerChr(chr);
+        Assert.False(Stealth.CanSneak("0", "0"));
+        Assert.True(Stealth.CanSneak("1", "0"));
+
+        int timeStop = TimeModel.Instance.TimeStop;
+        Stealth.StartGame("1", "0", chr.ID);
+        Assert.Equal(timeStop + 1, TimeModel.Instance.TimeStop);
+        Assert.Equal(2, Stealth.CurrentConfig.LevelInfo.MaxEnemyCount);
+
+        Stealth.Back();
+        Assert.True(MapModel.Instance.IsPlayerPosition("1", "0"));
+    }
+
+    [Fact]
+    public void RewardsAppearInTheInnerAreaEachWithItsOwnAmount()
+    {
+        StartGame();
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        var region = MapModel.Instance.GetRegionInfo("1", "10");
+        // Each quarter the last batch goes and a new one comes; one or two swords, one to an entity.
+        for (int quarter = 0; quarter < 8; quarter++)
+        {
+            EventDispatcher.Broadcast("Time.OnQuarterChanged");
+            var rewards = Stealth.mUserData.StealthGameDataDict["Manor"].CurrentRewardList;
+            Assert.Contains(rewards, r => r.ItemInfoID == "coal" && r.Repeatable);
+            var swords = rewards.FindAll(r => r.ItemInfoID == "iron_sword");
+            Assert.InRange(swords.Count, 1, 2);
+            foreach (var reward in rewards)
+            {
+                Assert.Contains(reward.EntityID, region.EntityIDList);
+            }
+            foreach (var sword in swords)
+            {
+                Assert.Equal(1, ((ItemEntity)MapEntityModel.Instance.GetEntityData(sword.EntityID)).InitialCount);
+            }
+        }
+    }
+}
