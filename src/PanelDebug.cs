@@ -119,7 +119,7 @@ public class PanelDebug : PanelBase
             building.BuildStatus = (int)CityBuildStatus.Done;
             BuildingModel.Instance.GetModel(building.InfoID)?.AddBuilding(building.ID);
 
-            EventDispatcher.Broadcast(EventEnum.Building_AddBuilding, building.ID);
+            EventDispatcher.Broadcast(Events.Building.AddBuilding, building.ID);
 
             var context = ContextModel.Instance.GetContext();
             context.SetObjectArg(ContextArgType.TriggerBuilding, building);
@@ -128,7 +128,7 @@ public class PanelDebug : PanelBase
             // be kept by any handler that runs later.
             ContextModel.Instance.Recycle(context);
         }
-        EventDispatcher.Broadcast(EventEnum.MainCity_ActiveTravelButton);
+        EventDispatcher.Broadcast(Events.MainCity.ActiveTravelButton);
 
 
         ItemModel.Instance.AddMoney(2000);
@@ -173,8 +173,7 @@ public class PanelDebug : PanelBase
 
             chr.EquipMartialSkill((int)MartialSkillType.Force, MartialSkillModel.MartialID.ZixiaShengong);
             chr.EquipMartialSkill((int)MartialSkillType.Sword, MartialSkillModel.MartialID.DuguJiujian);
-            // The Stick slot is given the same skill ID as the Sword slot.
-            chr.EquipMartialSkill((int)MartialSkillType.Staff, MartialSkillModel.MartialID.DuguJiujian);
+            chr.EquipMartialSkill((int)MartialSkillType.Staff, MartialSkillModel.MartialID.DagouBang);
             chr.EquipMartialSkill((int)MartialSkillType.Dodge, MartialSkillModel.MartialID.FeiyanHuixiang);
         }
     }

@@ -152,6 +152,24 @@ public class SchoolModel : ModelBase<SchoolModel>
         }
         return infos[infos.Length - 1].Level;
     }
+
+    /// <summary>
+    /// A recruit's points: a level drawn by PointLevelProbability, and that level's row of
+    /// PointInfoTable (attribute, skill, martial points); realmValue is the level drawn.
+    /// </summary>
+    public CharacterPointsSet GetRandomPointSet(out float realmValue)
+    {
+        float roll = UnityEngine.Random.Range(0f, 1f);
+        int level = 0;
+        while (level < mGameData.PointLevelProbability.Length - 1 && roll >= mGameData.PointLevelProbability[level])
+        {
+            roll -= mGameData.PointLevelProbability[level];
+            level++;
+        }
+        realmValue = level;
+        CharacterPointInfo[] row = mGameData.PointInfoTable[level];
+        return new CharacterPointsSet() { AttributePoint = row[(int)CharacterPointType.Attribute], SkillPoint = row[(int)CharacterPointType.Skill], MartialPoint = row[(int)CharacterPointType.Martial] };
+    }
 }
 
 public class IntruderInfo

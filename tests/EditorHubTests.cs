@@ -1,0 +1,84 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// J43 debug panel rows, J44 scenes and cameras (the editor hub is clicked in UITests).
+/// </summary>
+public class EditorHubTests : GameTest
+{
+    private static UIManager UI => UIManager.Instance;
+
+    private static void NewGame()
+    {
+        StartGame();
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        GlobalManager.Instance.StartGame();
+        Frames(1);
+        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("farmer"));
+    }
+
+    // Opens the debug panel and clicks the row with the label: the row closes the panel.
+    private static void ClickRow(string label)
+    {
+        var panel = UI.OpenUnique(PanelEnum.Debug);
+        var rows = panel.Container["OperationItemList"].ItemList;
+        for (int i = 0; i < rows.Count; i++)
+        {
+            if (rows.GetItem(i).Find("Text").GetComponent<Text>().text == label)
+            {
+                rows.GetItem(i).GetComponent<Button>().OnPointerClick(null);
+                Assert.False(panel.isOpen);
+                return;
+            }
+        }
+        Assert.Fail(label);
+    }
+
+    // Types the value into the open integer/time editor and confirms.
+    private static void Enter(PanelEnum editor, int value)
+    {
+        var panel = UI.GetUniquePanel(editor);
+        Assert.True(panel.isOpen, editor.ToString());
+        panel.Container["ValueInputField"].InputField.text = value.ToString();
+        panel.Container["OKBtn"].Button.OnPointerClick(null);
+    }
+
+    [Fact]
+    public void DebugRowsChangeTheGameAsTheySay()
+    {
+        NewGame();
+        int money = ItemModel.Instance.GetMoney();
+        ClickRow("全建筑+掌门武功");
+        Assert.Equal(money + 2000, ItemModel.Instance.GetMoney());
+
+        Assert.True(BuildingModel.Instance.GetBuildingCount(0) > 0);
+
+        // A full stack of every item; money goes to the purse, which holds at most 1000000.
+        ClickRow("添加全部物品");
+        string moneyID = ItemModel.Instance.mGameData.MoneyID;
+        foreach (var kvp in ItemModel.Instance.GetAllItemInfoMap())
+        {
+            Assert.Equal(kvp.Key == moneyID ? 1000000 : kvp.Value.MaxStack, kvp.Key == moneyID ? ItemModel.Instance.GetMoney() : ItemModel.Instance.GetInventoryItemAmount(kvp.Key));
+        }
+
+        // Each weapon slot gets its own skill: the staff slot the staff skill levelled with the rest.
+        ClickRow("全角色武功");
+        Character chr = CharacterModel.Instance.GetChrByID(CharacterModel.Instance.mUserData.LeaderChrID);
+        Assert.Equal(MartialSkillModel.MartialID.DuguJiujian, chr.EquipMartialSkillMap[(int)MartialSkillType.Sword]);
+        Assert.Equal(MartialSkillModel.MartialID.DagouBang, chr.EquipMartialSkillMap[(int)MartialSkillType.Staff]);
+
+        int chrCount = CharacterModel.Instance.GetPlayerChrIDList().Count;
+        ClickRow("CreateChr");
+        Enter(PanelEnum.EditorInteger, 2);
+        Assert.Equal(chrCount + 2, CharacterModel.Instance.GetPlayerChrIDList().Count);
+
+        // Year 1, month 2, day 3, 12:15 (quarter 1, shown as 5 in an even hour).
+        ClickRow("设置时间");
+        Enter(PanelEnum.EditorTime, 1203121);
+        Frames(1);
+        var date = TimeModel.Instance.mUserData.GameDateTime;
+        Assert.Equal(new[] { 1, 2, 3, 12, 5 }, new[] { date.Years, date.Months, date.Days, date.Hours, date.Quarters });
+    }
+}
