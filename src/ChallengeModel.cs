@@ -201,11 +201,11 @@ public class ChallengeModel : ModelBase<ChallengeModel>
 
     /// <summary>
     /// Runs when time runs out. If the entity is already gone, no rumour is recorded, but the ID is
-    /// still cleared. EndTime is not reset here, so OnQuarterChanged keeps taking this branch until
-    /// CreateChallenger sets a new EndTime.
+    /// still cleared.
     /// </summary>
     public void EndChallenge()
     {
+        mUserData.EndTime = -1;
         MapEntityData entityData = SingletonMonoBehaviour<MapEntityModel>.Instance.GetEntityData(mUserData.EntityID);
         if (entityData != null)
         {

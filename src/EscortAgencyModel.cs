@@ -442,8 +442,7 @@ public class EscortAgencyModel : ModelBase<EscortAgencyModel>, IBuildingModel
 	void IBuildingModel.OnDiscipleQuitSchool(int buildingID, int chrID)
 	{
 		EscortAgencyData escortAgencyData = GetEscortAgencyData(buildingID);
-		// If no started order matches, zero is still removed, which removes order 0 if it exists.
-		int removedOrderID = 0;
+		int removedOrderID = -1;
 		foreach (KeyValuePair<int, OrderData> pair in escortAgencyData.StartedOrderMap)
 		{
 			OrderData orderData = pair.Value;

@@ -46,6 +46,7 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager>
         FarmModel.Instance.Init(logService);
         ForestModel.Instance.Init(logService);
         SmithyModel.Instance.Init(logService);
+        EscortAgencyModel.Instance.Init(logService);
         AllianceModel.Instance.Init(logService);
         ChallengeModel.Instance.Init(logService);
         BountyModel.Instance.Init(logService);

@@ -13,6 +13,11 @@ public class ItemList : MonoBehaviour
     private readonly List<Transform> mItems = new List<Transform>();
     private readonly Stack<Transform> mPool = new Stack<Transform>();
 
+    /// <summary>
+    /// Called once with the template row at Init, so that every row copied from it shares the setup.
+    /// </summary>
+    public UnityEngine.Events.UnityEvent<Transform> onTemplateInit = new UnityEngine.Events.UnityEvent<Transform>();
+
     public int Count => mItems.Count;
 
     /// <summary>
@@ -27,6 +32,7 @@ public class ItemList : MonoBehaviour
         {
             mTemplate = transform.GetChild(0);
             mTemplate.gameObject.SetActive(false);
+            onTemplateInit.Invoke(mTemplate);
         }
     }
 
