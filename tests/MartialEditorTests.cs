@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 public class MartialEditorTests : GameTest
@@ -76,6 +77,21 @@ public class MartialEditorTests : GameTest
         Assert.Null(edited.EffectValue);
         Assert.Null(edited.ModifierID);
         Assert.Equal(3, edited.RequiredLevel);
+    }
+
+    [Fact]
+    public void DefenceEffectEditorSetsTheMoveTypesItAnswers()
+    {
+        StartGame();
+        var effect = M.GetSkillInfoByID("jichuwugong").DefenceEffectMap["Dodge"][0];
+        DefenceEffect edited = null;
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EditorDefenceEffect, MartialSkillType.Dodge, effect, (System.Action<DefenceEffect>)(e => edited = e));
+        var c = panel.Container;
+        c[c["AffectTypeRoot"]["ItemList"].ItemList.GetItem((int)MartialSkillType.Sword)].Toggle.isOn = true;
+        Click(c, "OKBtn");
+        Assert.Equal(new List<int> { (int)MartialSkillType.Sword }, edited.AffectingTypes);
+        Assert.Empty(effect.AffectingTypes);
+        Assert.Equal(DefenceEffectType.CounterAttack, edited.EffectType);
     }
 
     [Fact]
