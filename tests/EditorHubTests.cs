@@ -81,4 +81,60 @@ public class EditorHubTests : GameTest
         var date = TimeModel.Instance.mUserData.GameDateTime;
         Assert.Equal(new[] { 1, 2, 3, 12, 5 }, new[] { date.Years, date.Months, date.Days, date.Hours, date.Quarters });
     }
+
+    [Fact]
+    public void AsyncSceneLoadCallsBackOnceAndANewerLoadCancelsTheOlder()
+    {
+        StartGame();
+        int first = 0, second = 0;
+        ScenesManager.Instance.LoadSceneAsync("Battle", () => first++);
+        ScenesManager.Instance.LoadSceneAsync("City", () => second++);
+        Frames(3);
+        Assert.Equal(0, first);
+        Assert.Equal(1, second);
+        Assert.Equal("City", SceneManager.GetActiveScene().name);
+
+        ScenesManager.Instance.LoadScene("Main");
+        Frames(1);
+        Assert.Equal("Main", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void DemoButtonsTiltTheCameraAndTheSelectorTargetsTaggedObjects()
+    {
+        var camGo = new GameObject("Main Camera") { tag = "MainCamera" };
+        camGo.AddComponent<Camera>();
+        camGo.transform.position = new Vector3(0, 0, -10);
+        var demo = new GameObject("Demo").AddComponent<DemoScene>();
+        demo.btn45 = new GameObject("Btn45").AddComponent<Button>();
+        demo.btn90 = new GameObject("Btn90").AddComponent<Button>();
+        Frames(1);
+        demo.btn45.OnPointerClick(null);
+        Assert.Equal(45f, camGo.transform.localEulerAngles.x, 1);
+        demo.btn90.OnPointerClick(null);
+        Assert.Equal(90f, camGo.transform.localEulerAngles.x, 1);
+
+        // A click on a tagged object makes the camera follow it; a click on another lets go.
+        var selector = camGo.AddComponent<TargetSelector>();
+        selector.targetsTag = "Target";
+        var target = new GameObject("Target") { tag = "Target" };
+        target.AddComponent<BoxCollider>();
+        var wall = new GameObject("Wall");
+        wall.AddComponent<BoxCollider>();
+        wall.transform.position = new Vector3(5, 0, 0);
+        Frames(1);
+        Click(Vector3.zero);
+        Assert.Same(target.transform, camGo.GetComponent<RTS_Cam.RTS_Camera>().targetFollow);
+        Click(new Vector3(5, 0, 0));
+        Assert.Null(camGo.GetComponent<RTS_Cam.RTS_Camera>().targetFollow);
+    }
+
+    private static void Click(Vector3 position)
+    {
+        Input.SetMousePosition(position);
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        Frames(1);
+    }
 }
