@@ -149,16 +149,18 @@ public class CharacterTests : GameTest
         var panel = UI.OpenUnique(PanelEnum.SelectCharacterInfo, (Action<List<string>>)(list => picked = new List<string>(list)), 1);
         var selectable = panel.Container["SelectableScrollRect"]["ChrInfoList"].ItemList;
         var selected = panel.Container["SelectedScrollRect"]["ChrInfoList"].ItemList;
-        Assert.Equal(2, selectable.Count);
-        panel.Container[selectable.GetItem(0)]["SelectBtn"].Button.OnPointerClick(null);
-        panel.Container[selectable.GetItem(0)]["SelectBtn"].Button.OnPointerClick(null);
-        panel.Container[selectable.GetItem(1)]["SelectBtn"].Button.OnPointerClick(null);
+        var infos = Chrs.GetAllChrInfoList();
+        Assert.Equal(infos.Count, selectable.Count);
+        int hero = infos.FindIndex(info => info.ID == "hero"), other = hero == 0 ? 1 : 0;
+        panel.Container[selectable.GetItem(other)]["SelectBtn"].Button.OnPointerClick(null);
+        panel.Container[selectable.GetItem(other)]["SelectBtn"].Button.OnPointerClick(null);
+        panel.Container[selectable.GetItem(hero)]["SelectBtn"].Button.OnPointerClick(null);
         Assert.Equal(1, selected.Count);
         panel.Container[selected.GetItem(0)]["DeleteBtn"].Button.OnPointerClick(null);
         Assert.Equal(0, selected.Count);
         panel.Container["OKBtn"].Button.OnPointerClick(null);
         Assert.True(panel.isOpen);
-        panel.Container[selectable.GetItem(1)]["SelectBtn"].Button.OnPointerClick(null);
+        panel.Container[selectable.GetItem(hero)]["SelectBtn"].Button.OnPointerClick(null);
         panel.Container["OKBtn"].Button.OnPointerClick(null);
         Assert.Equal(new List<string> { "hero" }, picked);
     }
