@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics types (Unity engine): colliders hold values, raycasts hit nothing, layers are named numbers.
+// Stand-in for Unity's physics types (Unity engine): colliders hold values, a raycast meets the nearest BoxCollider (axis-aligned), layers are named numbers.
 using System.Collections.Generic;
 
 namespace UnityEngine
