@@ -17,6 +17,42 @@ public class SchoolModel : ModelBase<SchoolModel>
         EventDispatcher.AddListener<int>("SaveGame", Save);
         EventDispatcher.AddListener("LoadGameData", LoadGameData);
         EventDispatcher.AddListener<int>("LoadUserData", LoadUserData);
+        EventDispatcher.AddListener("Time.OnQuarterChanged", OnQuarterChanged);
+    }
+
+    /// <summary>
+    /// Once NextEventTime has come: with EventProbability a school event, drawn by weight, runs its
+    /// trigger; the next check is EventUpdateIntervalMin..Max quarters on.
+    /// </summary>
+    private void OnQuarterChanged()
+    {
+        int now = TimeModel.Instance.TotalQuarters;
+        if (mUserData == null || now < mUserData.NextEventTime)
+        {
+            return;
+        }
+        mUserData.NextEventTime = now + UnityEngine.Random.Range(mGameData.EventUpdateIntervalMin, mGameData.EventUpdateIntervalMax);
+        int total = 0;
+        foreach (var schoolEvent in mGameData.SchoolEventList)
+        {
+            total += schoolEvent.Weight;
+        }
+        if (total <= 0 || UnityEngine.Random.value >= mGameData.EventProbability)
+        {
+            return;
+        }
+        int roll = UnityEngine.Random.Range(0, total);
+        foreach (var schoolEvent in mGameData.SchoolEventList)
+        {
+            roll -= schoolEvent.Weight;
+            if (roll < 0)
+            {
+                Context context = ContextModel.Instance.GetContext();
+                TriggerModel.Instance.ExecuteIgnoreEvent(schoolEvent.TriggerID, false, context);
+                ContextModel.Instance.Recycle(context);
+                return;
+            }
+        }
     }
 
     public void LoadGameData()

@@ -83,6 +83,25 @@ public class EditorHubTests : GameTest
     }
 
     [Fact]
+    public void SchoolEventRowRunsAnEventOnTheNextQuarter()
+    {
+        NewGame();
+        SchoolModel.Instance.mGameData.EventProbability = 1;
+        Frames(15, 1f);
+        int asked = TriggerModel.Instance.GetVariableValue(4);
+        int next = SchoolModel.Instance.mUserData.NextEventTime;
+        Assert.True(next > TimeModel.Instance.TotalQuarters);
+        Frames(15, 1f);
+        Assert.Equal(asked, TriggerModel.Instance.GetVariableValue(4));
+
+        // The shipped event (the Pray trigger) counts one more lesson; the next check is set ahead.
+        ClickRow("TriggerSchoolEvent");
+        Frames(15, 1f);
+        Assert.Equal(asked + 1, TriggerModel.Instance.GetVariableValue(4));
+        Assert.True(SchoolModel.Instance.mUserData.NextEventTime > TimeModel.Instance.TotalQuarters);
+    }
+
+    [Fact]
     public void AsyncSceneLoadCallsBackOnceAndANewerLoadCancelsTheOlder()
     {
         StartGame();
