@@ -79,6 +79,7 @@ public class AllianceTests : GameTest
         Assert.Contains(id, MapModel.Instance.GetRegionInfo("0", "0").EntityIDList);
         model.WinChallenge();
         Assert.Equal(20, school.GetPrestige());
+        Assert.Contains(MapModel.Instance.GetRegionInfo("0", "0").EntityIDList, e => MapEntityModel.Instance.GetEntityData(e).InfoID == "rice");
         Assert.Null(MapEntityModel.Instance.GetEntityData(id));
 
         Quarters(data.NextQuestTime - TimeModel.Instance.TotalQuarters);
@@ -152,6 +153,19 @@ public class AllianceTests : GameTest
         var relation = SchoolModel.Instance.mUserData.RelationMap[1];
         Assert.Equal(10, relation.RelationValue);
         Assert.Equal(AllianceRelationLevel.Neutral, relation.Level);
+
+        // An alliance far above the school's prestige takes a gift, once confirmed, as worth 1.
+        SchoolModel.Instance.ChangePrestige(-100);
+        panel = UIManager.Instance.OpenUnique(PanelEnum.AllianceGiftGiving, AllianceModel.Instance.GetAllianceData(1), (Action)(() => { }));
+        Click(panel.Container[panel.Container["ItemList"].ItemList.GetItem(0)], "IncreaseBtn");
+        Click(panel.Container, "ConfirmBtn");
+        Frames(10);
+        var prompt = UIManager.Instance.GetUniquePanel(PanelEnum.Prompt);
+        Assert.Equal("确定赠送以提升声望？", prompt.Container["Content"].TextMeshProUGUI.text);
+        Click(prompt.Container, "ConfirmBtn");
+        Frames(10);
+        Assert.Equal(0, ItemModel.Instance.GetInventoryItemAmount("rice"));
+        Assert.Equal(11, SchoolModel.Instance.mUserData.RelationMap[1].RelationValue);
     }
 
     [Fact]
