@@ -732,7 +732,7 @@ public class PanelTechEditor : PanelBase
         TechResearchInfo curSelectResearch = TechnologyModel.Instance.CurSelectResearch;
 
         LanguageData languageData = curSelectResearch.GetLanguageData();
-        foreach (TechGameFlagEffect flagItem in curSelectResearch.FlagList)
+        foreach (TechGameFlagEffect flagItem in curSelectResearch.FlagList.ToArray())
         {
 
             string itemId = flagItem.ItemId;

@@ -55,4 +55,50 @@ public class TechTests : GameTest
         ItemModel.Instance.AddMoney(5 - ItemModel.Instance.GetMoney());
         Assert.False(Tech.CanResearch("Farming"));
     }
+
+    private static TransformContainer Row(PanelBase editor, string name)
+    {
+        var list = editor.Container["ResearchItemList"].ItemList;
+        for (int i = 0; i < list.Count; i++)
+        {
+            var row = editor.Container[list.GetItem(i)];
+            if (row["TechName"].Text.text == name)
+            {
+                return row;
+            }
+        }
+        return null;
+    }
+
+    [Fact]
+    public void TechEditorLinksPrerequisitesRefusesARingDropsUnknownFlagsAndSaves()
+    {
+        StartGame();
+        ((PanelEditorMain)UIManager.Instance.OpenUnique(PanelEnum.EditorMain)).OnTechTreeEditorClick();
+        var editor = UIManager.Instance.GetUniquePanel(PanelEnum.TechEditor);
+        var herbs = Tech.AddNewResearch("Herbs");
+        Tech.SelectResearch(herbs);
+        herbs.FlagList.Add(new TechGameFlagEffect { ItemId = "gone" });
+        Tech.AddNewFlagIntoResearch("farm_irrigation");
+        editor.Container["RevertBtn"].Button.OnPointerClick(null);
+        Assert.Equal(new[] { "farm_irrigation" }, herbs.FlagList.ConvertAll(f => f.ItemId));
+        Assert.Equal(1, editor.Container["TechFlagList"].ItemList.Count);
+
+        // Herbs needs Mining, which needs Farming: Farming needing Herbs would close a ring.
+        Row(editor, "采矿")["PreditionToggle"].Toggle.isOn = true;
+        Assert.Equal(new[] { "Mining" }, herbs.PreconditionList);
+        Row(editor, "农耕").GetComponent<TransformContainer.PointerListener>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        Assert.Same(Tech.GetResearchInfoById("Farming"), Tech.CurSelectResearch);
+        var herbsToggle = Row(editor, "名称Herbs")["PreditionToggle"].Toggle;
+        herbsToggle.isOn = true;
+        Assert.False(herbsToggle.isOn);
+        Assert.Empty(Tech.GetResearchInfoById("Farming").PreconditionList);
+
+        editor.Container["SaveBtn"].Button.OnPointerClick(null);
+        Tech.mResearchInfoMap.Clear();
+        Tech.LoadGameData();
+        Assert.Contains("Herbs", Tech.mGameData.TreeInfo.ResearchInfoList);
+        Assert.Equal(new[] { "Mining" }, Tech.GetResearchInfoById("Herbs").PreconditionList);
+        Assert.Equal("名称Herbs", Tech.GetResearchInfoById("Herbs").GetName());
+    }
 }
