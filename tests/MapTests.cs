@@ -195,6 +195,20 @@ public class MapTests : GameTest
     }
 
     [Fact]
+    public void CompetingWithTheIdleManStartsACompeteBattleOfThePickedCharacter()
+    {
+        NewGame();
+        Interact("Wanderer_0", "切磋");
+        var select = (PanelSelectCharacter)UIManager.Instance.GetUniquePanel(PanelEnum.SelectCharacter);
+        select.OnChrSelected(0, true);
+        select.OnOKBtnClick();
+        var message = UIManager.Instance.GetUniquePanel(PanelEnum.MapEnemyMessage);
+        message.Container["BattleBtn"].Button.OnPointerClick(null);
+        Assert.Equal(BattleType.Compete, BattleManager.Instance.BattleType);
+        Assert.NotNull(BattleManager.Instance.GetEntityByChrID(Entity("Wanderer_0").TargetID));
+    }
+
+    [Fact]
     public void RandomQuestIsGeneratedAndTalkingToItsEntityFinishesIt()
     {
         NewGame();
