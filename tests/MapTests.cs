@@ -151,6 +151,24 @@ public class MapTests : GameTest
     }
 
     [Fact]
+    public void ChestTakesWhatIsPutInAndInvestigatingListsIt()
+    {
+        NewGame();
+        ItemModel.Instance.CreateItemInBackpack("rice", 2);
+        MapModel.Instance.MoveTo("1", "10", true);
+        Interact("Chest_0", "放入");
+        var put = (PanelSelectBackpack)UIManager.Instance.GetUniquePanel(PanelEnum.SelectBackpack);
+        put.mItemList.GetItem(0).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+        put.mInput.text = "2";
+        put.Container["ConfirmBtn"].Button.OnPointerClick(null);
+        var chest = (EnvironmentEntity)Entity("Chest_0");
+        Assert.Equal(2, ItemModel.Instance.GetItemDataByID(chest.BackPackList[0]).Amount);
+
+        Interact("Chest_0", "查看");
+        Assert.Contains(mMessages, m => m.Contains(ItemModel.Instance.GetItemNameWithUnitByDataID(chest.BackPackList[0], 2)));
+    }
+
+    [Fact]
     public void StealingFromAFaintedGuardEitherTakesTheItemOrIsCaught()
     {
         NewGame();
