@@ -40,12 +40,12 @@ public class ScenesManager : SingletonMonoBehaviour<ScenesManager>
         // Single mode unloads every current scene.
         yield return SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Single);
         Debug.Log("[ScenesManager]" + sceneName + "-->Loaded");
+        // Cleared before the callback, so a load started from inside OnLoaded can be stopped by a
+        // later call.
+        m_loadCoroutine = null;
         if (OnLoaded != null)
         {
             OnLoaded();
         }
-        // Cleared only after the callback, so a load started from inside OnLoaded is then
-        // forgotten and cannot be stopped by a later call.
-        m_loadCoroutine = null;
     }
 }

@@ -113,6 +113,15 @@ public class EditorHubTests : GameTest
         Assert.Equal(1, second);
         Assert.Equal("City", SceneManager.GetActiveScene().name);
 
+        // A load started from a callback is cancelled by a newer one too.
+        int third = 0;
+        ScenesManager.Instance.LoadSceneAsync("Battle", () => ScenesManager.Instance.LoadSceneAsync("City", () => third++));
+        Frames(1);
+        ScenesManager.Instance.LoadSceneAsync("Map", () => second++);
+        Frames(3);
+        Assert.Equal(0, third);
+        Assert.Equal(2, second);
+
         ScenesManager.Instance.LoadScene("Main");
         Frames(1);
         Assert.Equal("Main", SceneManager.GetActiveScene().name);
