@@ -18,6 +18,7 @@ public class AllianceModel : ModelBase<AllianceModel>
 		EventDispatcher.AddListener("LoadGameData", LoadGameData);
 		EventDispatcher.AddListener<int>("LoadUserData", LoadUserData);
 		EventDispatcher.AddListener<int>("SaveGame", Save);
+		EventDispatcher.AddListener("Time.OnQuarterChanged", OnQuarterChanged);
 	}
 
 	public void LoadGameData()
@@ -45,6 +46,7 @@ public class AllianceModel : ModelBase<AllianceModel>
 					ID = info.ID,
 					RelationMap = new Dictionary<int, AllianceRelationLevel>(info.RelationMap),
 					DemandItemInfoID = mGameData.RandomItemList.Count > 0 ? mGameData.RandomItemList[0].InfoID : null,
+					NextDemandRefreshTime = SingletonMonoBehaviour<TimeModel>.Instance.TotalQuarters + mGameData.DemandUpdateInterval,
 					RandomEntityIDList = new List<string>()
 				};
 			}
@@ -54,6 +56,23 @@ public class AllianceModel : ModelBase<AllianceModel>
 	public void Save(int index)
 	{
 		Singleton<DataManager>.Instance.Save(mName, mUserData, DataType.User, index);
+	}
+
+	/// <summary>
+	/// Each alliance's demand turns to another item of the list every DemandUpdateInterval quarters.
+	/// </summary>
+	private void OnQuarterChanged()
+	{
+		int now = SingletonMonoBehaviour<TimeModel>.Instance.TotalQuarters;
+		foreach (var data in mUserData.AllianceDataMap.Values)
+		{
+			if (now >= data.NextDemandRefreshTime && mGameData.RandomItemList.Count > 0)
+			{
+				data.NextDemandRefreshTime = now + mGameData.DemandUpdateInterval;
+				data.DemandItemInfoID = mGameData.RandomItemList.GetRandomValue().InfoID;
+				EventDispatcher.Broadcast("Alliance.UpdateDemand", data.ID);
+			}
+		}
 	}
 
 	public AllianceInfo GetAllianceInfo(int allianceID)

@@ -166,6 +166,12 @@ public class AllianceTests : GameTest
         Frames(10);
         Assert.Equal(0, ItemModel.Instance.GetInventoryItemAmount("rice"));
         Assert.Equal(11, SchoolModel.Instance.mUserData.RelationMap[1].RelationValue);
+
+        // The demand changes in its time, and an open gift screen says so.
+        UIManager.Instance.OpenUnique(PanelEnum.AllianceGiftGiving, AllianceModel.Instance.GetAllianceData(1), (Action)(() => { }));
+        Quarters(AllianceModel.Instance.GetAllianceData(1).NextDemandRefreshTime - TimeModel.Instance.TotalQuarters);
+        Frames(10);
+        Assert.Equal("对方的需求已经变了，是否继续赠送？", prompt.Container["Content"].TextMeshProUGUI.text);
     }
 
     [Fact]
