@@ -132,6 +132,15 @@ public class MapTests : GameTest
         special.Button.OnPointerClick(null);
         Assert.Equal(1, TriggerModel.Instance.GetVariableValue(4));
 
+        // Asking the idle man something he does not know gets a stock answer.
+        int said = mMessages.Count;
+        Interact("Wanderer_0", "打听");
+        var say = UIManager.Instance.GetUniquePanel(PanelEnum.Say);
+        say.Container["ContentInputField"].InputField.text = "少林寺";
+        say.Container["OKBtn"].Button.OnPointerClick(null);
+        Assert.Equal(said + 2, mMessages.Count);
+        Assert.Contains("少林寺", mMessages[said]);
+
         // A gift of money pleases the idle man: 20 gives 2 favour.
         ItemModel.Instance.AddMoney(100 - ItemModel.Instance.GetMoney());
         var wanderer = Entity("Wanderer_0").GetTarget<Character>();
@@ -308,6 +317,13 @@ public class MapTests : GameTest
         editor.Container["SaveBtn"].Button.OnPointerClick(null);
         QuestModel.Instance.LoadGameData();
         Assert.Equal(3, QuestModel.Instance.GetQuestInfo("Q1").QuestStages.Count);
+
+        var randomEditor = UIManager.Instance.OpenUnique(PanelEnum.EditorRandomQuest);
+        randomEditor.Container["AddStageItemBtn"].Button.OnPointerClick(null);
+        Assert.Equal(2, randomEditor.Container["StageItemList"].ItemList.Count);
+        randomEditor.Container["SaveBtn"].Button.OnPointerClick(null);
+        randomEditor.Container["RevertBtn"].Button.OnPointerClick(null);
+        Assert.Equal(0, RandomQuestModel.Instance.GetQuestInfo("Visit").QuestStages[1].PreStage);
 
         RandomQuestModel.Instance.GenerateQuestData();
         var ask = UIManager.Instance.OpenUnique(PanelEnum.AskRandomQuest, Entity("Wanderer_0"));
