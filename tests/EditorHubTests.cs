@@ -22,8 +22,12 @@ public class EditorHubTests : GameTest
     // Opens the debug panel and clicks the row with the label: the row closes the panel.
     private static void ClickRow(string label)
     {
-        var panel = UI.OpenUnique(PanelEnum.Debug);
-        var rows = panel.Container["OperationItemList"].ItemList;
+        ClickRow(UI.OpenUnique(PanelEnum.Debug), "OperationItemList", label);
+    }
+
+    private static void ClickRow(PanelBase panel, string list, string label)
+    {
+        var rows = panel.Container[list].ItemList;
         for (int i = 0; i < rows.Count; i++)
         {
             if (rows.GetItem(i).Find("Text").GetComponent<Text>().text == label)
@@ -62,6 +66,12 @@ public class EditorHubTests : GameTest
         {
             Assert.Equal(kvp.Key == moneyID ? 1000000 : kvp.Value.MaxStack, kvp.Key == moneyID ? ItemModel.Instance.GetMoney() : ItemModel.Instance.GetInventoryItemAmount(kvp.Key));
         }
+
+        // An item picked from the list, in the amount entered.
+        ClickRow("添加仓库物品");
+        ClickRow(UI.GetUniquePanel(PanelEnum.SelectItemInfo), "ItemInfoList", ItemModel.Instance.GetItemInfoByID("rice").GetName());
+        Enter(PanelEnum.EditorInteger, 5);
+        Assert.Equal(ItemModel.Instance.GetItemInfoByID("rice").MaxStack + 5, ItemModel.Instance.GetInventoryItemAmount("rice"));
 
         // Each weapon slot gets its own skill: the staff slot the staff skill levelled with the rest.
         ClickRow("全角色武功");
