@@ -34,7 +34,7 @@ public class UITests : GameTest
             rows.GetItem(i).GetComponent<Button>().OnPointerClick(null);
         }
         foreach (var e in new[] { PanelEnum.EditorLocalization, PanelEnum.EditorMartialSkill, PanelEnum.EditorProjectile,
-            PanelEnum.MapEditor, PanelEnum.EnvironmentObjEditor, PanelEnum.EditorQuest, PanelEnum.EditorRandomQuest })
+            PanelEnum.MapEditor, PanelEnum.EnvironmentObjEditor, PanelEnum.EditorQuest, PanelEnum.EditorRandomQuest, PanelEnum.TechEditor })
         {
             Assert.True(UI.GetUniquePanel(e).isOpen, e.ToString());
         }
