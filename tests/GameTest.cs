@@ -52,6 +52,10 @@ public abstract class GameTest : IDisposable
         StandIn.Reset();
         var map = typeof(CF.Events.EventDispatcher).GetField("mEventMap", BindingFlags.NonPublic | BindingFlags.Static);
         ((System.Collections.IDictionary)map.GetValue(null)).Clear();
+        // A prompt left open keeps its static queue and hot-key locks: a new game starts without them.
+        object prompts = typeof(PanelPrompt).GetField("mDataQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        prompts.GetType().GetMethod("Clear").Invoke(prompts, null);
+        GameTempValue.EscKeyLock = GameTempValue.GameSpeedHotKeyLock = GameTempValue.MapMoveHotKeyLock = 0;
     }
 
     private static string FindAssets()
