@@ -93,7 +93,14 @@ public class MapTests : GameTest
         EventDispatcher.Broadcast("Time.OnQuarterChanged");
         Assert.Equal(EntityState.Normal, Entity("Wanderer_0").State);
 
+        // Three rice lie in the market: two are picked, then the last one.
         MapModel.Instance.MoveTo("0", "1", true);
+        Interact("Rice_0", "拾取");
+        var pick = UIManager.Instance.GetUniquePanel(PanelEnum.PickItem);
+        pick.Container["AmountInputField"].InputField.text = "2";
+        pick.Container["OKBtn"].Button.OnPointerClick(null);
+        Assert.Equal(1, Entity("Rice_0").GetTarget<ItemData>().Amount);
+        Assert.Equal(2, ItemModel.Instance.GetItemDataByID(ItemModel.Instance.mUserData.BackpackDict[ItemModel.Instance.GetItemInfoByID("rice").Type][0]).Amount);
         Interact("Rice_0", "拾取");
         Assert.Null(Entity("Rice_0"));
         Assert.DoesNotContain("Rice_0", MapModel.Instance.GetRegionInfo("0", "1").EntityIDList);
