@@ -40,8 +40,8 @@ public class EditorHubTests : GameTest
         Assert.Fail(label);
     }
 
-    // Types the value into the open integer/time editor and confirms.
-    private static void Enter(PanelEnum editor, int value)
+    // Types the value into the open integer/time/string editor and confirms.
+    private static void Enter(PanelEnum editor, object value)
     {
         var panel = UI.GetUniquePanel(editor);
         Assert.True(panel.isOpen, editor.ToString());
@@ -90,6 +90,17 @@ public class EditorHubTests : GameTest
         Frames(1);
         var date = TimeModel.Instance.mUserData.GameDateTime;
         Assert.Equal(new[] { 1, 2, 3, 12, 5 }, new[] { date.Years, date.Months, date.Days, date.Hours, date.Quarters });
+    }
+
+    [Fact]
+    public void StringEditorHandsTheTypedTextToTheEditorThatAsked()
+    {
+        NewGame();
+        var editor = (PanelEditorQuest)UI.OpenUnique(PanelEnum.EditorQuest);
+        editor.OnNewBtn();
+        Enter(PanelEnum.EditorString, "Q9");
+        Assert.NotNull(QuestModel.Instance.GetQuestInfo("Q9"));
+        Assert.False(UI.GetUniquePanel(PanelEnum.EditorString).isOpen);
     }
 
     [Fact]
