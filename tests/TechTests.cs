@@ -76,8 +76,12 @@ public class TechTests : GameTest
         StartGame();
         ((PanelEditorMain)UIManager.Instance.OpenUnique(PanelEnum.EditorMain)).OnTechTreeEditorClick();
         var editor = UIManager.Instance.GetUniquePanel(PanelEnum.TechEditor);
-        var herbs = Tech.AddNewResearch("Herbs");
-        Tech.SelectResearch(herbs);
+        editor.Container["NewTechBtn"].Button.OnPointerClick(null);
+        var id = UIManager.Instance.GetUniquePanel(PanelEnum.EditorString);
+        id.Container["ValueInputField"].InputField.text = "Herbs";
+        id.Container["OKBtn"].Button.OnPointerClick(null);
+        var herbs = Tech.CurSelectResearch;
+        Assert.Equal("Herbs", herbs.ID);
         herbs.FlagList.Add(new TechGameFlagEffect { ItemId = "gone" });
         Tech.AddNewFlagIntoResearch("farm_irrigation");
         editor.Container["RevertBtn"].Button.OnPointerClick(null);
