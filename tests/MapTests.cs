@@ -260,6 +260,25 @@ public class MapTests : GameTest
     }
 
     [Fact]
+    public void ASavedGameBringsBackThePlayerAndEachEntityAsItsKind()
+    {
+        NewGame();
+        MapModel.Instance.MoveTo("1", "10", true);
+        Entity("Chest_0").Switch();
+        int swordID = ((CharacterEntity)Entity("Guard_0")).BackPackList[0];
+        EventDispatcher.Broadcast("SaveGame", 1);
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        Assert.True(MapModel.Instance.IsPlayerPosition("0", "0"));
+
+        EventDispatcher.Broadcast("LoadUserData", 1);
+        Assert.True(MapModel.Instance.IsPlayerPosition("1", "10"));
+        Assert.True(Entity("Chest_0").GetTarget<EnvironmentObjData>().IsOn);
+        Assert.Equal(swordID, ((CharacterEntity)Entity("Guard_0")).BackPackList[0]);
+        Assert.IsType<ItemEntity>(Entity("Rice_0"));
+        Assert.Contains("Chest_0", MapModel.Instance.GetRegionInfo("1", "10").EntityIDList);
+    }
+
+    [Fact]
     public void MapEditorAddsRenamesAndSavesARegionThatAReloadShows()
     {
         StartGame();
