@@ -281,6 +281,21 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
+    public void PrestigeRaisesTheSchoolLevelAndNeverFallsBelowZero()
+    {
+        NewSchool(0);
+        var records = new List<string>();
+        EventDispatcher.AddListener<string, string, string>("Record.AddRecord", (c, t, m) => records.Add(m));
+        Assert.Equal(1, SchoolModel.Instance.GetSchoolLevel());
+        SchoolModel.Instance.ChangePrestige(150, true);
+        Assert.Equal(2, SchoolModel.Instance.GetSchoolLevel());
+        Assert.Equal("门派声望变化150", Assert.Single(records));
+        SchoolModel.Instance.ChangePrestige(-500);
+        Assert.Equal(0, SchoolModel.Instance.GetPrestige());
+        Assert.Single(records);
+    }
+
+    [Fact]
     public void RecipeDetailShowsOwnedAgainstNeeded()
     {
         NewSchool(0);
