@@ -92,6 +92,10 @@ public class MapTests : GameTest
         info.TimeTableList[0].Duration = int.MaxValue / 2;
         EventDispatcher.Broadcast("Time.OnQuarterChanged");
         Assert.Equal(EntityState.Normal, Entity("Wanderer_0").State);
+        // The wanderer is reset each day: a faint is over by the next day.
+        Entity("Wanderer_0").State = EntityState.Comatose;
+        EventDispatcher.Broadcast("Time.OnDayChanged");
+        Assert.Equal(EntityState.Normal, Entity("Wanderer_0").State);
 
         // Three rice lie in the market: two are picked, then the last one.
         MapModel.Instance.MoveTo("0", "1", true);
