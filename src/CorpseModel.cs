@@ -37,12 +37,25 @@ public class CorpseModel : ModelBase<CorpseModel>
     }
 
     /// <summary>
-    /// Takes the head; a corpse has one.
+    /// Takes the head: it lies beside the corpse as an item that knows whose it was (a bounty
+    /// asks for it). A corpse has one.
     /// </summary>
     public void Decapitate(CorpseData corpse, string locationID, string regionID)
     {
-        if (!corpse.Decapitated && MapModel.Instance.IsPlayerPosition(locationID, regionID))
-            EventDispatcher.Broadcast(EventString.Map_AddMessage, "", corpse.ChrName + "的首级被取下。");
+        if (corpse.Decapitated)
+            return;
         corpse.Decapitated = true;
+        string headInfoID = MapEntityModel.Instance.mGameData.headInfoID;
+        using (ListPool<ItemData>.Block(out var itemList))
+        using (ListPool<MapEntityData>.Block(out var entityList))
+        {
+            ItemModel.Instance.GenerateItemDataFromInfo(headInfoID, itemList, 1);
+            var head = itemList[0];
+            head.SelfMadeData = new SelfMadeData { Type = SelfMadeType.Head, CustomName = corpse.ChrName + "的首级", PartOfChrID = corpse.ChrID };
+            MapEntityModel.Instance.CreateEntityData(headInfoID, 1, entityList, head.ID);
+            MapModel.Instance.MoveEntity(locationID, regionID, entityList[0]);
+        }
+        if (MapModel.Instance.IsPlayerPosition(locationID, regionID))
+            EventDispatcher.Broadcast(EventString.Map_AddMessage, "", corpse.ChrName + "的首级被取下。");
     }
 }

@@ -4,6 +4,10 @@ using UnityEngine;
 public class MapEntityGameData
 {
 	public string corpseInfoID;
+	/// <summary>
+	/// The item (and its map entity info) that decapitating a corpse leaves.
+	/// </summary>
+	public string headInfoID;
 
 	public MapEntityGameData()
 	{

@@ -118,6 +118,8 @@ public class MapTests : GameTest
         MapModel.Instance.InteractingEntity = Entity(corpseID);
         MapInteractionModel.Instance.GeneralInteraction((int)GeneralInteractionType.Decapitate);
         Assert.True(Entity(corpseID).GetTarget<CorpseData>().Decapitated);
+        var headID = MapModel.Instance.GetRegionInfo("0", "1").EntityIDList.Find(id => Entity(id).InfoID == "head");
+        Assert.Equal(SelfMadeType.Head, Entity(headID).GetTarget<ItemData>().SelfMadeData.Type);
     }
 
     [Fact]
