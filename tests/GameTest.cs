@@ -50,6 +50,8 @@ public abstract class GameTest : IDisposable
     private static void Clear()
     {
         StandIn.Reset();
+        // Every test plays with the same random numbers, whatever ran before it.
+        UnityEngine.Random.InitState(1);
         var map = typeof(CF.Events.EventDispatcher).GetField("mEventMap", BindingFlags.NonPublic | BindingFlags.Static);
         ((System.Collections.IDictionary)map.GetValue(null)).Clear();
         // A prompt left open keeps its static queue and hot-key locks: a new game starts without them.
