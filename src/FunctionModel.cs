@@ -429,6 +429,27 @@ public class FunctionModel : ModelBase<FunctionModel>
     }
     #endregion
 
+    #region 剧情
+    private FunctionReturnData SetQuestStage(CustomFunction f, Context c)
+    {
+        QuestModel.Instance.SetQuestStage((string)Object(f, 0, c), Int(f, 1, c));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// Sets the stage of the random quest whose trigger runs.
+    /// </summary>
+    private FunctionReturnData SetRandomQuestStage(CustomFunction f, Context c)
+    {
+        var questData = c.GetObjectArg<RandomQuestData>(ContextArgType.TriggerRandomQuest);
+        if (questData != null)
+        {
+            RandomQuestModel.Instance.SetQuestStage(questData, Int(f, 0, c));
+        }
+        return GetReturnData();
+    }
+    #endregion
+
     #region 上下文
     private FunctionReturnData ClickedDialogButtonIndex(CustomFunction f, Context c) { return ReturnInt(c.GetIntArg(ContextArgType.ClickedButtonIndex)); }
     private FunctionReturnData TriggerCharacterEntity(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<MapEntityData>(ContextArgType.TriggerMapEntity)); }

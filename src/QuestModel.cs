@@ -75,6 +75,47 @@ public class QuestModel : ModelBase<QuestModel>
         return info;
     }
 
+    /// <summary>
+    /// Moves a quest to a stage (taking it if it isn't taken; -1 drops it): the stage's messages
+    /// show on the map, its prestige is paid, and the quest's triggers for that stage run.
+    /// </summary>
+    public void SetQuestStage(string questID, int stage)
+    {
+        var info = GetQuestInfo(questID);
+        if (info == null)
+            return;
+        if (stage < 0)
+        {
+            mUserData.QuestDataMap.Remove(questID);
+            mUserData.AcceptedQuestList.Remove(questID);
+        }
+        else
+        {
+            if (!mUserData.QuestDataMap.TryGetValue(questID, out var data))
+            {
+                mUserData.QuestDataMap[questID] = data = new QuestData { ID = questID };
+                mUserData.AcceptedQuestList.Add(questID);
+            }
+            data.Stage = stage;
+            if (stage < info.QuestStages.Count)
+            {
+                var questStage = info.QuestStages[stage];
+                if (questStage.MessageList != null)
+                {
+                    foreach (var message in questStage.MessageList)
+                        EventDispatcher.Broadcast(EventString.Map_AddMessage, "", MapEntityModel.Instance.GetEntityInfo(message.EntityInfoID)?.GetName() + ": " + info.GetStageLanguageData(stage)?.GetText(message.TextID));
+                }
+                if (questStage.GainPrestige != 0)
+                    SchoolModel.Instance.ChangePrestige(questStage.GainPrestige);
+            }
+        }
+        Context context = ContextModel.Instance.GetContext();
+        context.SetObjectArg(ContextArgType.TriggerQuest, questID);
+        context.SetIntArg(ContextArgType.TriggerQuestStage, stage);
+        TriggerModel.Instance.TriggerEvent(CustomFunctionType.QuestEvent, context);
+        ContextModel.Instance.Recycle(context);
+    }
+
     public Dictionary<string, QuestInfo> GetAllQuestInfoMap()
     {
         return mQuestInfoMap;

@@ -250,6 +250,7 @@ public class RandomQuestModel : ModelBase<RandomQuestModel>
         {
             Context context = ContextModel.Instance.GetContext();
             context.SetObjectArg(ContextArgType.TriggerMapEntity, entityData);
+            context.SetObjectArg(ContextArgType.TriggerRandomQuest, questData);
             TriggerModel.Instance.ExecuteIgnoreEvent(info.TriggerList[stage.FinishTriggerIdx].TriggerID, false, context);
             ContextModel.Instance.Recycle(context);
         }
@@ -260,6 +261,17 @@ public class RandomQuestModel : ModelBase<RandomQuestModel>
             RemoveQuest(questData);
         else
             questData.Stage = next;
+    }
+
+    /// <summary>
+    /// Moves a quest to a stage; -1 ends it.
+    /// </summary>
+    public void SetQuestStage(RandomQuestData questData, int stage)
+    {
+        if (stage < 0)
+            RemoveQuest(questData);
+        else
+            questData.Stage = stage;
     }
 
     private void RemoveQuest(RandomQuestData questData)
