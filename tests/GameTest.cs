@@ -32,6 +32,22 @@ public abstract class GameTest : IDisposable
         Frames(frames);
     }
 
+    /// <summary>
+    /// Starts a new game as the player does: the title's Start, the names on the new-school
+    /// screen, OK, a frame. Returns the leader.
+    /// </summary>
+    protected static Character NewGame(string school = "青云门", string leader = "张三")
+    {
+        StartGame();
+        UIManager.Instance.GetUniquePanel(PanelEnum.Login).Container["StartBtn"].Button.OnPointerClick(null);
+        var panel = UIManager.Instance.GetUniquePanel(PanelEnum.CreateSchool);
+        panel.Container["SchoolNameInputField"].InputField.text = school;
+        panel.Container["LeaderNameInputField"].InputField.text = leader;
+        panel.Container["OKBtn"].Button.OnPointerClick(null);
+        Frames(1);
+        return CharacterModel.Instance.GetLeader();
+    }
+
     protected static void Frames(int count, float deltaTime = 1f / 30)
     {
         for (int i = 0; i < count; i++)

@@ -51,6 +51,42 @@ public class StartTests : GameTest
         Assert.Equal(new[] { "1a" }, heard);
     }
 
+    [Fact]
+    public void StartOnTheTitleMakesANewSchoolFreshEvenWhenASaveExists()
+    {
+        var steps = new List<string>();
+        EventDispatcher.AddListener("NewGameStepOne", () => steps.Add("one"));
+        EventDispatcher.AddListener("NewGameStepTwo", () => steps.Add("two"));
+
+        var leader = NewGame("青云门", "张三");
+
+        Assert.Equal(new[] { "one", "two" }, steps);
+        Assert.Equal("hero", leader.InfoID);
+        Assert.Equal("张三", leader.GetName());
+        Assert.Equal("张", SchoolModel.Instance.mUserData.LeaderSurname);
+        Assert.Equal(new List<int> { leader.ID }, CharacterModel.Instance.mUserData.PlayerChrIDList);
+        // The map's new-game step put the leader in the party.
+        Assert.Contains(leader.ID, MapModel.Instance.GetPlayerChrIDList());
+        Assert.False(UIManager.Instance.GetUniquePanel(PanelEnum.Login).isOpen);
+
+        // Saved in a new slot, the row names the school and its leader.
+        var archieve = UIManager.Instance.OpenUnique(PanelEnum.Archieve, ArchieveType.Save);
+        archieve.Container["NewBtn"].Button.OnPointerClick(null);
+        archieve = UIManager.Instance.OpenUnique(PanelEnum.Archieve, ArchieveType.Load);
+        var row = archieve.Container[archieve.Container["DataList"].ItemList.GetItem(0)];
+        Assert.Equal("青云门-张三", row["School"].TextMeshProUGUI.text);
+
+        // A second new game reads no slot: the money and the member saved in slot 0 are not there.
+        ItemModel.Instance.AddMoney(500);
+        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("farmer"));
+        EventDispatcher.Broadcast("SaveGame", 0);
+        UIManager.Instance.OpenUnique(PanelEnum.Login).Container["StartBtn"].Button.OnPointerClick(null);
+        var create = UIManager.Instance.GetUniquePanel(PanelEnum.CreateSchool);
+        create.Container["OKBtn"].Button.OnPointerClick(null);
+        Assert.Single(CharacterModel.Instance.mUserData.PlayerChrIDList);
+        Assert.Equal(0, ItemModel.Instance.GetMoney());
+    }
+
     public class GlobalStateHolder
     {
         public GlobalState State;

@@ -17,9 +17,9 @@ public class UITests : GameTest
         Assert.False(login.Container["LoadData"].Active);
         Assert.False(login.Container["EditorBtn"].Active);
 
-        // CreateSchool has no view: nothing opens and the title screen closes.
+        // Start opens the new-school screen and the title screen closes.
         login.Container["StartBtn"].Button.OnPointerClick(null);
-        Assert.Null(UI.GetUniquePanel(PanelEnum.CreateSchool));
+        Assert.True(UI.GetUniquePanel(PanelEnum.CreateSchool).isOpen);
         Assert.False(login.isOpen);
 
         UI.OpenUnique(PanelEnum.Login);
