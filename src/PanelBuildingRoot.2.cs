@@ -33,6 +33,7 @@ public partial class PanelBuildingRoot : MonoBehaviour
 
         mToggleList = mContainer[UIElement.ToggleRoot].ItemList;
         mToggleList.Init();
+        mToggleList.Clear();
 
         for (int i = 0; i < ContentRootNames.Length; ++i)
         {

@@ -121,6 +121,10 @@ public class ItemTests : GameTest
         var map = MapModel.Instance.mUserData;
         Assert.Contains(MapModel.Instance.GetRegionInfo(map.LocationID, map.RegionID).EntityIDList, id => MapEntityModel.Instance.GetEntityData(id).TargetID == riceID);
         Assert.Equal(4, Items.GetItemDataByID(riceID).Amount);
+
+        // The tabs are one group: a click on 全部 shows every type again.
+        panel.Container[panel.Container["Toggles"].ItemList.GetItem(0)].Toggle.OnPointerClick(null);
+        Assert.Equal(1, rows.Count);
     }
 
     [Fact]
@@ -149,6 +153,12 @@ public class ItemTests : GameTest
         panel.mInput.onEndEdit.Invoke(panel.mInput.text);
         panel.OnConfirmBtn();
         Assert.Equal((-1, 50, true), result);
+
+        // After a money pick the next pick is an item again.
+        panel = (PanelSelectBackpack)UI.OpenUnique(PanelEnum.SelectBackpack, (Action<int, int, bool>)((id, amount, money) => result = (id, amount, money)));
+        panel.mItemList.GetItem(0).GetComponent<Toggle>().isOn = true;
+        panel.OnConfirmBtn();
+        Assert.False(result.money);
     }
 
     [Fact]
