@@ -528,10 +528,16 @@ public class Character
 		}
 		Modifier modifier;
 		CustomFunctionType eventType;
-		if (idList.Count > 0)
+		var info = modifierModel.GetModifierInfoByID(modifierInfoID);
+		// A unique modifier added again is renewed, and only a stackable one grows; one that is not
+		// unique stands again beside the others.
+		if (idList.Count > 0 && !info.HasFlag(ModifierFlags.NotUnique))
 		{
 			modifier = modifierModel.GetModifier(idList[0]);
-			modifier.Stack += stack;
+			if (info.HasFlag(ModifierFlags.Stackable))
+			{
+				modifier.Stack += stack;
+			}
 			eventType = CustomFunctionType.ModifierStacked;
 		}
 		else

@@ -265,8 +265,7 @@ public class CharacterModel : ModelBase<CharacterModel>
                 }
                 foreach (var itemData in itemList)
                 {
-                    int equipType = ItemModel.Instance.GetItemInfoByID(itemData.InfoID).GetProperty(ItemProperty.EquipType);
-                    chr.EquipMap[ItemModel.Instance.GetEquipmentTypeInfo(equipType).Position] = itemData.ID;
+                    chr.EquipItem(itemData, false);
                 }
             }
         }

@@ -212,6 +212,12 @@ public class MapModel : ModelBase<MapModel>
             EventDispatcher.Broadcast(Events.Map.ShowEntity, entityData.ID, false);
         entityData.LocationID = locationID;
         entityData.RegionID = regionID;
+        // An entity made during play starts where it is first put, as Init does for placed ones.
+        if (entityData.OriginLocationID == null)
+        {
+            entityData.OriginLocationID = locationID;
+            entityData.OriginRegionID = regionID;
+        }
         var regionInfo = GetRegionInfo(locationID, regionID);
         if (!regionInfo.EntityIDList.Contains(entityData.ID))
             regionInfo.EntityIDList.Add(entityData.ID);

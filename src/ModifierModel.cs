@@ -275,8 +275,12 @@ public class ModifierModel : ModelBase<ModifierModel>
     {
         if (!ModifierInfoMap.ContainsKey(newID))
         {
-            var newModifierInfo = originModifierInfo.CloneObject();
+            var newModifierInfo = originModifierInfo.CloneObject(true);
             newModifierInfo.ID = newID;
+            if (newModifierInfo.GetLanguageData() != null)
+            {
+                newModifierInfo.GetLanguageData().ID = newID;
+            }
             ModifierInfoMap.Add(newModifierInfo.ID, newModifierInfo);
             return newModifierInfo;
         }

@@ -243,6 +243,7 @@ public class PanelEditorLocalization : PanelBase
 
         UpdateLocalizationClassList();
         UpdateSelectedClassConfig();
+        UpdateLocalizationTexts();
     }
     #endregion
 

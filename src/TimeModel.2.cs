@@ -392,11 +392,10 @@ public class TimeModel : ModelBase<TimeModel>
         {
             mUserData.TotalQuarters = totalQuarters;
             mUserData.GameDateTime.Hours = timeSpan.Hours;
-            // Ceiling makes day and month 1-based. At an exact boundary such as 30.0 days the
-            // modulo gives 0, so the day reads 0 there.
-            mUserData.GameDateTime.Days = (int) Math.Ceiling(timeSpan.TotalDays % 30);
-            mUserData.GameDateTime.Months = (int) Math.Ceiling(timeSpan.TotalDays / 30 % 4);
-            mUserData.GameDateTime.Years = (int) Math.Ceiling(timeSpan.TotalDays / 120);
+            // Day, month and year count from 1: exactly 30.0 days is day 1 of month 2.
+            mUserData.GameDateTime.Days = (int) (timeSpan.TotalDays % 30) + 1;
+            mUserData.GameDateTime.Months = (int) (timeSpan.TotalDays / 30 % 4) + 1;
+            mUserData.GameDateTime.Years = (int) (timeSpan.TotalDays / 120) + 1;
             mUserData.GameDateTime.Quarters = quarters;
             bool isDayChanged = false;
             // The day counter only moves forward, so setting the clock back with SetGameTime

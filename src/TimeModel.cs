@@ -21,12 +21,12 @@ public class GameDateTime
         // is 6.
         this.Quarters = time.Hours % 2 == 1 ? time.Minutes / 15 : (time.Minutes / 15) + 4;
         this.Hours = time.Hours;
-        // Ceiling makes Days 1-based, but an exact 30-day boundary gives 0. For example, 45.5 days
-        // gives 16.
-        this.Days = (int)System.Math.Ceiling(time.TotalDays % 30);
-        this.Months = (int)System.Math.Ceiling(time.TotalDays / 30 % 4);
-        // 130 days gives ceil(1.08) = 2, so Years counts from 1.
-        this.Years = (int)System.Math.Ceiling(time.TotalDays / 120);
+        // Days, Months and Years count from 1: 45.5 days gives day 16 of month 2, and an exact
+        // 30-day boundary is day 1 of the next month.
+        this.Days = (int)(time.TotalDays % 30) + 1;
+        this.Months = (int)(time.TotalDays / 30 % 4) + 1;
+        // 130 days gives year 2.
+        this.Years = (int)(time.TotalDays / 120) + 1;
     }
 }
 

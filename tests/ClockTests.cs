@@ -41,11 +41,16 @@ public class ClockTests : GameTest
         Assert.Equal("一年春月二日", Clock.GetShortChineseDate());
         Assert.Equal("子时五刻", Clock.GetChineseTime());
 
+        // A frame that lands exactly on day 31 reads day 1 of the second month.
+        Clock.SetGameTime(30 * 24 * 3600 - 60);
+        Frames(1, 1f);
+        Assert.Equal((2, 1), (Clock.GameDateTime.Months, Clock.GameDateTime.Days));
+
         Clock.TimeStop = 1;
         double now = Clock.NowGame;
         Frames(3, 60f);
         Assert.Equal(now, Clock.NowGame);
-        Assert.Equal(3, updates);
+        Assert.Equal(4, updates);
     }
 
     [Fact]

@@ -241,7 +241,11 @@ public class ScriptingTests : GameTest
         var info = modifiers.AddModifierInfo();
         Assert.Equal("modifier1", info.ID);
         Assert.True(modifiers.SetModifierID("modifier1", "Dazed"));
-        Assert.NotNull(modifiers.CloneModifierInfo(info, "Dazed2"));
+        var clone = modifiers.CloneModifierInfo(info, "Dazed2");
+        // The copy's name is its own: renaming it leaves the original's.
+        clone.GetLanguageData().SetText("Name", "dazed copy");
+        Assert.Equal("dazed copy", clone.GetName());
+        Assert.Equal("name modifier1", info.GetName());
         Assert.Null(modifiers.CloneModifierInfo(info, "Weakened"));
         Assert.Equal("name modifier1", modifiers.LoadModifierInfoByID("Dazed").GetName());
     }
@@ -261,6 +265,16 @@ public class ScriptingTests : GameTest
         Assert.Equal(3, TriggerModel.Instance.GetVariableValue(3));
         Assert.Single(chr.ModifierIDMap["Weakened"]);
         Assert.Equal(chr.ID, ModifierModel.Instance.GetModifier(id).TargetChrID);
+
+        // Not stackable: added again it is renewed at its stack; not unique: it stands again.
+        var info = ModifierModel.Instance.GetModifierInfoByID("Weakened");
+        info.Flags = (int)ModifierFlags.IsBuff;
+        chr.AddModifier(null, null, -1, "Weakened", 2, 5, 4);
+        Assert.Equal(3, ModifierModel.Instance.GetModifier(id).Stack);
+        Assert.Equal(5, ModifierModel.Instance.GetModifier(id).Duration);
+        info.Flags = (int)ModifierFlags.NotUnique;
+        chr.AddModifier(null, null, -1, "Weakened", 2, 5, 4);
+        Assert.Equal(2, chr.ModifierIDMap["Weakened"].Count);
 
         chr.RemoveState(ModifierState.Weak);
         Assert.False(chr.CheckModifierState(ModifierState.Weak));

@@ -219,6 +219,7 @@ namespace MeridianGame
             // Status is set to GameEnd and then immediately overwritten with NotStart by
             // ClearGame.
             ClearGame();
+            SingletonMonoBehaviour<UIManager>.Instance.Close(ui);
         }
 
         #endregion
