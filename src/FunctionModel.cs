@@ -457,6 +457,308 @@ public class FunctionModel : ModelBase<FunctionModel>
     private FunctionReturnData TriggerEnvObjEntity(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<MapEntityData>(ContextArgType.TriggerMapEntity)); }
     #endregion
 
+    #region 参数读取(对象)
+    /// <summary>
+    /// An entity argument: the entity a function returned, or the ID typed in the editor.
+    /// </summary>
+    private MapEntityData Entity(CustomFunction f, int index, Context c)
+    {
+        object value = Object(f, index, c);
+        return value as MapEntityData ?? (value is string id && id.Length > 0 ? MapEntityModel.Instance.GetEntityData(id) : null);
+    }
+
+    private Character Chr(CustomFunction f, int index, Context c) { return Object(f, index, c) as Character; }
+    private BattleEntity BattleEntity(CustomFunction f, int index, Context c) { return Object(f, index, c) as BattleEntity; }
+    private ItemData ItemData(CustomFunction f, int index, Context c) { return Object(f, index, c) as ItemData; }
+    private string String(CustomFunction f, int index, Context c) { return Convert.ToString(Object(f, index, c)); }
+
+    /// <summary>
+    /// A random quest argument: the quest a function returned, or the running quest of the
+    /// template ID typed in the editor.
+    /// </summary>
+    private RandomQuestData RandomQuest(CustomFunction f, int index, Context c)
+    {
+        object value = Object(f, index, c);
+        if (value is string infoID)
+        {
+            foreach (var questData in RandomQuestModel.Instance.GetAllQuestDataMap().Values)
+            {
+                if (questData.InfoID == infoID)
+                    return questData;
+            }
+        }
+        return value as RandomQuestData;
+    }
+
+    /// <summary>
+    /// A MapRegion value is "mapID/regionID".
+    /// </summary>
+    private static string MapRegion(string locationID, string regionID) { return locationID + "/" + regionID; }
+
+    private static List<Character> Characters(List<int> idList)
+    {
+        var list = new List<Character>();
+        foreach (int id in idList)
+        {
+            list.Add(CharacterModel.Instance.GetChrByID(id));
+        }
+        return list;
+    }
+    #endregion
+
+    #region 角色
+    private FunctionReturnData GetSchoolPrestige(CustomFunction f, Context c) { return ReturnInt(SchoolModel.Instance.GetPrestige()); }
+    private FunctionReturnData GetCharacterProperty(CustomFunction f, Context c) { return ReturnInt(Chr(f, 0, c)?.GetCurrentValue((CharacterPropertyType)Int(f, 1, c)) ?? 0); }
+    private FunctionReturnData GetCharacterPropertyMax(CustomFunction f, Context c) { return ReturnInt(Chr(f, 0, c)?.GetMaxValue((CharacterPropertyType)Int(f, 1, c)) ?? 0); }
+    private FunctionReturnData GetFilterCharacter(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<Character>(ContextArgType.FilterCharacter)); }
+    private FunctionReturnData GetEnumCharacter(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<Character>(ContextArgType.EnumCharacter)); }
+    private FunctionReturnData GetLeader(CustomFunction f, Context c) { return ReturnObject(CharacterModel.Instance.GetLeader()); }
+    private FunctionReturnData GetCharacterFromEntityData(CustomFunction f, Context c) { return ReturnObject(Entity(f, 0, c)?.GetTarget<Character>()); }
+    private FunctionReturnData GetCharacterID(CustomFunction f, Context c) { return ReturnInt(Chr(f, 0, c)?.ID ?? -1); }
+    private FunctionReturnData GetCharacterByID(CustomFunction f, Context c) { return ReturnObject(CharacterModel.Instance.GetChrByID(Int(f, 0, c))); }
+    private FunctionReturnData GetCharacterName(CustomFunction f, Context c) { return ReturnObject(Chr(f, 0, c)?.GetFullName()); }
+    #endregion
+
+    #region 角色组
+    private FunctionReturnData GetPlayerCharacterList(CustomFunction f, Context c) { return ReturnObject(Characters(CharacterModel.Instance.GetPlayerChrIDList())); }
+    private FunctionReturnData GetTravelPlayerList(CustomFunction f, Context c) { return ReturnObject(Characters(MapModel.Instance.GetPlayerChrIDList())); }
+
+    /// <summary>
+    /// The player's characters for whom the condition holds; the condition reads each one as the
+    /// selected character (GetFilterCharacter).
+    /// </summary>
+    private FunctionReturnData GetPlayerCharacterListMatching(CustomFunction f, Context c)
+    {
+        var list = Characters(CharacterModel.Instance.GetPlayerChrIDList());
+        object filterCharacter = c.GetObjectArg<object>(ContextArgType.FilterCharacter);
+        list.RemoveAll(chr =>
+        {
+            c.SetObjectArg(ContextArgType.FilterCharacter, chr);
+            return !Bool(f, 0, c);
+        });
+        c.SetObjectArg(ContextArgType.FilterCharacter, filterCharacter);
+        return ReturnObject(list);
+    }
+
+    private FunctionReturnData GetRandomCharacterFromList(CustomFunction f, Context c)
+    {
+        var list = Object(f, 0, c) as List<Character>;
+        return ReturnObject(list != null && list.Count > 0 ? list[UnityEngine.Random.Range(0, list.Count)] : null);
+    }
+
+    private FunctionReturnData GetCharacterListAmount(CustomFunction f, Context c) { return ReturnInt((Object(f, 0, c) as List<Character>)?.Count ?? 0); }
+    #endregion
+
+    #region 武功
+    /// <summary>
+    /// The level is the character's own; the other properties are the skill's.
+    /// </summary>
+    private FunctionReturnData GetMartialProperty(CustomFunction f, Context c)
+    {
+        var data = Object(f, 0, c) as MartialSkillData;
+        int type = Int(f, 1, c);
+        if (data == null)
+            return ReturnInt(0);
+        return ReturnInt(type == (int)MartialProperty.Level ? data.Level : MartialSkillModel.Instance.GetSkillInfoByID(data.ID).GetProperty(type));
+    }
+
+    private FunctionReturnData GetMoveProperty(CustomFunction f, Context c) { return ReturnInt((Object(f, 0, c) as MartialMovesInfo)?.GetProperty(Int(f, 1, c)) ?? 0); }
+    private FunctionReturnData GetSpecificTypeMartial(CustomFunction f, Context c) { return ReturnObject(Chr(f, 0, c)?.GetMartialSkillByType(Int(f, 1, c), true)); }
+    private FunctionReturnData GetSpecifigEquipedMartial(CustomFunction f, Context c) { return ReturnObject(EquipedMartial(Chr(f, 0, c), String(f, 1, c))); }
+    private FunctionReturnData GetChrSpecificMartial(CustomFunction f, Context c) { return ReturnObject(Chr(f, 0, c)?.GetMartialSkill(String(f, 1, c))); }
+
+    private static MartialSkillData EquipedMartial(Character chr, string martialID)
+    {
+        return chr != null && chr.EquipMartialSkillMap != null && chr.EquipMartialSkillMap.ContainsValue(martialID) ? chr.GetMartialSkill(martialID) : null;
+    }
+
+    /// <summary>
+    /// What the character wears in the place (a key of its EquipMap).
+    /// </summary>
+    private FunctionReturnData GetChrEquipment(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        int place = Int(f, 1, c);
+        return ReturnObject(chr != null && chr.EquipMap != null && chr.EquipMap.TryGetValue(place, out int itemID) ? ItemModel.Instance.GetItemDataByID(itemID) : null);
+    }
+
+    private FunctionReturnData GetCharacterWeaponProperty(CustomFunction f, Context c) { return ReturnInt(Chr(f, 0, c)?.GetWeapon()?.GetProperty((ItemProperty)Int(f, 1, c)) ?? 0); }
+    #endregion
+
+    #region 修改器角色
+    private FunctionReturnData ModifierMartialMove(CustomFunction f, Context c)
+    {
+        var modifier = Object(f, 0, c) as Modifier;
+        return ReturnObject(modifier != null ? modifier.MartialID + "/" + modifier.MovesID : null);
+    }
+
+    private FunctionReturnData ModifierCasterChr(CustomFunction f, Context c) { return ReturnObject(Object(f, 0, c) is Modifier modifier ? CharacterModel.Instance.GetChrByID(modifier.CasterChrID) : null); }
+    private FunctionReturnData ModifierTargetChr(CustomFunction f, Context c) { return ReturnObject(Object(f, 0, c) is Modifier modifier ? CharacterModel.Instance.GetChrByID(modifier.TargetChrID) : null); }
+    #endregion
+
+    #region 战斗实体
+    private FunctionReturnData GetBattleEntityChr(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.mChr); }
+    private FunctionReturnData GetBattleEntityAtkMartial(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.CurrentAction?.AtkMartialData); }
+    private FunctionReturnData GetBattleEntityDodgeMartial(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.CurrentAction?.DodgeMartialData); }
+    private FunctionReturnData GetBattleEntityParryMartial(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.CurrentAction?.ParryMartialData); }
+    private FunctionReturnData GetBattleEntityAtkMoveInfo(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.CurrentAction?.AtkMovesInfo); }
+    private FunctionReturnData GetBattleEntityDodgeMoveInfo(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.CurrentAction?.DodgeMovesInfo); }
+    private FunctionReturnData GetBattleEntityParryMoveInfo(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.CurrentAction?.ParryMovesInfo); }
+    private FunctionReturnData GetBattleEntityProperty(CustomFunction f, Context c) { return ReturnInt(BattleEntity(f, 0, c)?.mChr?.GetCurrentValue((CharacterPropertyType)Int(f, 1, c)) ?? 0); }
+    private FunctionReturnData GetBattleEntityPropertyMax(CustomFunction f, Context c) { return ReturnInt(BattleEntity(f, 0, c)?.mChr?.GetMaxValue((CharacterPropertyType)Int(f, 1, c)) ?? 0); }
+    private FunctionReturnData GetBattleEntitySpecificTypeMartial(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.mChr?.GetMartialSkillByType(Int(f, 1, c), true)); }
+    private FunctionReturnData GetBattleEntitySpecifigEquipedMartial(CustomFunction f, Context c) { return ReturnObject(EquipedMartial(BattleEntity(f, 0, c)?.mChr, String(f, 1, c))); }
+    private FunctionReturnData GetBattleEntitySpecificMartial(CustomFunction f, Context c) { return ReturnObject(BattleEntity(f, 0, c)?.mChr?.GetMartialSkill(String(f, 1, c))); }
+
+    /// <summary>
+    /// The school's criminal value is borne by the player's side; the other side has none.
+    /// </summary>
+    private FunctionReturnData GetBattleEntityCriminalValue(CustomFunction f, Context c)
+    {
+        var entity = BattleEntity(f, 0, c);
+        return ReturnInt(entity != null && entity.Team == (int)TeamType.My ? CriminalModel.Instance.mUserData.CriminalValue : 0);
+    }
+
+    private FunctionReturnData GenericHit(CustomFunction f, Context c) { return ReturnInt(MartialSkillModel.Instance.CalcMoveHit(Int(f, 0, c), Int(f, 1, c), Int(f, 2, c)) > 0 ? 1 : 0); }
+    private FunctionReturnData GenericHit2(CustomFunction f, Context c) { return ReturnInt(MartialSkillModel.Instance.CalcMoveHit2(Int(f, 0, c), Int(f, 1, c)) > 0 ? 1 : 0); }
+    private FunctionReturnData GenericDamage(CustomFunction f, Context c) { return ReturnInt(MartialSkillModel.Instance.CalcMoveDamage(Int(f, 0, c), Int(f, 1, c), Int(f, 2, c))); }
+    #endregion
+
+    #region 物品
+    private FunctionReturnData GetItemDataAmount(CustomFunction f, Context c) { return ReturnInt(ItemData(f, 0, c)?.Amount ?? 0); }
+    private FunctionReturnData GetItemDataInfoID(CustomFunction f, Context c) { return ReturnObject(ItemData(f, 0, c)?.InfoID); }
+    private FunctionReturnData GetOwnedItemAmount(CustomFunction f, Context c) { return ReturnInt(ItemModel.Instance.GetInventoryItemAmount(String(f, 0, c))); }
+    private FunctionReturnData GetBackpackItemAmount(CustomFunction f, Context c) { return ReturnInt(ItemAmount(ItemModel.Instance.mUserData.BackpackDict.Values, String(f, 0, c))); }
+    private FunctionReturnData GetItemWeight(CustomFunction f, Context c) { return ReturnInt(ItemData(f, 0, c)?.GetProperty(ItemProperty.Weight) ?? 0); }
+    private FunctionReturnData GetSpareLoad(CustomFunction f, Context c) { return ReturnInt(ItemModel.Instance.MaxBackpackLoad - ItemModel.Instance.CurrentBackpackLoad); }
+    private FunctionReturnData GetItemValue(CustomFunction f, Context c) { return ReturnInt((int)(ItemData(f, 0, c)?.GetPracticalValue() ?? 0)); }
+    private FunctionReturnData GetMoney(CustomFunction f, Context c) { return ReturnInt(ItemModel.Instance.GetMoney()); }
+
+    /// <summary>
+    /// The amount of the item info in the lists of item IDs.
+    /// </summary>
+    private static int ItemAmount(IEnumerable<List<int>> lists, string infoID)
+    {
+        int amount = 0;
+        foreach (var list in lists)
+        {
+            foreach (int itemID in list)
+            {
+                var itemData = ItemModel.Instance.GetItemDataByID(itemID);
+                if (itemData != null && itemData.InfoID == infoID)
+                    amount += itemData.Amount;
+            }
+        }
+        return amount;
+    }
+    #endregion
+
+    #region 位置
+    private FunctionReturnData GetInteractingCharacterEntity(CustomFunction f, Context c) { return ReturnObject(MapModel.Instance.InteractingEntity as CharacterEntity); }
+    private FunctionReturnData GetPlayerMapRegion(CustomFunction f, Context c) { return ReturnObject(MapRegion(MapModel.Instance.mUserData.LocationID, MapModel.Instance.mUserData.RegionID)); }
+
+    private FunctionReturnData GetEntityMapRegion(CustomFunction f, Context c)
+    {
+        var entity = Entity(f, 0, c);
+        return ReturnObject(entity != null ? MapRegion(entity.LocationID, entity.RegionID) : null);
+    }
+
+    private FunctionReturnData GetRegionEntityAmount(CustomFunction f, Context c) { return ReturnInt(RegionEntityAmount(String(f, 0, c), null)); }
+    private FunctionReturnData GetRegionSpecificEntityAmount(CustomFunction f, Context c) { return ReturnInt(RegionEntityAmount(String(f, 0, c), String(f, 1, c))); }
+
+    /// <summary>
+    /// The entities in the "mapID/regionID", only those of the entity info when one is given.
+    /// </summary>
+    private static int RegionEntityAmount(string mapRegion, string infoID)
+    {
+        int amount = 0;
+        foreach (var entity in MapEntityModel.Instance.GetAllEntityDataMap().Values)
+        {
+            if (MapRegion(entity.LocationID, entity.RegionID) == mapRegion && (infoID == null || entity.InfoID == infoID))
+                amount++;
+        }
+        return amount;
+    }
+
+    private FunctionReturnData GetEnvObjSpecificItemAmount(CustomFunction f, Context c)
+    {
+        var backpack = Entity(f, 0, c)?.GetBackpackList();
+        return ReturnInt(backpack != null ? ItemAmount(new[] { backpack }, String(f, 1, c)) : 0);
+    }
+
+    private FunctionReturnData GetMapFromMapRegion(CustomFunction f, Context c) { return ReturnObject(String(f, 0, c).Split('/')[0]); }
+    #endregion
+
+    #region 基建
+    private FunctionReturnData GetBuildingID(CustomFunction f, Context c) { return ReturnInt((Object(f, 0, c) as BuildingData)?.ID ?? -1); }
+    private FunctionReturnData GetBuildingByID(CustomFunction f, Context c) { return ReturnObject(BuildingModel.Instance.GetBuildingDataByID(Int(f, 0, c))); }
+    private FunctionReturnData GetBuildingName(CustomFunction f, Context c) { return ReturnObject(Object(f, 0, c) is BuildingData data ? BuildingModel.Instance.GetBuildingName(data.InfoID) : null); }
+    private FunctionReturnData BuildingAmount(CustomFunction f, Context c) { return ReturnInt(BuildingModel.Instance.GetBuildingCount(Int(f, 0, c))); }
+
+    private FunctionReturnData GetFinishedDamagedBuildingIDList(CustomFunction f, Context c)
+    {
+        var list = new List<int>();
+        foreach (var data in BuildingModel.Instance.GetAllBuildingData().Values)
+        {
+            if (data.BuildStatus == (int)CityBuildStatus.Finished && data.Durability > 0)
+                list.Add(data.ID);
+        }
+        return ReturnObject(list);
+    }
+
+    private FunctionReturnData InjuryProgress(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        InjuryData injury = null;
+        chr?.InjuryMap?.TryGetValue(String(f, 1, c), out injury);
+        return ReturnInt(injury?.Value ?? 0);
+    }
+    #endregion
+
+    #region 随机任务
+    private FunctionReturnData GetCurRandomQuest(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<RandomQuestData>(ContextArgType.TriggerRandomQuest)); }
+
+    private FunctionReturnData GetRandomQuestEntity(CustomFunction f, Context c)
+    {
+        var questData = RandomQuest(f, 0, c);
+        int index = Int(f, 1, c);
+        return ReturnObject(questData != null && index >= 0 && index < questData.EntityIDList.Count ? MapEntityModel.Instance.GetEntityData(questData.EntityIDList[index]) : null);
+    }
+
+    private FunctionReturnData GetRandomQuestTrigger(CustomFunction f, Context c)
+    {
+        var questData = RandomQuest(f, 0, c);
+        int index = Int(f, 1, c);
+        var triggerList = questData != null ? RandomQuestModel.Instance.GetQuestInfo(questData.InfoID).TriggerList : null;
+        return ReturnObject(triggerList != null && index >= 0 && index < triggerList.Count ? triggerList[index].TriggerID : null);
+    }
+
+    private FunctionReturnData GetRandomQuestItem(CustomFunction f, Context c)
+    {
+        var questData = RandomQuest(f, 0, c);
+        int index = Int(f, 1, c);
+        return ReturnObject(questData != null && index >= 0 && index < questData.ItemList.Count ? ItemModel.Instance.GetItemDataByID(questData.ItemList[index].ItemDataID) : null);
+    }
+    #endregion
+
+    #region 文本与列表
+    private FunctionReturnData GetReplaceText(CustomFunction f, Context c) { return ReturnObject(String(f, 0, c).ReplaceParam(String(f, 1, c), String(f, 2, c))); }
+    private FunctionReturnData GetIntListLength(CustomFunction f, Context c) { return ReturnInt((Object(f, 0, c) as List<int>)?.Count ?? 0); }
+    private FunctionReturnData GetStringListLength(CustomFunction f, Context c) { return ReturnInt((Object(f, 0, c) as List<string>)?.Count ?? 0); }
+
+    private FunctionReturnData GetIntListRandomValue(CustomFunction f, Context c)
+    {
+        var list = Object(f, 0, c) as List<int>;
+        return ReturnInt(list != null && list.Count > 0 ? list[UnityEngine.Random.Range(0, list.Count)] : 0);
+    }
+
+    private FunctionReturnData GetStringListRandomValue(CustomFunction f, Context c)
+    {
+        var list = Object(f, 0, c) as List<string>;
+        return ReturnObject(list != null && list.Count > 0 ? list[UnityEngine.Random.Range(0, list.Count)] : null);
+    }
+    #endregion
+
     #region 修改器
     private FunctionReturnData ModifierID(CustomFunction f, Context c) { return ReturnObject((Object(f, 0, c) as Modifier)?.InfoID); }
     private FunctionReturnData ModifierStack(CustomFunction f, Context c) { return ReturnInt((Object(f, 0, c) as Modifier)?.Stack ?? 0); }
