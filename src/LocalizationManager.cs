@@ -215,10 +215,18 @@ public partial class LocalizationManager : Singleton<LocalizationManager>
     {
         SaveLanguageData((int)type, configKey, data);
     }
-    public void SaveLanguageData(int type,string configKey,LanguageData data)
+    /// <summary>
+    /// The texts of a kind and key in another language (languageID), read from its file, not kept.
+    /// </summary>
+    public LanguageData LoadLanguageData(int type, string configKey, int languageID)
     {
         string path = string.Format(mLocalizationGameData.TypeFileConfigList[type].Path, configKey);
-        string file = mLocalizationGameData.ConfigList[mlocalizationId].File;
+        return Singleton<DataManager>.instance.Load<LanguageData>(path + mLocalizationGameData.ConfigList[languageID].File, DataType.Game);
+    }
+    public void SaveLanguageData(int type,string configKey,LanguageData data, int languageID = -1)
+    {
+        string path = string.Format(mLocalizationGameData.TypeFileConfigList[type].Path, configKey);
+        string file = mLocalizationGameData.ConfigList[languageID < 0 ? mlocalizationId : languageID].File;
 
         Singleton<DataManager>.instance.Save(path + file, data, DataType.Game);
 

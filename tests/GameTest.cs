@@ -63,7 +63,7 @@ public abstract class GameTest : IDisposable
         Directory.Delete(Root, true);
     }
 
-    private static void Clear()
+    protected static void Clear()
     {
         StandIn.Reset();
         // Every test plays with the same random numbers, whatever ran before it.

@@ -110,4 +110,43 @@ public class MartialEditorTests : GameTest
         Assert.Equal("袖箭", ProjectileModel.Instance.GetProjectileInfo(1).Name);
         Assert.Equal(2, ProjectileModel.Instance.mGameData.NextID);
     }
+
+    [Fact]
+    public void TextEditorSavesASkillNameAndAnAttackEffectDescriptionForTheNextStart()
+    {
+        StartGame();
+        var c = UIManager.Instance.OpenUnique(PanelEnum.EditorMartialSkill).Container;
+        var list = c["MartialSkillItemList"].ItemList;
+        for (int i = 0; i < list.Count; i++)
+        {
+            c[list.GetItem(i)]["Toggle"].Toggle.isOn = c[list.GetItem(i)]["MartialSkillID"].Text.text == "changquan";
+        }
+        Click(c, "SkillNameIDBtn");
+        var text = UIManager.Instance.GetUniquePanel(PanelEnum.EditorLanguageData).Container;
+        var row = text[text["LanguageList"].ItemList.GetItem(0)];
+        Assert.Equal("简体中文", row["Name"].Text.text);
+        Assert.Equal("长拳", row["ValueInputField"].InputField.text);
+        row["ValueInputField"].InputField.text = "太祖长拳";
+        Click(text, "OKBtn");
+        Assert.Equal("太祖长拳", c["SkillNameInputField"].InputField.text);
+
+        Click(c[c["HitEffectList"].ItemList.GetItem(0)], "Button");
+        var effect = UIManager.Instance.GetUniquePanel(PanelEnum.EditorAttackEffect).Container;
+        Click(effect, "EditDescBtn");
+        row = text[text["LanguageList"].ItemList.GetItem(0)];
+        row["ValueInputField"].InputField.text = "拳劲更猛。";
+        Click(text, "OKBtn");
+        Assert.Equal("拳劲更猛。", effect["DescRoot"]["Desc"].Text.text);
+        // Close on the text editor changes nothing.
+        Click(c, "SkillDescIDBtn");
+        text[text["LanguageList"].ItemList.GetItem(0)]["ValueInputField"].InputField.text = "x";
+        Click(text, "CloseBtn");
+
+        Clear();
+        StartGame();
+        var info = M.GetSkillInfoByID("changquan");
+        Assert.Equal("太祖长拳", info.GetName());
+        Assert.Equal("大开大合的拳法。", info.GetDesc());
+        Assert.Equal("拳劲更猛。", info.AttackEffectList[0].GetDesc());
+    }
 }
