@@ -305,4 +305,67 @@ public class ScriptingTests : GameTest
         Assert.Equal(5, prerequisite.DataMap["1"]);
         Assert.False(panel.isOpen);
     }
+
+    /// <summary>
+    /// A function of the type with its arguments: values, or nested functions.
+    /// </summary>
+    private static CustomFunction Fn(string type, params object[] args)
+    {
+        var function = new CustomFunction { FuncType = type };
+        function.InitArgs();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] is CustomFunction)
+                function.GetArg(i).ValueType = (int)FunctionValueType.Function;
+            function.GetArg(i).Value = args[i];
+        }
+        return function;
+    }
+
+    [Fact]
+    public void ValueFunctionsReadCharactersItemsPlacesBuildingsAndTheContext()
+    {
+        var leader = GameTest.NewGame();
+        var context = ContextModel.Instance.GetContext();
+        object Run(CustomFunction function)
+        {
+            var data = function.Execute(context);
+            object value = data.ReturnType == FunctionReturnType.Int ? data.IntValue : data.ObjectValue;
+            FunctionModel.Instance.RecycleReturnData(data);
+            return value;
+        }
+
+        int hp = (int)CharacterPropertyType.HP;
+        Assert.Equal(leader.GetCurrentValue(CharacterPropertyType.HP), Run(Fn("GetCharacterProperty", Fn("GetLeader"), hp)));
+        Assert.Equal(leader.GetFullName(), Run(Fn("GetCharacterName", Fn("GetCharacterByID", leader.ID))));
+        // The matching list reads each member as the selected character.
+        var recruit = CharacterModel.Instance.AddChrFromInfo("hero");
+        CharacterModel.Instance.AddPlayerChr(recruit);
+        var isRecruit = Fn("CompareValue", Fn("GetCharacterID", Fn("GetFilterCharacter")), (int)CompareType.Equal, recruit.ID, "");
+        Assert.Equal(2, Run(Fn("GetCharacterListAmount", Fn("GetPlayerCharacterList"))));
+        Assert.Same(recruit, Run(Fn("GetRandomCharacterFromList", Fn("GetPlayerCharacterListMatching", isRecruit))));
+
+        ItemModel.Instance.AddMoney(50);
+        ItemModel.Instance.CreateItemInBackpack("rice", 3);
+        Assert.Equal(ItemModel.Instance.GetMoney(), Run(Fn("GetMoney")));
+        Assert.Equal(3, Run(Fn("GetBackpackItemAmount", "rice")));
+        Assert.Equal(ItemModel.Instance.MaxBackpackLoad - ItemModel.Instance.CurrentBackpackLoad, Run(Fn("GetSpareLoad")));
+
+        var place = MapModel.Instance.mUserData;
+        Assert.Equal(place.LocationID + "/" + place.RegionID, Run(Fn("GetPlayerMapRegion")));
+        Assert.Equal(place.LocationID, Run(Fn("GetMapFromMapRegion", Fn("GetPlayerMapRegion"))));
+        int here = 0;
+        foreach (var entity in MapEntityModel.Instance.GetAllEntityDataMap().Values)
+            here += entity.LocationID == place.LocationID && entity.RegionID == place.RegionID ? 1 : 0;
+        Assert.Equal(here, Run(Fn("GetRegionEntityAmount", Fn("GetPlayerMapRegion"))));
+
+        var building = BuildingModel.Instance.AddBuilding((int)BuildingType.Farm);
+        Assert.Equal(BuildingModel.Instance.GetBuildingName(building.InfoID), Run(Fn("GetBuildingName", Fn("GetBuildingByID", building.ID))));
+        Assert.Equal(1, Run(Fn("BuildingAmount", (int)BuildingType.Farm)));
+
+        // A context slot: the battle entity a fight hands on.
+        context.SetObjectArg(ContextArgType.TriggerBattleEntity, new BattleEntity { mChr = leader, Team = (int)TeamType.My });
+        Assert.Equal(leader.GetMaxValue(CharacterPropertyType.HP), Run(Fn("GetBattleEntityPropertyMax", Fn("TriggerBattleEntity"), hp)));
+        ContextModel.Instance.Recycle(context);
+    }
 }
