@@ -573,13 +573,21 @@ public class FunctionModel : ModelBase<FunctionModel>
     }
 
     /// <summary>
-    /// What the character wears in the place (a key of its EquipMap).
+    /// What the character wears in the place: the weapon, or the cloth for the body and armour.
     /// </summary>
     private FunctionReturnData GetChrEquipment(CustomFunction f, Context c)
     {
         var chr = Chr(f, 0, c);
-        int place = Int(f, 1, c);
-        return ReturnObject(chr != null && chr.EquipMap != null && chr.EquipMap.TryGetValue(place, out int itemID) ? ItemModel.Instance.GetItemDataByID(itemID) : null);
+        switch ((EquipmentPosition)Int(f, 1, c))
+        {
+            case EquipmentPosition.Weapon:
+                return ReturnObject(chr?.GetWeapon());
+            case EquipmentPosition.Body:
+            case EquipmentPosition.Armor:
+                return ReturnObject(chr?.GetArmor());
+            default:
+                return ReturnObject(null);
+        }
     }
 
     private FunctionReturnData GetCharacterWeaponProperty(CustomFunction f, Context c) { return ReturnInt(Chr(f, 0, c)?.GetWeapon()?.GetProperty((ItemProperty)Int(f, 1, c)) ?? 0); }
