@@ -309,6 +309,20 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
                     valueWorkData.Progress = forestWorkData.Progress / mGameData.HeadProgress;
                     if (forestWorkData.Progress >= mGameData.HeadProgress)
                     {
+                        // A meal from the food packed for the way, if any is left.
+                        ItemData food = SelectFood(chr.ID);
+                        if (food != null)
+                        {
+                            ItemInfo foodInfo = SingletonMonoBehaviour<ItemModel>.Instance.GetItemInfoByID(food.InfoID);
+                            if (foodInfo.AddProperties != null)
+                            {
+                                foreach (var addProperty in foodInfo.AddProperties)
+                                {
+                                    CharacterStatUtility.Instance.ApplyProperty(chr, addProperty, 1);
+                                }
+                            }
+                            ConsumeFood(chr.ID, food);
+                        }
                         forestWorkData.WorkStatus = 1;
                         forestWorkData.Progress = 0;
                         EventDispatcher.Broadcast("Character.UpdateDispatch", chr.ID);

@@ -158,10 +158,10 @@ public class FarmTests : GameTest
         Assert.Single(forest.GetWorkData(chr.ID).FoodList);
 
         Minutes(300);
-        // A full backpack brings the explorer back with the wood and the food left.
+        // A full backpack brings the explorer back with the wood; the rice was eaten on the way.
         Assert.Null(forest.GetWorkData(chr.ID));
         Assert.Equal(forest.GetBackpackCapacity(), ItemModel.Instance.GetInventoryItemAmount("wood"));
-        Assert.Equal(1, ItemModel.Instance.GetInventoryItemAmount("rice"));
+        Assert.Equal(0, ItemModel.Instance.GetInventoryItemAmount("rice"));
         Assert.True(forest.GetAreaData("ForestArea0").ExploreProgress > 0);
     }
 

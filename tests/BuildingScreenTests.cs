@@ -1,0 +1,112 @@
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// The building screens BuildingModel.OpenBuildingUI opens for a finished smithy, forest and
+/// escort agency (issue 18), each played through its buttons.
+/// </summary>
+public class BuildingScreenTests : GameTest
+{
+    private static Character NewGame()
+    {
+        StartGame();
+        EventDispatcher.Broadcast("LoadUserData", 0);
+        GlobalManager.Instance.StartGame();
+        Frames(1);
+        Character chr = CharacterModel.Instance.AddChrFromInfo("farmer");
+        CharacterModel.Instance.AddPlayerChr(chr);
+        // Sent by hand: the quarterly auto schedule leaves the member alone.
+        ScheduleModel.Instance.GetScheduleData(chr.ID).Auto = false;
+        return chr;
+    }
+
+    // Construction ends on the next game update, and the building's screen opens as the main screen opens it.
+    private static PanelBase OpenBuilt(int infoID, PanelEnum panel)
+    {
+        BuildingData data = BuildingModel.Instance.AddBuilding(infoID);
+        data.BuildProgress = BuildingModel.Instance.GetBuildingInfoByID(infoID).TotalProgress;
+        Frames(1);
+        BuildingModel.Instance.OpenBuildingUI(data.ID);
+        return UIManager.Instance.GetUniquePanel(panel);
+    }
+
+    private static void Click(TransformContainer c, string name) => c[name].Button.onClick.Invoke();
+
+    private static TransformContainer Row(PanelBase panel, string list, int index) => panel.Container[panel.Container[list].ItemList.GetItem(index)];
+
+    // The character screen opened by a dispatch button: the first member, OK.
+    private static void PickFirst()
+    {
+        var select = (PanelSelectCharacter)UIManager.Instance.GetUniquePanel(PanelEnum.SelectCharacter);
+        select.OnChrSelected(0, true);
+        select.OnOKBtnClick();
+    }
+
+    [Fact]
+    public void EscortOrderIsDispatchedFromTheAgencyAndPaidOnArrival()
+    {
+        Character chr = NewGame();
+        PanelBase panel = OpenBuilt((int)BuildingType.EscortAgency, PanelEnum.EscortAgency);
+        EscortAgencyData data = EscortAgencyModel.Instance.GetEscortAgencyData(BuildingModel.Instance.GetAllBuildingData().Keys.Max());
+        Assert.Equal(3, panel.Container["OrderList"].ItemList.Count);
+        Assert.Equal("10/10/10", panel.Container["ManPowerText"].TextMeshProUGUI.text);
+
+        OrderData order = data.SelectableOrderMap[0];
+        Click(Row(panel, "OrderList", 0), "DispatchBtn");
+        PickFirst();
+        Assert.Equal(chr.ID, order.ChrID);
+        Assert.Equal(2, panel.Container["OrderList"].ItemList.Count);
+        Assert.Equal(chr.GetName(), Row(panel, "StartedOrderList", 0)["Name"].TextMeshProUGUI.text);
+        Assert.Equal("8/10/10", panel.Container["ManPowerText"].TextMeshProUGUI.text);
+
+        int money = ItemModel.Instance.GetMoney();
+        Frames(2, 24 * 60f);
+        Assert.Equal(0, panel.Container["StartedOrderList"].ItemList.Count);
+        Assert.True(ItemModel.Instance.GetMoney() > money);
+        Assert.Equal(ItemModel.Instance.GetMoneyText(data.TotalMoney), panel.Container["TotalMoneyText"].TextMeshProUGUI.text);
+        Assert.Equal("10/10/10", panel.Container["ManPowerText"].TextMeshProUGUI.text);
+
+        // Manpower lost on the road is bought back one at a time.
+        data.OwnedManPower = 9;
+        money = ItemModel.Instance.GetMoney();
+        Click(panel.Container, "PurchaseManPowerBtn");
+        Assert.Equal(money - EscortAgencyModel.Instance.mGameData.BaseManPowerPrice, ItemModel.Instance.GetMoney());
+        Click(panel.Container, "PurchaseManPowerBtn");
+        Assert.Equal(10, data.OwnedManPower);
+    }
+
+    [Fact]
+    public void ExplorerSentWithFoodEatsOnTheWayAndBringsTheGoodsBack()
+    {
+        Character chr = NewGame();
+        ItemModel.Instance.CreateItemInInventory("rice", 2);
+        PanelBase panel = OpenBuilt((int)BuildingType.Forest, PanelEnum.Forest);
+        Assert.Equal(1, panel.Container["AreaList"].ItemList.Count);
+        Click(Row(panel, "FoodList", 0), "AddBtn");
+        Click(Row(panel, "FoodList", 0), "AddBtn");
+        Assert.Equal(2, panel.Container["PrepareFoodList"].ItemList.Count);
+        Assert.Equal(0, panel.Container["FoodList"].ItemList.Count);
+
+        Click(panel.Container, "DispatchBtn");
+        PickFirst();
+        Assert.Equal(0, panel.Container["PrepareFoodList"].ItemList.Count);
+        Assert.Equal("2", Row(panel, "WorkerList", 0)["Food"].TextMeshProUGUI.text);
+        chr.ChangeStatRawValue(CharacterPropertyType.Hunger, -50);
+        int hunger = chr.GetCurrentValue(CharacterPropertyType.Hunger);
+
+        // On reaching the forest the explorer eats one of the rice packed (it restores 30).
+        Frames(30, 1f);
+        Assert.Equal("1", Row(panel, "WorkerList", 0)["Food"].TextMeshProUGUI.text);
+        Assert.Equal(hunger + 30, chr.GetCurrentValue(CharacterPropertyType.Hunger));
+
+        // Called back after a first gathering: the goods and the rice left come home.
+        Frames(60, 1f);
+        Assert.Equal("2", Row(panel, "WorkerList", 0)["Backpack"].TextMeshProUGUI.text);
+        Click(Row(panel, "WorkerList", 0), "BackBtn");
+        Assert.Equal(0, panel.Container["WorkerList"].ItemList.Count);
+        Assert.Null(ForestModel.Instance.GetWorkData(chr.ID));
+        Assert.Equal(1, ItemModel.Instance.GetInventoryItemAmount("rice"));
+        Assert.Equal(2, ItemModel.Instance.GetInventoryItemAmount("wood") + ItemModel.Instance.GetInventoryItemAmount("meat") + ItemModel.Instance.GetInventoryItemAmount("linen"));
+        Assert.Equal("1", Row(panel, "FoodList", 0)["Amount"].TextMeshProUGUI.text);
+    }
+}
