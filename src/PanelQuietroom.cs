@@ -37,6 +37,7 @@ public class PanelQuietroom : PanelBase
     {
         mPanelDecoration = mContainer["PanelDecoration"].GetComponent<PanelDecoration>();
         mPanelDecoration.Init(this);
+        mContainer["ScheduleBtn"].SetButtonOnClick(() => UIManager.Instance.OpenUnique(PanelEnum.SelectQuietroom, mBuildingID));
     }
 
     public override void Show(params object[] args)

@@ -315,9 +315,9 @@ public class TipsModel : ModelBase<TipsModel>
                 RemoveTip((int) TipType.Repair);
             }
 
-            if (SchoolModel.Instance.mUserData.EnrollChrIDList.Count > 0)
+            if (SchoolModel.Instance.mUserData.EnrollEntityIDList.Count > 0)
             {
-                SetTip((int) TipType.StudentRegistered, SchoolModel.Instance.mUserData.EnrollChrIDList.Count);
+                SetTip((int) TipType.StudentRegistered, SchoolModel.Instance.mUserData.EnrollEntityIDList.Count);
             }
             else
             {

@@ -27,7 +27,9 @@ public class TechTests : GameTest
         Assert.True(Tech.CanResearch("Farming"));
         Tech.StartResearch("Farming");
         Tech.SetCurResearch("Farming");
-        Tech.ScheduleChr(0, chr.ID);
+        var hall = BuildingModel.Instance.AddBuilding((int)BuildingType.MainHall);
+        hall.BuildStatus = (int)CityBuildStatus.Finished;
+        Tech.ScheduleChr(hall.ID, chr.ID);
         Assert.Equal(90, ItemModel.Instance.GetMoney());
         Assert.Equal(DispatchType.Technology, SchoolModel.Instance.GetWorkData(chr.ID).Dispatch);
 
