@@ -40,7 +40,7 @@ public class PanelMainHall : PanelBase
         UpdateTechList();
         UpdateResearchChrList();
         EventDispatcher.AddListener("MainHall.UpdateEnrollList", UpdateEnrollList);
-        EventDispatcher.AddListener("MainHall.UpdateCurResearch", UpdateTechList);
+        EventDispatcher.AddListener("MainHall.UpdateCurResearch", OnUpdateCurResearch);
         EventDispatcher.AddListener("MainHall.UpdateResearchChrList", UpdateResearchChrList);
     }
 
@@ -51,7 +51,7 @@ public class PanelMainHall : PanelBase
     public override void Hide()
     {
         EventDispatcher.RemoveListener("MainHall.UpdateEnrollList", UpdateEnrollList);
-        EventDispatcher.RemoveListener("MainHall.UpdateCurResearch", UpdateTechList);
+        EventDispatcher.RemoveListener("MainHall.UpdateCurResearch", OnUpdateCurResearch);
         EventDispatcher.RemoveListener("MainHall.UpdateResearchChrList", UpdateResearchChrList);
         mContainer["PanelBuildingRoot"].GetComponent<PanelBuildingRoot>().UnInit();
     }
@@ -99,6 +99,15 @@ public class PanelMainHall : PanelBase
     #endregion
 
     #region Research
+
+    /// <summary>
+    /// A finished research has let its researchers go.
+    /// </summary>
+    private void OnUpdateCurResearch()
+    {
+        UpdateTechList();
+        UpdateResearchChrList();
+    }
 
     private void UpdateTechList()
     {

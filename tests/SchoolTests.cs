@@ -305,4 +305,82 @@ public class SchoolTests : GameTest
         Assert.Equal("麻布 <color=#FF4F4F>1</color>/2", detail.Container[detail.Container["MaterialList"].ItemList.GetItem(0)].TextMeshProUGUI.text);
         Assert.False(detail.Container["DecorationList"].Active);
     }
+
+    [Fact]
+    public void MemberPickedInTheQuietRoomMeditatesOnHisSkillsChokepoint()
+    {
+        var leader = NewGame();
+        ScheduleModel.Instance.GetScheduleData(leader.ID).Auto = false;
+        var room = Build(QuietRoom, leader);
+        leader.ChangeMartialSkillLevel("changquan", 5);
+        BuildingModel.Instance.OpenBuildingUI(room.ID);
+        var panel = Panel<PanelQuietroom>(PanelEnum.Quietroom);
+        Click(panel, "ScheduleBtn");
+        var picker = Panel<PanelSelectQuietroom>(PanelEnum.SelectQuietroom);
+        picker.Container[picker.Container["ChrList"].ItemList.GetItem(0)].Button.onClick.Invoke();
+        var row = picker.Container[picker.Container["ChokepointList"].ItemList.GetItem(0)];
+        Assert.Equal("长拳", row["Name"].TextMeshProUGUI.text);
+        Assert.Equal("第一关", row["Chokepoint"].TextMeshProUGUI.text);
+        row.Button.onClick.Invoke();
+        Assert.False(picker.isOpen);
+        Assert.Equal(DispatchType.BreakThrough, Work(leader).Dispatch);
+        Assert.Equal(leader.GetName(), panel.Container["OwnerNameText"].TextMeshProUGUI.text);
+        Minutes(30);
+        Assert.Equal(30, QuietroomModel.Instance.GetQuietroomData(room.ID).Progress, 1);
+    }
+
+    /// <summary>
+    /// Asks the school to take the wanderer in, through his screen on the map.
+    /// </summary>
+    private static void Enroll(string entityID)
+    {
+        MapModel.Instance.InteractingEntity = MapEntityModel.Instance.GetEntityData(entityID);
+        UIManager.Instance.OpenUnique(PanelEnum.EntityDetail).Container["Enroll"].Button.OnPointerClick(null);
+    }
+
+    [Fact]
+    public void MainHallTakesInAnEnrollingWandererAndItsResearchFinishesByItsResearchers()
+    {
+        var leader = NewGame();
+        ScheduleModel.Instance.GetScheduleData(leader.ID).Auto = false;
+        var hall = Build((int)BuildingType.MainHall, leader);
+        var wanderer = MapEntityModel.Instance.GetEntityData("Wanderer_0").GetTarget<Character>();
+        BuildingModel.Instance.OpenBuildingUI(hall.ID);
+        var panel = Panel<PanelMainHall>(PanelEnum.MainHall);
+        var enrolling = panel.Container["EnrollList"].ItemList;
+
+        // Turned away, he stays on the map; asking again, he is taken in and leaves it.
+        Enroll("Wanderer_0");
+        Frames(3, 0.6f);
+        Assert.Equal(1, TipsModel.Instance.GetAllTipMap()[(int)TipType.HasEnrolling].Amount);
+        panel.Container[enrolling.GetItem(0)]["RefuseBtn"].Button.onClick.Invoke();
+        Assert.Equal(0, enrolling.Count);
+        Assert.NotNull(MapEntityModel.Instance.GetEntityData("Wanderer_0"));
+        Enroll("Wanderer_0");
+        Assert.Equal(wanderer.GetName(), panel.Container[enrolling.GetItem(0)]["Name"].TextMeshProUGUI.text);
+        panel.Container[enrolling.GetItem(0)]["AcceptBtn"].Button.onClick.Invoke();
+        Assert.Contains(wanderer.ID, CharacterModel.Instance.GetPlayerChrIDList());
+        Assert.Null(MapEntityModel.Instance.GetEntityData("Wanderer_0"));
+        Assert.Equal(0, enrolling.Count);
+        Frames(3, 0.6f);
+        Assert.False(TipsModel.Instance.GetAllTipMap().ContainsKey((int)TipType.HasEnrolling));
+
+        // The research is picked and paid for; both members research at the hall until it is done.
+        ItemModel.Instance.AddMoney(100 - ItemModel.Instance.GetMoney());
+        panel.Container[panel.Container["_TechList"].ItemList.GetItem(0)].Button.onClick.Invoke();
+        Assert.Equal("农耕", panel.Container["_TechNameText"].TextMeshProUGUI.text);
+        Click(panel, "_StartResearchBtn");
+        Assert.Equal(90, ItemModel.Instance.GetMoney());
+        Assert.False(panel.Container["_StartResearchBtn"].Active);
+        Click(panel, "DispatchBtn");
+        SelectCharacters(2);
+        Assert.Equal(2, panel.Container["ResearchChrList"].ItemList.Count);
+        Assert.Equal(hall.ID, Work(wanderer).ScheduleBuildingID);
+        Assert.Equal(DispatchType.Technology, Work(wanderer).Dispatch);
+        Minutes(100);
+        Assert.True(panel.Container["_CompletedPanel"].Active);
+        Assert.Equal(ResearchStatus.Completed, TechnologyModel.Instance.GetResearchDataById("Farming").status);
+        Assert.Equal(0, panel.Container["ResearchChrList"].ItemList.Count);
+        Assert.Equal(DispatchType.Idling, Work(wanderer).Dispatch);
+    }
 }
