@@ -272,6 +272,9 @@ public class MapTests : GameTest
         MapModel.Instance.MoveTo("1", "10", true);
         Entity("Chest_0").Switch();
         int swordID = ((CharacterEntity)Entity("Guard_0")).BackPackList[0];
+        // An entity made in play (dropped rice) is saved with the place it was put as its origin.
+        ItemModel.Instance.CreateItemInBackpack("rice", 1);
+        ItemModel.Instance.DropItemInMap(ItemModel.Instance.GetItemDataByID(ItemModel.Instance.mUserData.BackpackDict[(int)ItemType.CookedFood][0]), 1, "1", "10", false);
         EventDispatcher.Broadcast("SaveGame", 1);
         EventDispatcher.Broadcast("LoadUserData", 0);
         Assert.True(MapModel.Instance.IsPlayerPosition("0", "0"));
@@ -282,6 +285,9 @@ public class MapTests : GameTest
         Assert.Equal(swordID, ((CharacterEntity)Entity("Guard_0")).BackPackList[0]);
         Assert.IsType<ItemEntity>(Entity("Rice_0"));
         Assert.Contains("Chest_0", MapModel.Instance.GetRegionInfo("1", "10").EntityIDList);
+        EventDispatcher.Broadcast("SaveGame", 2);
+        string Saved(int slot) => System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Root, "Saves", "Archive" + slot, "MapEntity", "MapEntity.json"))).RootElement.GetProperty("mEntityDataDict").GetRawText();
+        Assert.Equal(Saved(1), Saved(2));
     }
 
     [Fact]
