@@ -9,17 +9,6 @@ using Xunit;
 /// </summary>
 public class AllianceTests : GameTest
 {
-    private Character NewGame()
-    {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        var leader = CharacterModel.Instance.AddChrFromInfo("hero");
-        CharacterModel.Instance.AddPlayerChr(leader);
-        EventDispatcher.Broadcast("NewGameStepOne");
-        Frames(1);
-        return leader;
-    }
-
     // Time scale 60: a frame of n seconds is n game minutes, a quarter is 15.
     private static void Quarters(int count) => Frames(1, count * 15f);
 

@@ -12,9 +12,7 @@ public class BattleTests : GameTest
     /// </summary>
     private static (Character my, Character enemy) EnterBattle(BattleType type = BattleType.Kill)
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        var my = CharacterModel.Instance.AddChrFromInfo("hero");
+        var my = NewGame();
         var enemy = CharacterModel.Instance.AddChrFromInfo("farmer");
         BM.SetEnemyMapEntities(new List<MapEntityData> { new CharacterEntity { TargetID = enemy.ID } });
         BM.EnterBattle(type, new List<int> { my.ID });
@@ -25,12 +23,7 @@ public class BattleTests : GameTest
     public void TheEnemyMessagesBattleRunsOnFramesToItsEndAndPanelBattleOverPaysExperience()
     {
         // A new game on the map: the hero is out, a farmer attacks him.
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        var my = CharacterModel.Instance.AddChrFromInfo("hero");
-        CharacterModel.Instance.AddPlayerChr(my);
-        EventDispatcher.Broadcast("NewGameStepOne");
-        Frames(1);
+        var my = NewGame();
         var enemy = CharacterModel.Instance.AddChrFromInfo("farmer");
         MapModel.Instance.mPlayerEnemyList.Add(new CharacterEntity { TargetID = enemy.ID });
         var message = UI.OpenUnique(PanelEnum.MapEnemyMessage, BattleType.Kill);

@@ -8,14 +8,9 @@ public class CharacterTests : GameTest
     private static CharacterModel Chrs => CharacterModel.Instance;
     private static UIManager UI => UIManager.Instance;
 
-    private static Character StartWithMember(string infoID = "hero")
+    private static Character StartWithMember()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        var chr = Chrs.AddChrFromInfo(infoID);
-        Chrs.AddPlayerChr(chr);
-        EventDispatcher.Broadcast("NewGameStepOne");
-        return chr;
+        return NewGame(leader: "掌门");
     }
 
     [Fact]

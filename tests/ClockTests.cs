@@ -5,13 +5,6 @@ public class ClockTests : GameTest
 {
     private static TimeModel Clock => TimeModel.Instance;
 
-    // A new game as the save screen starts it: the user data of an empty slot.
-    private static void NewGame()
-    {
-        StartGame();
-        EventDispatcher.Broadcast<int>("LoadUserData", 0);
-    }
-
     [Fact]
     public void ClockCrossesAQuarterAndADayAndTimeStopHaltsIt()
     {
@@ -23,7 +16,8 @@ public class ClockTests : GameTest
         Frames(2, 60f);
         Assert.Equal(0, updates);
 
-        EventDispatcher.Broadcast<int>("LoadUserData", 0);
+        UIManager.Instance.GetUniquePanel(PanelEnum.Login).Container["StartBtn"].Button.OnPointerClick(null);
+        UIManager.Instance.GetUniquePanel(PanelEnum.CreateSchool).Container["OKBtn"].Button.OnPointerClick(null);
         Assert.Equal(24, Clock.TotalQuarters);
         Assert.Equal("卯时四刻", Clock.GetChineseTime());
         // Time scale 60: a real second is a game minute.

@@ -12,10 +12,7 @@ public class EditorHubTests : GameTest
 
     private static void NewGame()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        GlobalManager.Instance.StartGame();
-        Frames(1);
+        GameTest.NewGame();
         CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("farmer"));
     }
 

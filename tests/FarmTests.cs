@@ -8,10 +8,7 @@ public class FarmTests : GameTest
 {
     private static Character NewGame()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        GlobalManager.Instance.StartGame();
-        Frames(1);
+        GameTest.NewGame();
         Character chr = CharacterModel.Instance.AddChrFromInfo("farmer");
         CharacterModel.Instance.AddPlayerChr(chr);
         return chr;

@@ -11,10 +11,7 @@ public class ItemTests : GameTest
 
     private static void StartNewSave()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("hero"));
-        EventDispatcher.Broadcast("NewGameStepOne");
+        NewGame();
     }
 
     [Fact]

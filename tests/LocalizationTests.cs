@@ -62,10 +62,7 @@ public class LocalizationTests : GameTest
     [Fact]
     public void AppellationsFollowAgeGenderAndClass()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        SchoolModel.Instance.mUserData.LeaderSurname = "林";
-        SchoolModel.Instance.mUserData.LeaderPersonalName = "平之";
+        NewGame(leader: "林平之");
         var young = CharacterModel.Instance.AddChrFromInfo("hero");
         var old = CharacterModel.Instance.AddChrFromInfo("farmer");
         young.age = 20;

@@ -10,14 +10,10 @@ public class MapTests : GameTest
 {
     private readonly List<string> mMessages = new List<string>();
 
-    private void NewGame()
+    private new void NewGame()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("hero"));
-        EventDispatcher.Broadcast("NewGameStepOne");
+        GameTest.NewGame();
         EventDispatcher.AddListener<string, string>("Map.AddMessage", (color, text) => mMessages.Add(text));
-        Frames(1);
     }
 
     private static MapEntityData Entity(string id)

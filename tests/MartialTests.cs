@@ -8,8 +8,7 @@ public class MartialTests : GameTest
     [Fact]
     public void ANewSaveKnowsTheBasicSkillsAndCollectsOthersOnce()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
+        NewGame();
         // A new save knows the basic skills only.
         Assert.True(M.HasCollectMartial("jichuwugong"));
         Assert.False(M.HasCollectMartial("changquan"));
@@ -26,8 +25,7 @@ public class MartialTests : GameTest
     [Fact]
     public void LevelsGiveRanksAndOpenMoves()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
+        NewGame();
         Assert.Equal(0, M.GetSkillRankByLevel(10));
         Assert.Equal(1, M.GetSkillRankByLevel(11));
         Assert.Equal(2, M.GetSkillRankByLevel(100));

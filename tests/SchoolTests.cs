@@ -11,14 +11,12 @@ public class SchoolTests : GameTest
     private const int Stope = 1, QuietRoom = 14, TailorRoom = 17;
 
     /// <summary>
-    /// Starts the game on an empty save slot, as the save screen loads one, with new members whose
-    /// work is not assigned automatically.
+    /// Starts a new game with new members; neither their work nor the leader's is assigned
+    /// automatically.
     /// </summary>
     private static List<Character> NewSchool(int members)
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        GlobalManager.Instance.StartGame();
+        ScheduleModel.Instance.GetScheduleData(NewGame().ID).Auto = false;
         var list = new List<Character>();
         for (int i = 0; i < members; i++)
         {
@@ -54,13 +52,13 @@ public class SchoolTests : GameTest
     private static void Click(PanelBase panel, string path) => panel.Container[path].Button.onClick.Invoke();
 
     /// <summary>
-    /// Ticks the first rows of the character screen and confirms.
+    /// Ticks the first rows after the leader's (the first) on the character screen and confirms.
     /// </summary>
     private static void SelectCharacters(int count)
     {
         var select = Panel<PanelSelectCharacter>(PanelEnum.SelectCharacter);
         var rows = select.Container["ChrItemlist"].ItemList;
-        for (int i = 0; i < count; i++) select.Container[rows.GetItem(i)].Toggle.isOn = true;
+        for (int i = 1; i <= count; i++) select.Container[rows.GetItem(i)].Toggle.isOn = true;
         Click(select, "root/bg/BottomRoot/OKBtn");
     }
 
@@ -134,11 +132,12 @@ public class SchoolTests : GameTest
         var schedule = Panel<PanelSchedule>(PanelEnum.Schedule);
         var rows = schedule.Container["ChrItemList"].ItemList;
         foreach (var chr in chrs) Assert.False(ScheduleModel.Instance.IsChrAutoWork(chr.ID));
-        rows.GetItem(0).Find("AutoToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+        // Row 0 is the leader's.
         rows.GetItem(1).Find("AutoToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+        rows.GetItem(2).Find("AutoToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
         // The second member puts tailoring first; the mine comes first in the list.
         var tailorIndex = ScheduleModel.Instance.GetScheduleTypeList().IndexOf((int)DispatchType.Tailor);
-        rows.GetItem(1).Find("PriorityDropdown").GetComponent<TMPro.TMP_Dropdown>().value = tailorIndex + 1;
+        rows.GetItem(2).Find("PriorityDropdown").GetComponent<TMPro.TMP_Dropdown>().value = tailorIndex + 1;
         Minutes(15);
         Assert.Equal(DispatchType.Mine, Work(chrs[0]).Schedule);
         Assert.Equal(stope.ID, Work(chrs[0]).ScheduleBuildingID);
@@ -146,7 +145,7 @@ public class SchoolTests : GameTest
         Assert.Contains(chrs[1].ID, ProduceModel.Instance.GetChrList(tailor.ID));
 
         // Auto off: the member is taken off their work and left alone.
-        rows.GetItem(0).Find("AutoToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = false;
+        rows.GetItem(1).Find("AutoToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = false;
         Assert.Equal(DispatchType.Idling, Work(chrs[0]).Schedule);
         Assert.Empty(StopeModel.Instance.GetStopeData(stope.ID).WorkerMap);
         Minutes(15);

@@ -84,12 +84,6 @@ public class ScriptingTests : GameTest
         Assert.Equal("设置 <color=#ff0000>未选择</color> 激活 True", setState.ToDesc(false));
     }
 
-    private static void NewGame()
-    {
-        StartGame();
-        EventDispatcher.Broadcast<int>("LoadUserData", 0);
-    }
-
     [Fact]
     public void FormulaConvertsAndCalculatesWithAContext()
     {
@@ -126,13 +120,13 @@ public class ScriptingTests : GameTest
     {
         NewGame();
         var triggers = TriggerModel.Instance;
-        // HourBell counts every quarter from 06:00 while the count is under 3; Dawn sets variable
-        // 2 from the formula at quarter 28.
+        // HourBell counts every quarter from 06:00 (the new game's first) while the count is under
+        // 3; Dawn sets variable 2 from the formula at quarter 28.
         for (int quarter = 25; quarter <= 29; quarter++)
         {
             Frames(1, 15f);
             Assert.Equal(quarter, TimeModel.Instance.TotalQuarters);
-            Assert.Equal(System.Math.Min(quarter - 24, 3), triggers.GetVariableValue(1));
+            Assert.Equal(System.Math.Min(quarter - 23, 3), triggers.GetVariableValue(1));
         }
         Assert.Equal(12, triggers.GetVariableValue(2));
 

@@ -113,10 +113,7 @@ public class StealthGameTests : GameTest
     [Fact]
     public void SneakingStartsOnlyAtItsEntryStopsTheClockAndBackReturnsThere()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        var chr = CharacterModel.Instance.AddChrFromInfo("hero");
-        CharacterModel.Instance.AddPlayerChr(chr);
+        var chr = NewGame();
         Assert.False(Stealth.CanSneak("0", "0"));
         Assert.True(Stealth.CanSneak("1", "0"));
 
@@ -132,8 +129,7 @@ public class StealthGameTests : GameTest
     [Fact]
     public void RewardsAppearInTheInnerAreaEachWithItsOwnAmount()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
+        NewGame();
         var region = MapModel.Instance.GetRegionInfo("1", "10");
         // Each quarter the last batch goes and a new one comes; one or two swords, one to an entity.
         for (int quarter = 0; quarter < 8; quarter++)

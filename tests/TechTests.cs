@@ -5,15 +5,6 @@ public class TechTests : GameTest
 {
     private static TechnologyModel Tech => TechnologyModel.Instance;
 
-    private static Character NewGame()
-    {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        var chr = CharacterModel.Instance.AddChrFromInfo("hero");
-        CharacterModel.Instance.AddPlayerChr(chr);
-        return chr;
-    }
-
     [Fact]
     public void ResearchAdvancesWithItsResearchersAndItsEffectsShowOnceFinished()
     {

@@ -168,9 +168,10 @@ public class UITests : GameTest
         Assert.Equal(0, archieve.Container["DataList"].ItemList.Count);
         archieve.Container["CloseBtn"].Button.OnPointerClick(null);
 
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("hero"));
-        SchoolModel.Instance.mUserData.SchoolName = "First";
+        UI.GetUniquePanel(PanelEnum.Login).Container["StartBtn"].Button.OnPointerClick(null);
+        var create = UI.GetUniquePanel(PanelEnum.CreateSchool);
+        create.Container["SchoolNameInputField"].InputField.text = "First";
+        create.Container["OKBtn"].Button.OnPointerClick(null);
         UI.OpenUnique(PanelEnum.Archieve, ArchieveType.Save).Container["NewBtn"].Button.OnPointerClick(null);
         Assert.False(archieve.isOpen);
         var slots = ArchieveModel.Instance.mUserData.SaveDataList;
