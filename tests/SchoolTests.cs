@@ -52,13 +52,14 @@ public class SchoolTests : GameTest
     private static void Click(PanelBase panel, string path) => panel.Container[path].Button.onClick.Invoke();
 
     /// <summary>
-    /// Ticks the first rows after the leader's (the first) on the character screen and confirms.
+    /// Ticks count rows of the character screen from the first given (row 0 is the leader's) and
+    /// confirms.
     /// </summary>
-    private static void SelectCharacters(int count)
+    private static void SelectCharacters(int count, int first = 1)
     {
         var select = Panel<PanelSelectCharacter>(PanelEnum.SelectCharacter);
         var rows = select.Container["ChrItemlist"].ItemList;
-        for (int i = 1; i <= count; i++) select.Container[rows.GetItem(i)].Toggle.isOn = true;
+        for (int i = first; i < first + count; i++) select.Container[rows.GetItem(i)].Toggle.isOn = true;
         Click(select, "root/bg/BottomRoot/OKBtn");
     }
 
@@ -372,7 +373,7 @@ public class SchoolTests : GameTest
         Assert.Equal(90, ItemModel.Instance.GetMoney());
         Assert.False(panel.Container["_StartResearchBtn"].Active);
         Click(panel, "DispatchBtn");
-        SelectCharacters(2);
+        SelectCharacters(2, 0);
         Assert.Equal(2, panel.Container["ResearchChrList"].ItemList.Count);
         Assert.Equal(hall.ID, Work(wanderer).ScheduleBuildingID);
         Assert.Equal(DispatchType.Technology, Work(wanderer).Dispatch);
