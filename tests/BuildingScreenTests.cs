@@ -9,10 +9,7 @@ public class BuildingScreenTests : GameTest
 {
     private static Character NewGame()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        GlobalManager.Instance.StartGame();
-        Frames(1);
+        GameTest.NewGame();
         Character chr = CharacterModel.Instance.AddChrFromInfo("farmer");
         CharacterModel.Instance.AddPlayerChr(chr);
         // Sent by hand: the quarterly auto schedule leaves the member alone.
@@ -34,11 +31,11 @@ public class BuildingScreenTests : GameTest
 
     private static TransformContainer Row(PanelBase panel, string list, int index) => panel.Container[panel.Container[list].ItemList.GetItem(index)];
 
-    // The character screen opened by a dispatch button: the first member, OK.
+    // The character screen opened by a dispatch button: the first member after the leader, OK.
     private static void PickFirst()
     {
         var select = (PanelSelectCharacter)UIManager.Instance.GetUniquePanel(PanelEnum.SelectCharacter);
-        select.OnChrSelected(0, true);
+        select.OnChrSelected(1, true);
         select.OnOKBtnClick();
     }
 
