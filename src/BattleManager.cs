@@ -14,7 +14,8 @@ public class BattleManager : MachineBehaviour
 	public static BattleManager Instance { get; private set; }
 
 	/// <summary>
-	/// True: the player's fighters choose their own commands, as team 1 always does.
+	/// True: the player's fighters choose their own commands, as team 1 always does; false: the
+	/// command screen (PanelBattle) asks the player.
 	/// </summary>
 	public bool mAutoBattle;
 	public BattleType BattleType { get; private set; }
@@ -33,6 +34,10 @@ public class BattleManager : MachineBehaviour
 	private readonly Dictionary<int, BattleEntity> mEntityMap = new Dictionary<int, BattleEntity>();
 	private readonly Dictionary<int, BattleEntityView> mEntityViewMap = new Dictionary<int, BattleEntityView>();
 	private readonly List<int> mEnemyChrIDList = new List<int>();
+	/// <summary>
+	/// Those told the result when the battle ends: the challenger's model in a battle against him.
+	/// </summary>
+	private readonly List<IBattleEnd> mBattleEndList = new List<IBattleEnd>();
 	private readonly Stack<BattleAction> mActionPool = new Stack<BattleAction>();
 	private readonly StringBuilder mBattleDesc = new StringBuilder();
 	private readonly StringBuilder mBattleDescAfterHit = new StringBuilder();
@@ -75,9 +80,14 @@ public class BattleManager : MachineBehaviour
 	public void SetEnemyMapEntities(List<MapEntityData> entities)
 	{
 		mEnemyChrIDList.Clear();
+		mBattleEndList.Clear();
 		foreach (var entity in entities)
 		{
 			mEnemyChrIDList.Add(entity.TargetID);
+			if (entity.ID == ChallengeModel.Instance.GetChallengerID())
+			{
+				mBattleEndList.Add(ChallengeModel.Instance);
+			}
 		}
 	}
 
@@ -94,6 +104,7 @@ public class BattleManager : MachineBehaviour
 		mBattleDesc.Clear();
 		mBattleDescAfterHit.Clear();
 		gameObject.SetActive(true);
+		SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.Battle);
 
 		int maxCount = BattleModel.Instance.GetTeamMemberMaxCount();
 		for (int i = 0; i < chrIDList.Count && i < maxCount; i++)
@@ -144,10 +155,12 @@ public class BattleManager : MachineBehaviour
 	}
 
 	/// <summary>
-	/// Ends the battle (PanelBattleOver's close): the fighters go and BattleRoot is hidden.
+	/// Ends the battle (PanelBattleOver's close): the fighters go, BattleRoot is hidden and the
+	/// IBattleEnd listeners get the result.
 	/// </summary>
 	public void Exit()
 	{
+		SingletonMonoBehaviour<UIManager>.Instance.CloseUnique(PanelEnum.Battle);
 		foreach (var view in mEntityViewMap.Values)
 		{
 			Singleton<ResourcesManager>.Instance.ReleaseInstance(view.gameObject);
@@ -162,6 +175,11 @@ public class BattleManager : MachineBehaviour
 		DieEntityList.Clear();
 		ChangeState<BattleStateNotStart>();
 		gameObject.SetActive(false);
+		foreach (var battleEnd in mBattleEndList)
+		{
+			battleEnd.OnBattleEnd(Result);
+		}
+		mBattleEndList.Clear();
 	}
 
 	/// <summary>
@@ -266,8 +284,17 @@ public class BattleManager : MachineBehaviour
 	/// </summary>
 	public void AutoBattleCommand(BattleEntity actor)
 	{
-		var action = GetBattleAction();
 		(string martialID, int moveID) = actor.GetMaxSPMoves();
+		Command(actor, martialID, moveID);
+	}
+
+	/// <summary>
+	/// Sets the fighter's action to the equipped move when it can pay for it (the command screen's
+	/// pick), else to a normal move of its attack skill.
+	/// </summary>
+	public void Command(BattleEntity actor, string martialID, int moveID)
+	{
+		var action = GetBattleAction();
 		var movesInfo = martialID != null ? MartialSkillModel.Instance.GetMoves(martialID, moveID) : null;
 		if (movesInfo != null && movesInfo.CanPerformMove(actor, martialID))
 		{

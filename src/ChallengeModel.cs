@@ -5,7 +5,7 @@ using UnityEngine;
 /// Tracks one challenger at a time: EntityID holds the live map entity, EndTime is the quarter it
 /// leaves (-1 when none is active), and NextQuestTime is the quarter a new one spawns.
 /// </summary>
-public class ChallengeModel : ModelBase<ChallengeModel>
+public class ChallengeModel : ModelBase<ChallengeModel>, IBattleEnd
 {
     private int mArchieveIndex = -1;
     private ILogService mLogService;
@@ -229,6 +229,26 @@ public class ChallengeModel : ModelBase<ChallengeModel>
     {
         SingletonMonoBehaviour<MapEntityModel>.Instance.AddToDestructionList(mUserData.EntityID);
         mUserData.EntityID = string.Empty;
+    }
+
+    /// <summary>
+    /// The end of a battle against the challenger: a win or a loss settles the challenge, a
+    /// surrender or an escape halts it.
+    /// </summary>
+    public void OnBattleEnd(BattleResult result)
+    {
+        switch (result)
+        {
+            case BattleResult.PlayerWin:
+                WinChallenge();
+                break;
+            case BattleResult.PlayerLose:
+                LoseChallenge();
+                break;
+            default:
+                HaltChallenge();
+                break;
+        }
     }
 
     public string GetChallengerID()

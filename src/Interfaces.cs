@@ -1,11 +1,11 @@
 using System;
 
 /// <summary>
-/// Implemented by objects that need to react when a battle finishes; isWin reports the outcome.
+/// Implemented by objects that need to react when a battle finishes; result reports the outcome.
 /// </summary>
 public interface IBattleEnd
 {
-	void OnBattleEnd(bool isWin);
+	void OnBattleEnd(BattleResult result);
 }
 
 /// <summary>

@@ -33,6 +33,8 @@ public class BattleTests : GameTest
         message.Container["BattleBtn"].Button.OnPointerClick(null);
         Assert.Equal(2, BM.GetAllEntitiesMap().Count);
         Assert.True(BM.gameObject.activeInHierarchy);
+        // The player leaves the fighting to the fighters: the command screen's auto toggle.
+        UI.GetUniquePanel(PanelEnum.Battle).Container["AutoToggle"].Toggle.isOn = true;
 
         for (int i = 0; i < 20000 && !BM.IsOver; i++)
         {
@@ -133,6 +135,7 @@ public class BattleTests : GameTest
     public void ADodgeSkillsCounterAttackStrikesBackBeforeTheTurnGoesOn()
     {
         var (my, enemy) = EnterBattle();
+        UI.GetUniquePanel(PanelEnum.Battle).Container["AutoToggle"].Toggle.isOn = true;
         Random.InitState(3);
         my.SetStatRawValue(CharacterPropertyType.AtkSpeed, 3000);
         // The farmer wears the basic skill as his dodge skill: a dodge answers with a counter.
@@ -159,5 +162,78 @@ public class BattleTests : GameTest
             Frames(1);
         }
         Assert.True(BM.IsOver);
+    }
+
+    [Fact]
+    public void ThePlayersFighterWaitsForHisCommandAndThePickedMoveIsPerformedWithItsSPPaid()
+    {
+        NewGame();
+        // A bare-handed fighter who knows the long fist.
+        var my = CharacterModel.Instance.AddChrFromInfo("farmer");
+        my.MartialSkillMap["changquan"] = new MartialSkillData { ID = "changquan", Level = 1 };
+        my.EquipMartialSkill((int)MartialSkillType.Fist, "changquan");
+        my.SetStatRawValue(CharacterPropertyType.AtkSpeed, 3000);
+        var enemy = CharacterModel.Instance.AddChrFromInfo("farmer");
+        BM.SetEnemyMapEntities(new List<MapEntityData> { new CharacterEntity { TargetID = enemy.ID } });
+        BM.EnterBattle(BattleType.Kill, new List<int> { my.ID });
+        var mine = BM.GetEntityByChrID(my.ID);
+        mine.SP = 40;
+        var records = new List<string>();
+        EventDispatcher.AddListener<string>("Battle.AddRecord", records.Add);
+
+        // Auto battle is off: his turn comes and waits on the command screen.
+        var panel = UI.GetUniquePanel(PanelEnum.Battle);
+        Assert.False(panel.Container["AutoToggle"].Toggle.isOn);
+        var list = panel.Container["MovesList"].ItemList;
+        for (int i = 0; i < 600 && list.Count == 0; i++)
+        {
+            Frames(1);
+        }
+        Frames(30);
+        Assert.Null(mine.CurrentAction);
+        // The special move he can pay for, then the normal attack of his fist.
+        Assert.Equal(2, list.Count);
+        var move = panel.Container[list.GetItem(0)];
+        Assert.Equal("黑虎掏心", move["Name"].TextMeshProUGUI.text);
+        Assert.Equal("30", move["SPCost"].TextMeshProUGUI.text);
+        Assert.Equal("长拳", panel.Container[list.GetItem(1)]["Name"].TextMeshProUGUI.text);
+
+        move.Button.OnPointerClick(null);
+        Assert.Equal(0, list.Count);
+        Frames(1);
+        Assert.Equal(10, mine.SP);
+        Assert.Equal(BattleActionType.Martial, mine.CurrentAction.ActionType);
+        for (int i = 0; i < 600 && !records.Exists(r => r.Contains("黑虎掏心")); i++)
+        {
+            Frames(1);
+        }
+        Assert.Contains(records, r => r.Contains("黑虎掏心"));
+    }
+
+    [Fact]
+    public void BeatingTheChallengerRaisesThePrestigeAndLosingToHimLowersIt()
+    {
+        var hero = NewGame();
+        var school = SchoolModel.Instance;
+
+        // The challenger is attacked; the battle is won; closing its result settles the challenge.
+        void FightTheChallenger(bool win)
+        {
+            ChallengeModel.Instance.CreateChallenger();
+            string id = ChallengeModel.Instance.GetChallengerID();
+            MapModel.Instance.InteractingEntity = MapEntityModel.Instance.GetEntityData(id);
+            MapInteractionModel.Instance.GeneralInteraction((int)GeneralInteractionType.Hit);
+            UI.GetUniquePanel(PanelEnum.MapEnemyMessage).Container["BattleBtn"].Button.OnPointerClick(null);
+            var loser = win ? BM.GetEntityByChrID(MapEntityModel.Instance.GetEntityData(id).TargetID) : BM.GetEntityByChrID(hero.ID);
+            loser.RecieveDamage(loser.mChr.GetMaxValue(CharacterPropertyType.HP), BattleDamageType.WaiGong);
+            Assert.True(BM.CheckOver());
+            UI.GetUniquePanel(PanelEnum.BattleOver).Container["CloseBtn"].Button.OnPointerClick(null);
+            Assert.Null(MapEntityModel.Instance.GetEntityData(id));
+            Assert.Equal("", ChallengeModel.Instance.GetChallengerID());
+        }
+        FightTheChallenger(true);
+        Assert.Equal(20, school.GetPrestige());
+        FightTheChallenger(false);
+        Assert.Equal(10, school.GetPrestige());
     }
 }
