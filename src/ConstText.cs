@@ -181,4 +181,7 @@ public static class ConstText
     public const int WinChallenge = 290;
     public const int WorkerInBuildingReachUpperLimit = 291;
     public const int PrestigeChanged = 7200;
+    public const int TradeNotEnoughMoney = 9890;
+    public const int ShopNotEnoughMoney = 9891;
+    public const int CannotCarryMore = 9892;
 }

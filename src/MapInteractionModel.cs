@@ -1177,11 +1177,12 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
             }
             else {
                 // Money moves from an empty pooled source list, so only the destination receives
-                // an entry.
+                // an entry; the amount leaves the player's purse.
                 using (ListPool<int>.Block(out var sourceList)) {
                     var destList = target.GetBackpackList();
                     if (destList != null) {
                         SingletonMonoBehaviour<ItemModel>.Instance.MoveItem(itemData, amount, sourceList, destList);
+                        SingletonMonoBehaviour<ItemModel>.Instance.AddMoney(-amount);
                     }
                 }
             }

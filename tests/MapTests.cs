@@ -366,4 +366,95 @@ public class MapTests : GameTest
         ask.Container[list.GetItem(0)].Button.OnPointerClick(null);
         Assert.Contains(mMessages, m => m.StartsWith("听说") && m.EndsWith("清河镇集市"));
     }
+
+    [Fact]
+    public void WhatIsPutIntoTheChestIsTakenBackOutAsFarAsTheBackpacksLoadAllows()
+    {
+        NewGame();
+        var leader = CharacterModel.Instance.GetLeader();
+        ItemModel.Instance.CreateItemInBackpack("rice", 2);
+        ItemModel.Instance.AddMoney(30 - ItemModel.Instance.GetMoney());
+        MapModel.Instance.MoveTo("1", "10", true);
+        Interact("Chest_0", "放入");
+        var put = (PanelSelectBackpack)UIManager.Instance.GetUniquePanel(PanelEnum.SelectBackpack);
+        put.mItemList.GetItem(0).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+        put.mInput.text = "2";
+        put.Container["ConfirmBtn"].Button.OnPointerClick(null);
+        Interact("Chest_0", "放入");
+        put.MoneyToggle.isOn = true;
+        put.mInput.text = "20";
+        put.Container["ConfirmBtn"].Button.OnPointerClick(null);
+        Assert.Equal(10, ItemModel.Instance.GetMoney());
+        var chest = (EnvironmentEntity)Entity("Chest_0");
+        Assert.Equal(2, chest.BackPackList.Count);
+
+        Interact("Chest_0", "取出");
+        var panel = UIManager.Instance.GetUniquePanel(PanelEnum.Container);
+        var list = panel.Container["ItemList"].ItemList;
+        Assert.Equal(2, list.Count);
+        // A backpack at its load takes no rice.
+        int load = leader.GetCurrentValue(CharacterPropertyType.MaxLoad);
+        leader.SetStatRawValue(CharacterPropertyType.MaxLoad, ItemModel.Instance.CurrentBackpackLoad + 1);
+        panel.Container[list.GetItem(0)].Button.OnPointerClick(null);
+        Assert.Equal("你拿不动了", mMessages[mMessages.Count - 1]);
+        Assert.Equal(2, chest.BackPackList.Count);
+
+        leader.SetStatRawValue(CharacterPropertyType.MaxLoad, load);
+        panel.Container[list.GetItem(0)].Button.OnPointerClick(null);
+        panel.Container[list.GetItem(0)].Button.OnPointerClick(null);
+        Assert.Empty(chest.BackPackList);
+        Assert.Equal(0, list.Count);
+        Assert.Equal(30, ItemModel.Instance.GetMoney());
+        Assert.Equal(2, ItemModel.Instance.GetItemDataByID(ItemModel.Instance.mUserData.BackpackDict[ItemModel.Instance.GetItemInfoByID("rice").Type][0]).Amount);
+    }
+
+    [Fact]
+    public void TheBlacksmithSellsHisGoodsForTheirValueAndBuysThePlayersWithinHisMoney()
+    {
+        NewGame();
+        MapModel.Instance.MoveTo("0", "1", true);
+        Interact("Blacksmith_0", "交易");
+        var shop = ShopModel.Instance.GetShopData("Blacksmith");
+        var panel = UIManager.Instance.GetUniquePanel(PanelEnum.Trade);
+        var goods = panel.Container["GoodsList"].ItemList;
+        var backpack = panel.Container["BackpackList"].ItemList;
+        TransformContainer Row(ItemList list, string name)
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                var row = panel.Container[list.GetItem(i)];
+                if (row["Name"].TextMeshProUGUI.text.Contains(name)) return row;
+            }
+            return null;
+        }
+        Assert.Equal(shop.GoodsList.Count, goods.Count);
+        int count = goods.Count;
+        Assert.Equal("50", Row(goods, "铁剑")["Price"].TextMeshProUGUI.text);
+
+        // Too poor for a sword: nothing changes hands.
+        ItemModel.Instance.AddMoney(40 - ItemModel.Instance.GetMoney());
+        Row(goods, "铁剑").Button.OnPointerClick(null);
+        Assert.EndsWith("不够", mMessages[mMessages.Count - 1]);
+        Assert.Equal(40, ItemModel.Instance.GetMoney());
+        Assert.Equal(count, shop.GoodsList.Count);
+        Assert.Null(Row(backpack, "铁剑"));
+
+        ItemModel.Instance.AddMoney(20);
+        Row(goods, "铁剑").Button.OnPointerClick(null);
+        Assert.Equal(10, ItemModel.Instance.GetMoney());
+        Assert.Equal(1050, shop.CurrentMoney);
+        Assert.Equal(count - 1, shop.GoodsList.Count);
+        Assert.Equal("10", panel.Container["MoneyText"].TextMeshProUGUI.text);
+
+        // The blacksmith buys it back, and not when he cannot pay for it.
+        shop.CurrentMoney = 40;
+        Row(backpack, "铁剑").Button.OnPointerClick(null);
+        Assert.Equal(10, ItemModel.Instance.GetMoney());
+        shop.CurrentMoney = 1050;
+        Row(backpack, "铁剑").Button.OnPointerClick(null);
+        Assert.Equal(60, ItemModel.Instance.GetMoney());
+        Assert.Equal(1000, shop.CurrentMoney);
+        Assert.Equal(count, shop.GoodsList.Count);
+        Assert.Null(Row(backpack, "铁剑"));
+    }
 }
