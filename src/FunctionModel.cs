@@ -450,6 +450,602 @@ public class FunctionModel : ModelBase<FunctionModel>
     }
     #endregion
 
+    #region 行动参数
+    /// <summary>
+    /// An entity argument: the entity a function returns, or the ID an editor stored.
+    /// </summary>
+    private MapEntityData Entity(CustomFunction f, int index, Context c)
+    {
+        object value = Object(f, index, c);
+        return value as MapEntityData ?? (value is string id ? MapEntityModel.Instance.GetEntityData(id) : null);
+    }
+
+    /// <summary>
+    /// A MapRegion argument, "mapID/regionID", as its two IDs.
+    /// </summary>
+    private string[] Region(CustomFunction f, int index, Context c)
+    {
+        return ((string)Object(f, index, c) ?? string.Empty).Split('/');
+    }
+
+    /// <summary>
+    /// The characters travelling with the player.
+    /// </summary>
+    private static List<Character> Travelers()
+    {
+        var list = new List<Character>();
+        foreach (int chrID in MapModel.Instance.GetPlayerChrIDList())
+        {
+            list.Add(CharacterModel.Instance.GetChrByID(chrID));
+        }
+        return list;
+    }
+
+    private static void ModifyAttribute(Character chr, int property, int mode, int value)
+    {
+        if ((ValueAlterMode)mode == ValueAlterMode.Set)
+            chr.SetStatRawValue((CharacterPropertyType)property, value);
+        else
+            chr.ChangeStatRawValue((CharacterPropertyType)property, value);
+    }
+
+    /// <summary>
+    /// Takes up to amount of the kind from a list of item IDs (a backpack or an entity's).
+    /// </summary>
+    private static void TakeItems(List<int> list, string infoID, int amount)
+    {
+        var itemModel = ItemModel.Instance;
+        for (int i = list.Count - 1; i >= 0 && amount > 0; i--)
+        {
+            var itemData = itemModel.GetItemDataByID(list[i]);
+            if (itemData != null && itemData.InfoID == infoID)
+            {
+                int take = Math.Min(amount, itemData.Amount);
+                amount -= take;
+                itemModel.TakeFromList(itemData, take, list);
+            }
+        }
+    }
+    #endregion
+
+    #region 背包物品
+    private FunctionReturnData CreateBackpackItem(CustomFunction f, Context c)
+    {
+        ItemModel.Instance.CreateItemInBackpack((string)Object(f, 0, c), Int(f, 1, c));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// Creates the items in the backpack as far as its load allows.
+    /// </summary>
+    private FunctionReturnData TryCreateBackpackItem(CustomFunction f, Context c)
+    {
+        var itemModel = ItemModel.Instance;
+        var list = new List<ItemData>();
+        itemModel.GenerateItemDataFromInfo((string)Object(f, 0, c), list, Int(f, 1, c));
+        foreach (var itemData in list)
+        {
+            if (!itemModel.TryAddBackpackItem(itemData, itemData.Amount, true))
+                itemModel.RemoveItem(itemData.ID);
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData RemoveBackpackItem(CustomFunction f, Context c)
+    {
+        var itemModel = ItemModel.Instance;
+        var info = itemModel.GetItemInfoByID((string)Object(f, 0, c));
+        if (info != null)
+        {
+            TakeItems(itemModel.mUserData.BackpackDict[info.Type], info.ID, Int(f, 1, c));
+            EventDispatcher.Broadcast("Inventory.OnBackpackChanged", info.Type);
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData RemoveBackpackItemData(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is ItemData itemData)
+            ItemModel.Instance.ConsumeBackpackItemByDataID(itemData.ID, Math.Min(Int(f, 1, c), itemData.Amount), true);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ConsumeMoney(CustomFunction f, Context c)
+    {
+        ItemModel.Instance.AddMoney(-Int(f, 0, c));
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 实体
+    private FunctionReturnData CreateMapEntity(CustomFunction f, Context c)
+    {
+        var region = Region(f, 2, c);
+        var list = new List<MapEntityData>();
+        MapEntityModel.Instance.CreateEntityData((string)Object(f, 0, c), Int(f, 1, c), list);
+        foreach (var entityData in list)
+        {
+            MapModel.Instance.MoveEntity(region[0], region[1], entityData);
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData RemoveMapEntity(CustomFunction f, Context c)
+    {
+        MapEntityModel.Instance.DestructEntity(Entity(f, 0, c));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// Removes the entities of the kind that stand in the region.
+    /// </summary>
+    private FunctionReturnData RemoveRegionEntity(CustomFunction f, Context c)
+    {
+        var region = Region(f, 1, c);
+        var regionInfo = MapModel.Instance.GetRegionInfo(region[0], region.Length > 1 ? region[1] : null);
+        string infoID = (string)Object(f, 0, c);
+        if (regionInfo != null)
+        {
+            foreach (string entityID in regionInfo.EntityIDList.ToArray())
+            {
+                var entityData = MapEntityModel.Instance.GetEntityData(entityID);
+                if (entityData != null && entityData.InfoID == infoID)
+                    MapEntityModel.Instance.DestructEntity(entityData);
+            }
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData KillCharacterEntity(CustomFunction f, Context c)
+    {
+        Entity(f, 0, c)?.Die();
+        return GetReturnData();
+    }
+
+    private FunctionReturnData KillCharacterEntityInfo(CustomFunction f, Context c)
+    {
+        var idList = MapEntityModel.Instance.GetEntityIDList((string)Object(f, 0, c));
+        if (idList != null)
+        {
+            foreach (string entityID in idList.ToArray())
+                MapEntityModel.Instance.GetEntityData(entityID)?.Die();
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData CharacterEntityKillPlayer(CustomFunction f, Context c)
+    {
+        Entity(f, 0, c)?.AttemptToKillPlayer();
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// The entities of the kind attack the player (those in the player's region do).
+    /// </summary>
+    private FunctionReturnData CharacterEntityInfoKillPlayer(CustomFunction f, Context c)
+    {
+        var idList = MapEntityModel.Instance.GetEntityIDList((string)Object(f, 0, c));
+        if (idList != null)
+        {
+            foreach (string entityID in idList.ToArray())
+                MapEntityModel.Instance.GetEntityData(entityID)?.AttemptToKillPlayer();
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData CharacterEntityCompetePlayer(CustomFunction f, Context c)
+    {
+        Entity(f, 0, c)?.CompetePlayer();
+        return GetReturnData();
+    }
+
+    private FunctionReturnData Teleport(CustomFunction f, Context c)
+    {
+        var region = Region(f, 0, c);
+        if (region.Length > 1)
+            MapModel.Instance.MoveTo(region[0], region[1], true);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData MoveEntity(CustomFunction f, Context c)
+    {
+        var entityData = Entity(f, 0, c);
+        var region = Region(f, 1, c);
+        if (entityData != null && region.Length > 1)
+            MapModel.Instance.MoveEntity(region[0], region[1], entityData);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData SetOriginLocation(CustomFunction f, Context c)
+    {
+        var entityData = Entity(f, 0, c);
+        var region = Region(f, 1, c);
+        if (entityData != null && region.Length > 1)
+        {
+            entityData.OriginLocationID = region[0];
+            entityData.OriginRegionID = region[1];
+            entityData.OriginLocationChanged = true;
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData SetEntityFollowPlayer(CustomFunction f, Context c)
+    {
+        var entityData = Entity(f, 0, c);
+        if (entityData != null)
+            MapEntityModel.Instance.SetFollower(entityData.ID, Bool(f, 1, c));
+        return GetReturnData();
+    }
+
+    private FunctionReturnData SetEntityComatose(CustomFunction f, Context c)
+    {
+        var entityData = Entity(f, 0, c);
+        if (entityData != null)
+        {
+            entityData.State = EntityState.Comatose;
+            EventDispatcher.Broadcast(EventString.Map_RefreshEntityItem, entityData.ID);
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData CreateEntityBackpackItem(CustomFunction f, Context c)
+    {
+        var entityData = Entity(f, 0, c);
+        if (entityData != null)
+        {
+            var list = new List<ItemData>();
+            ItemModel.Instance.GenerateItemDataFromInfo((string)Object(f, 1, c), list, Int(f, 2, c));
+            foreach (var itemData in list)
+                entityData.GetBackpackList().Add(itemData.ID);
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData RemoveEntityBackpackItem(CustomFunction f, Context c)
+    {
+        var entityData = Entity(f, 0, c);
+        if (entityData != null)
+            TakeItems(entityData.GetBackpackList(), (string)Object(f, 1, c), Int(f, 2, c));
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 角色信息
+    private FunctionReturnData ModifyAllTravelerAttribute(CustomFunction f, Context c)
+    {
+        int property = Int(f, 0, c), mode = Int(f, 1, c), value = Int(f, 2, c);
+        foreach (var chr in Travelers())
+            ModifyAttribute(chr, property, mode, value);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ModifyAllTravelerMartialSkillLevel(CustomFunction f, Context c)
+    {
+        string martialID = (string)Object(f, 0, c);
+        int mode = Int(f, 1, c), value = Int(f, 2, c);
+        foreach (var chr in Travelers())
+            chr.ChangeMartialSkillLevel(martialID, value, (ValueAlterMode)mode);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ModifyAllTravelerSkillLevel(CustomFunction f, Context c)
+    {
+        int skill = Int(f, 0, c), mode = Int(f, 1, c), value = Int(f, 2, c);
+        foreach (var chr in Travelers())
+            chr.ChangeSkillLevel(skill, value, (ValueAlterMode)mode);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ModifySchoolPrestige(CustomFunction f, Context c)
+    {
+        SchoolModel.Instance.ChangePrestige(Int(f, 0, c), true);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ModifyAllianceRelation(CustomFunction f, Context c)
+    {
+        SchoolModel.Instance.ChangeAllianceRelationValue(Int(f, 0, c), Int(f, 2, c), (ValueAlterMode)Int(f, 1, c), true);
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 开关
+    /// <summary>
+    /// Switches the environment object on or off (if it isn't already).
+    /// </summary>
+    private FunctionReturnData SetSwitchState(CustomFunction f, Context c)
+    {
+        var entityData = Entity(f, 0, c);
+        var data = entityData?.GetTarget<EnvironmentObjData>();
+        if (data != null && data.IsOn != Bool(f, 1, c))
+            entityData.Switch();
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 交互
+    private FunctionReturnData DisplayMessage(CustomFunction f, Context c)
+    {
+        EventDispatcher.Broadcast(EventString.Map_AddMessage, (string)Object(f, 1, c) ?? string.Empty, Convert.ToString(Object(f, 0, c)));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// The text's [ENTITY] is the entity's name.
+    /// </summary>
+    private FunctionReturnData DisplayMessageFromEntity(CustomFunction f, Context c)
+    {
+        var entityData = Entity(f, 0, c);
+        string text = Convert.ToString(Object(f, 1, c));
+        if (entityData != null)
+            text = text.ReplaceParam("ENTITY", entityData.GetName());
+        EventDispatcher.Broadcast(EventString.Map_AddMessage, (string)Object(f, 2, c) ?? string.Empty, text);
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 角色属性
+    private FunctionReturnData ModifySpecificCharacterAttribute(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Character chr)
+            ModifyAttribute(chr, Int(f, 1, c), Int(f, 2, c), Int(f, 3, c));
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ModifySpecificCharacterMartial(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Character chr)
+            chr.ChangeMartialSkillLevel((string)Object(f, 1, c), Int(f, 3, c), (ValueAlterMode)Int(f, 2, c));
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ModifySpecificCharacterSkill(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Character chr)
+            chr.ChangeSkillLevel(Int(f, 1, c), Int(f, 3, c), (ValueAlterMode)Int(f, 2, c));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// A disciple's potential, kept within 0..MaxPotential as the battle's reward keeps it.
+    /// </summary>
+    private FunctionReturnData SetCharacterPotential(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Character chr && chr.playerCharacterData != null)
+        {
+            float value = Int(f, 2, c);
+            if ((ValueAlterMode)Int(f, 1, c) == ValueAlterMode.Increase)
+                value += chr.playerCharacterData.Potential;
+            chr.playerCharacterData.Potential = UnityEngine.Mathf.Clamp(value, 0, CharacterModel.Instance.mGameData.MaxPotential);
+        }
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 角色组
+    /// <summary>
+    /// Runs the action once for each character of the group, which it reads as the enumerated
+    /// character (GetEnumCharacter).
+    /// </summary>
+    private FunctionReturnData ForCharacterGroupDoAction(CustomFunction f, Context c)
+    {
+        var action = f.GetArg(1).FunctionValue;
+        if (Object(f, 0, c) is System.Collections.IEnumerable group && action != null)
+        {
+            var characters = new List<Character>();
+            foreach (object item in group)
+            {
+                var chr = item as Character ?? (item is int chrID ? CharacterModel.Instance.GetChrByID(chrID) : null);
+                if (chr != null)
+                    characters.Add(chr);
+            }
+            foreach (var chr in characters)
+            {
+                c.SetObjectArg(ContextArgType.EnumCharacter, chr);
+                RecycleReturnData(action.Execute(c));
+            }
+        }
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 仓库
+    private FunctionReturnData CreateInventoryItem(CustomFunction f, Context c)
+    {
+        ItemModel.Instance.CreateItemInInventory((string)Object(f, 0, c), Int(f, 1, c));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// Takes the items from the inventory, or nothing when it holds fewer.
+    /// </summary>
+    private FunctionReturnData RemoveInventoryItem(CustomFunction f, Context c)
+    {
+        ItemModel.Instance.ConsumeInventoryItemByInfoID((string)Object(f, 0, c), Int(f, 1, c));
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 修改器行动
+    private FunctionReturnData AddModifier(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Character chr)
+            chr.AddModifier(null, null, -1, (string)Object(f, 1, c), 0, Int(f, 3, c), Int(f, 2, c));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// The caster is the context's casting battle entity; the modifier counts from the target's
+    /// current turn.
+    /// </summary>
+    private FunctionReturnData AddModifierInBattle(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is BattleEntity target)
+        {
+            var caster = c.GetObjectArg<BattleEntity>(ContextArgType.CasterBattleEntity);
+            target.mChr.AddModifier(caster, null, -1, (string)Object(f, 1, c), target.mCurrentTurn, Int(f, 3, c), Int(f, 2, c));
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData RemoveModifier(CustomFunction f, Context c)
+    {
+        RemoveModifierStack(Object(f, 0, c) as Character, (string)Object(f, 1, c), int.MaxValue);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData RemoveModifierWithCount(CustomFunction f, Context c)
+    {
+        RemoveModifierStack(Object(f, 0, c) as Character, (string)Object(f, 1, c), Int(f, 2, c));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// Takes count stacks of the character's modifier of that info; one without stacks is gone.
+    /// </summary>
+    private static void RemoveModifierStack(Character chr, string infoID, int count)
+    {
+        if (chr?.ModifierIDMap == null || infoID == null || !chr.ModifierIDMap.TryGetValue(infoID, out var idList))
+            return;
+        var modifierModel = ModifierModel.Instance;
+        foreach (int modifierID in idList.ToArray())
+        {
+            var modifier = modifierModel.GetModifier(modifierID);
+            if (modifier != null && (modifier.Stack -= count) > 0)
+                continue;
+            modifierModel.RecycleModifier(modifierID);
+            idList.Remove(modifierID);
+        }
+        if (idList.Count == 0)
+            chr.ModifierIDMap.Remove(infoID);
+    }
+    #endregion
+
+    #region 伤势
+    private FunctionReturnData AddInjury(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Character chr)
+            chr.AddInjury((string)Object(f, 1, c), Int(f, 2, c));
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 战斗
+    /// <summary>
+    /// Wears the fighter's weapon down; one without durability never wears.
+    /// </summary>
+    private FunctionReturnData ReduceDurability(CustomFunction f, Context c)
+    {
+        var weapon = (Object(f, 0, c) as BattleEntity)?.mChr.GetWeapon();
+        if (weapon != null && weapon.GetProperty(ItemProperty.MaxDurability) > 0)
+            weapon.SetProperty(ItemProperty.Durability, Math.Max(0, weapon.GetProperty(ItemProperty.Durability) - Int(f, 1, c)));
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// The fighter drops its weapon, as a disarming move makes it.
+    /// </summary>
+    private FunctionReturnData Disarm(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is BattleEntity target && target.mChr.GetWeapon() != null)
+        {
+            target.DroppedWeapon = target.mChr.GetWeapon();
+            target.BeDisarm = true;
+            EventDispatcher.Broadcast<int, string>("Battle.AddHurt0", target.ID, Singleton<LocalizationManager>.Instance.GetText(ConstText.WeaponDroppedFloatingMsg));
+        }
+        return GetReturnData();
+    }
+
+    private FunctionReturnData ReduceMP(CustomFunction f, Context c)
+    {
+        (Object(f, 0, c) as BattleEntity)?.mChr.ChangeStatRawValue(CharacterPropertyType.MP, -Int(f, 1, c));
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 通用交互
+    private FunctionReturnData GeneralInteraction(CustomFunction f, Context c)
+    {
+        MapInteractionModel.Instance.GeneralInteraction(Int(f, 0, c));
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 测试
+    /// <summary>
+    /// A new disciple made from the character's info.
+    /// </summary>
+    private FunctionReturnData ImitateCharacter(CustomFunction f, Context c)
+    {
+        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo((string)Object(f, 0, c)));
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 游戏状态
+    private FunctionReturnData StartGame(CustomFunction f, Context c)
+    {
+        GlobalManager.Instance.StartGame();
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 基建
+    private FunctionReturnData ModifierBuildingDurability(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is BuildingData data)
+        {
+            data.Durability = UnityEngine.Mathf.Clamp(Alter(data.Durability, Int(f, 1, c), Int(f, 2, c)), 0, 100);
+            EventDispatcher.Broadcast("Building.UpdateDurability", data.ID, data.Durability);
+        }
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 战术
+    private FunctionReturnData HPDamageEntity(CustomFunction f, Context c)
+    {
+        (Object(f, 0, c) as BattleEntity)?.RecieveDamage(Int(f, 1, c), (BattleDamageType)Int(f, 2, c));
+        return GetReturnData();
+    }
+
+    private FunctionReturnData DoModifierDamage(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Modifier)
+            (Object(f, 1, c) as BattleEntity)?.RecieveDamage(Int(f, 2, c), BattleDamageType.Special);
+        return GetReturnData();
+    }
+
+    /// <summary>
+    /// The damage is the modifier's cache value (SetModifierCacheValue).
+    /// </summary>
+    private FunctionReturnData DoModifierCacheDamage(CustomFunction f, Context c)
+    {
+        if (Object(f, 0, c) is Modifier modifier)
+            (Object(f, 1, c) as BattleEntity)?.RecieveDamage(modifier.CacheValue, BattleDamageType.Special);
+        return GetReturnData();
+    }
+
+    private FunctionReturnData RecoverEntityMP(CustomFunction f, Context c)
+    {
+        (Object(f, 0, c) as BattleEntity)?.mChr.ChangeStatRawValue(CharacterPropertyType.MP, Int(f, 1, c));
+        return GetReturnData();
+    }
+    #endregion
+
+    #region 门派活动
+    /// <summary>
+    /// The school finds items of a kind drawn from its random item list, into the inventory.
+    /// </summary>
+    private FunctionReturnData GainRandomItemInSchool(CustomFunction f, Context c)
+    {
+        var list = SchoolModel.Instance.mGameData.RandomItemList;
+        if (list != null && list.Count > 0)
+            ItemModel.Instance.CreateItemInInventory(list[UnityEngine.Random.Range(0, list.Count)], Int(f, 0, c));
+        return GetReturnData();
+    }
+    #endregion
+
     #region 上下文
     private FunctionReturnData ClickedDialogButtonIndex(CustomFunction f, Context c) { return ReturnInt(c.GetIntArg(ContextArgType.ClickedButtonIndex)); }
     private FunctionReturnData TriggerCharacterEntity(CustomFunction f, Context c) { return ReturnObject(c.GetObjectArg<MapEntityData>(ContextArgType.TriggerMapEntity)); }

@@ -422,7 +422,7 @@ public class ItemModel : ModelBase<ItemModel>
         EventDispatcher.Broadcast("Inventory.OnInventoryChanged", type);
         return true;
     }
-    private void TakeFromList(ItemData itemData, int amount, List<int> list)
+    public void TakeFromList(ItemData itemData, int amount, List<int> list)
     {
         itemData.Amount -= amount;
         if (itemData.Amount <= 0)
