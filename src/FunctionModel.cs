@@ -452,33 +452,11 @@ public class FunctionModel : ModelBase<FunctionModel>
 
     #region 行动参数
     /// <summary>
-    /// An entity argument: the entity a function returns, or the ID an editor stored.
-    /// </summary>
-    private MapEntityData Entity(CustomFunction f, int index, Context c)
-    {
-        object value = Object(f, index, c);
-        return value as MapEntityData ?? (value is string id ? MapEntityModel.Instance.GetEntityData(id) : null);
-    }
-
-    /// <summary>
     /// A MapRegion argument, "mapID/regionID", as its two IDs.
     /// </summary>
     private string[] Region(CustomFunction f, int index, Context c)
     {
         return ((string)Object(f, index, c) ?? string.Empty).Split('/');
-    }
-
-    /// <summary>
-    /// The characters travelling with the player.
-    /// </summary>
-    private static List<Character> Travelers()
-    {
-        var list = new List<Character>();
-        foreach (int chrID in MapModel.Instance.GetPlayerChrIDList())
-        {
-            list.Add(CharacterModel.Instance.GetChrByID(chrID));
-        }
-        return list;
     }
 
     private static void ModifyAttribute(Character chr, int property, int mode, int value)
@@ -714,7 +692,7 @@ public class FunctionModel : ModelBase<FunctionModel>
     private FunctionReturnData ModifyAllTravelerAttribute(CustomFunction f, Context c)
     {
         int property = Int(f, 0, c), mode = Int(f, 1, c), value = Int(f, 2, c);
-        foreach (var chr in Travelers())
+        foreach (var chr in Characters(MapModel.Instance.GetPlayerChrIDList()))
             ModifyAttribute(chr, property, mode, value);
         return GetReturnData();
     }
@@ -723,7 +701,7 @@ public class FunctionModel : ModelBase<FunctionModel>
     {
         string martialID = (string)Object(f, 0, c);
         int mode = Int(f, 1, c), value = Int(f, 2, c);
-        foreach (var chr in Travelers())
+        foreach (var chr in Characters(MapModel.Instance.GetPlayerChrIDList()))
             chr.ChangeMartialSkillLevel(martialID, value, (ValueAlterMode)mode);
         return GetReturnData();
     }
@@ -731,7 +709,7 @@ public class FunctionModel : ModelBase<FunctionModel>
     private FunctionReturnData ModifyAllTravelerSkillLevel(CustomFunction f, Context c)
     {
         int skill = Int(f, 0, c), mode = Int(f, 1, c), value = Int(f, 2, c);
-        foreach (var chr in Travelers())
+        foreach (var chr in Characters(MapModel.Instance.GetPlayerChrIDList()))
             chr.ChangeSkillLevel(skill, value, (ValueAlterMode)mode);
         return GetReturnData();
     }
