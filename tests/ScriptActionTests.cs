@@ -9,13 +9,9 @@ public class ScriptActionTests : GameTest
     [Fact]
     public void TributeTriggerPaysTheBoatmanWhoGivesRiceAndFollows()
     {
-        StartGame();
-        EventDispatcher.Broadcast("LoadUserData", 0);
-        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("hero"));
-        EventDispatcher.Broadcast("NewGameStepOne");
+        NewGame();
         var messages = new List<string>();
         EventDispatcher.AddListener<string, string>("Map.AddMessage", (color, text) => messages.Add(text));
-        Frames(1);
         var items = ItemModel.Instance;
         items.AddMoney(30 - items.GetMoney());
         int prestige = SchoolModel.Instance.GetPrestige();
