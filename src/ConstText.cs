@@ -184,4 +184,6 @@ public static class ConstText
     public const int TradeNotEnoughMoney = 9890;
     public const int ShopNotEnoughMoney = 9891;
     public const int CannotCarryMore = 9892;
+    public const int SmithyNoSmith = 9830;
+    public const int SmithyNoMaterial = 9831;
 }

@@ -106,4 +106,62 @@ public class BuildingScreenTests : GameTest
         Assert.Equal(2, ItemModel.Instance.GetInventoryItemAmount("wood") + ItemModel.Instance.GetInventoryItemAmount("meat") + ItemModel.Instance.GetInventoryItemAmount("linen"));
         Assert.Equal("1", Row(panel, "FoodList", 0)["Amount"].TextMeshProUGUI.text);
     }
+
+    [Fact]
+    public void SmithForgesAWeaponThroughTheSmithyScreen()
+    {
+        Character chr = NewGame();
+        ItemModel.Instance.CreateItemInInventory("iron_ore", 6);
+        ItemModel.Instance.CreateItemInInventory("coal", 1);
+        PanelBase panel = OpenBuilt((int)BuildingType.Smithy, PanelEnum.Smithy);
+        SmithyData data = SmithyModel.Instance.GetSmithyData(BuildingModel.Instance.GetAllBuildingData().Keys.Max());
+        Assert.Equal(3, data.EquipType);
+
+        // Nothing is done without a smith.
+        Click(panel.Container, "FireBtn");
+        Assert.Equal("<color=#ffff00>还没有安排铁匠</color>", panel.Container["MessageText"].TextMeshProUGUI.text);
+        Click(panel.Container, "SmithBtn");
+        PickFirst();
+        Assert.Equal(chr.GetName(), panel.Container["SmithName"].TextMeshProUGUI.text);
+        Assert.Equal(DispatchType.Smith, SchoolModel.Instance.GetWorkData(chr.ID).Dispatch);
+
+        // Five ores, the most the forge takes: each forge value 3 makes a perfect part of 15.
+        for (int i = 0; i < 6; i++)
+        {
+            Click(Row(panel, "MaterialList", 0), "AddBtn");
+        }
+        Assert.Equal(1, ItemModel.Instance.GetInventoryItemAmount("iron_ore"));
+        Assert.Equal("5/5 0/3", panel.Container["MaterialCountText"].TextMeshProUGUI.text);
+        Assert.Equal(15, data.PerfectForgeValue);
+
+        // Coal (the first operation), lighting, a blast (the second), then blows on each part
+        // (the fourth to sixth) until it reaches 80% of perfect.
+        Row(panel, "OperationList", 0).Button.onClick.Invoke();
+        Assert.Equal("0", panel.Container["CoalText"].TextMeshProUGUI.text);
+        Click(panel.Container, "FireBtn");
+        Assert.True(data.Fired);
+        Row(panel, "OperationList", 1).Button.onClick.Invoke();
+        Assert.Equal("20/150", panel.Container["TemperatureText"].TextMeshProUGUI.text);
+        int stamina = chr.GetCurrentValue(CharacterPropertyType.Stamina);
+        for (int part = 0; part < 3; part++)
+        {
+            while (data.PartValues[part] < 12)
+            {
+                Row(panel, "OperationList", 3 + part).Button.onClick.Invoke();
+            }
+        }
+        Assert.True(chr.GetCurrentValue(CharacterPropertyType.Stamina) < stamina);
+        Assert.Equal($"{data.PartValues[0]}/15", Row(panel, "PartList", 0)["Value"].TextMeshProUGUI.text);
+
+        Click(panel.Container, "FinishBtn");
+        Assert.True(panel.Container["EditRoot"].Active);
+        panel.Container["NameInput"].TMP_InputField.text = "青锋";
+        Click(panel.Container, "OverBtn");
+        ItemData sword = ItemModel.Instance.GetItemDataByID(ItemModel.Instance.mUserData.InventoryDict[(int)ItemType.Equipment].Last());
+        Assert.Equal("iron_sword", sword.InfoID);
+        Assert.Equal("青锋", sword.SelfMadeData.CustomName);
+        Assert.Equal(10, sword.GetProperty("Weight"));
+        Assert.False(data.Fired);
+        Assert.False(panel.Container["EditRoot"].Active);
+    }
 }
