@@ -216,7 +216,7 @@ public class BattleTests : GameTest
         var hero = NewGame();
         var school = SchoolModel.Instance;
 
-        // The challenger is attacked; the battle is won; closing its result settles the challenge.
+        // The challenger is attacked, the battle won or lost; closing its result settles the challenge.
         void FightTheChallenger(bool win)
         {
             ChallengeModel.Instance.CreateChallenger();
