@@ -22,6 +22,15 @@ public class BattleEntityStatePreAct : State
         BattleManager.Instance.SetTail(mEntityView, action.AtkMovesInfo);
         mTime = 0;
         mDuration = animInfo.GetProperty(AvatarAnimProperty.PreAtkDuration) * 0.001f;
+        if (action.ActionType != BattleActionType.CommonAction)
+        {
+            var context = ContextModel.Instance.GetContext();
+            context.SetObjectArg(ContextArgType.TriggerBattleEntity, mEntityView.mEntity);
+            context.SetObjectArg(ContextArgType.CasterBattleEntity, mEntityView.mEntity);
+            TriggerModel.Instance.TriggerEvent(CustomFunctionType.GenericEntitySpecificMovesStart, context);
+            TriggerModel.Instance.TriggerEvent(CustomFunctionType.GenericEntityMovesStart, context);
+            ContextModel.Instance.Recycle(context);
+        }
     }
 
     public override void Execute()

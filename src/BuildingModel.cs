@@ -140,6 +140,7 @@ public class BuildingModel : ModelBase<BuildingModel>
             DecorationList = new List<string>(),
         };
         mUserData.BuildingDataMap[data.ID] = data;
+        TriggerBuildingEvent(CustomFunctionType.SpecificBuildingStart, data);
         return data;
     }
 
@@ -215,6 +216,15 @@ public class BuildingModel : ModelBase<BuildingModel>
         GetModel(data.InfoID)?.AddBuilding(data.ID);
         EventDispatcher.Broadcast("Building.FinishBuilding", data.ID);
         EventDispatcher.Broadcast("Building.UpdateBuildingItem", data.ID);
+        TriggerBuildingEvent(CustomFunctionType.SpecificBuildingDone, data);
+    }
+
+    private void TriggerBuildingEvent(CustomFunctionType eventType, BuildingData data)
+    {
+        var context = ContextModel.Instance.GetContext();
+        context.SetObjectArg(ContextArgType.TriggerBuilding, data);
+        TriggerModel.Instance.TriggerEvent(eventType, context);
+        ContextModel.Instance.Recycle(context);
     }
 
     /// <summary>

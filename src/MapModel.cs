@@ -173,6 +173,7 @@ public class MapModel : ModelBase<MapModel>
             return;
         }
         InteractingEntity = null;
+        bool enterMap = mUserData.LocationID != locationID;
         mUserData.LocationID = locationID;
         mUserData.RegionID = regionID;
         var followerList = MapEntityModel.Instance.GetFollowerList();
@@ -188,6 +189,12 @@ public class MapModel : ModelBase<MapModel>
         if (!isTransfer)
             EventDispatcher.Broadcast(Events.Map.PlayerMoveAnim);
         EventDispatcher.Broadcast(Events.Map.UpdateMapOnMove);
+        var context = ContextModel.Instance.GetContext();
+        context.SetObjectArg(ContextArgType.TriggerPlayer, CharacterModel.Instance.GetLeader());
+        if (enterMap)
+            TriggerModel.Instance.TriggerEvent(CustomFunctionType.EnterMapnEvent, context);
+        TriggerModel.Instance.TriggerEvent(CustomFunctionType.PlayerMoveEvent, context);
+        ContextModel.Instance.Recycle(context);
     }
 
     public void TransferByShip(string locationID, string regionID)
