@@ -376,6 +376,183 @@ public class FunctionModel : ModelBase<FunctionModel>
     }
     #endregion
 
+    #region 布尔函数参数
+    /// <summary>
+    /// An item, or the item that an item entity on the map stands for.
+    /// </summary>
+    private ItemData Item(CustomFunction f, int index, Context c)
+    {
+        object value = Object(f, index, c);
+        return value as ItemData ?? (value as MapEntityData)?.GetTarget<ItemData>();
+    }
+
+    private static AllianceRelationLevel Relation(int allianceID, int otherID)
+    {
+        var data = AllianceModel.Instance.GetAllianceData(allianceID);
+        return data != null && data.RelationMap.TryGetValue(otherID, out var level) ? level : AllianceRelationLevel.Neutral;
+    }
+    #endregion
+
+    #region 角色与物品条件
+    private FunctionReturnData CheckCharacterDispatch(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        var workData = chr == null ? null : SchoolModel.Instance.GetWorkData(chr.ID);
+        return ReturnBool(workData != null && (int)workData.Dispatch == Int(f, 1, c));
+    }
+
+    private FunctionReturnData CheckCharacterSchedule(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        var workData = chr == null ? null : SchoolModel.Instance.GetWorkData(chr.ID);
+        return ReturnBool(workData != null && (int)workData.Schedule == Int(f, 1, c));
+    }
+
+    /// <summary>
+    /// A member of the school who is at the school, not travelling.
+    /// </summary>
+    private FunctionReturnData CheckCharacterInSchool(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        return ReturnBool(chr != null && CharacterModel.Instance.GetPlayerDispatchableChrList().Contains(chr.ID));
+    }
+
+    private FunctionReturnData CheckItemInfo(CustomFunction f, Context c) { return ReturnBool(Item(f, 0, c)?.InfoID == (string)Object(f, 1, c)); }
+
+    private FunctionReturnData CheckSpecificCharacterAttribute(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        return ReturnBool(chr != null && Compare(chr.GetCurrentValue((CharacterPropertyType)Int(f, 1, c)), Int(f, 3, c), Int(f, 2, c)));
+    }
+
+    private FunctionReturnData CheckSpecificCharacterSkill(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        return ReturnBool(chr != null && Compare(chr.GetSkillData(Int(f, 1, c)).Level, Int(f, 3, c), Int(f, 2, c)));
+    }
+
+    /// <summary>
+    /// The level of the martial skill; one the character has not learnt is level 0.
+    /// </summary>
+    private FunctionReturnData CheckSpecificCharacterMartialSkill(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        int level = chr?.GetMartialSkill((string)Object(f, 1, c))?.Level ?? 0;
+        return ReturnBool(chr != null && Compare(level, Int(f, 3, c), Int(f, 2, c)));
+    }
+
+    private FunctionReturnData CheckGivenItem(CustomFunction f, Context c)
+    {
+        return ReturnBool(c.GetObjectArg<ItemData>(ContextArgType.ManipulatedItem)?.InfoID == (string)Object(f, 0, c));
+    }
+
+    private FunctionReturnData CheckItemType(CustomFunction f, Context c)
+    {
+        var item = Item(f, 0, c);
+        return ReturnBool(item != null && ItemModel.Instance.GetItemInfoByID(item.InfoID).Type == Int(f, 1, c));
+    }
+
+    private FunctionReturnData CheckHeadChrInfo(CustomFunction f, Context c)
+    {
+        var selfMade = Item(f, 0, c)?.SelfMadeData;
+        return ReturnBool(selfMade != null && selfMade.Type == SelfMadeType.Head &&
+                          CharacterModel.Instance.GetChrByID(selfMade.PartOfChrID)?.InfoID == (string)Object(f, 1, c));
+    }
+    #endregion
+
+    #region 剧情条件
+    /// <summary>
+    /// A quest not taken is at stage -1.
+    /// </summary>
+    private FunctionReturnData CheckQuestStage(CustomFunction f, Context c)
+    {
+        var questMap = QuestModel.Instance.mUserData.QuestDataMap;
+        int stage = questMap.TryGetValue((string)Object(f, 0, c), out var data) ? data.Stage : -1;
+        return ReturnBool(stage == Int(f, 1, c));
+    }
+
+    private FunctionReturnData CheckSwitchStatus(CustomFunction f, Context c)
+    {
+        TriggerModel.Instance.mUserData.TriggerSwitchMap.TryGetValue((string)Object(f, 0, c), out bool enable);
+        return ReturnBool(enable == Bool(f, 1, c));
+    }
+    #endregion
+
+    #region 实体与位置条件
+    private FunctionReturnData CheckEntityInfo(CustomFunction f, Context c) { return ReturnBool(Entity(f, 0, c)?.InfoID == (string)Object(f, 1, c)); }
+    private FunctionReturnData CheckEntityType(CustomFunction f, Context c) { return ReturnBool(Entity(f, 0, c)?.Type == Int(f, 1, c)); }
+    private FunctionReturnData CheckEntityState(CustomFunction f, Context c) { return ReturnBool((int?)Entity(f, 0, c)?.State == Int(f, 1, c)); }
+
+    private FunctionReturnData CheckCorpseChrInfo(CustomFunction f, Context c)
+    {
+        var corpse = Entity(f, 0, c)?.GetTarget<CorpseData>();
+        return ReturnBool(corpse != null && CharacterModel.Instance.GetChrByID(corpse.ChrID)?.InfoID == (string)Object(f, 1, c));
+    }
+
+    private FunctionReturnData CheckMapRegion(CustomFunction f, Context c)
+    {
+        var entity = Entity(f, 0, c);
+        return ReturnBool(entity != null && entity.LocationID + "/" + entity.RegionID == (string)Object(f, 1, c));
+    }
+
+    private FunctionReturnData CheckMap(CustomFunction f, Context c) { return ReturnBool(Entity(f, 0, c)?.LocationID == (string)Object(f, 1, c)); }
+
+    private FunctionReturnData CheckEntityFollow(CustomFunction f, Context c)
+    {
+        var entity = Entity(f, 0, c);
+        var followerList = MapEntityModel.Instance.GetFollowerList();
+        return ReturnBool(entity != null && followerList != null && followerList.Contains(entity.ID));
+    }
+
+    /// <summary>
+    /// The player is the school's leader, as the map's triggers hand on.
+    /// </summary>
+    private FunctionReturnData IsPlayer(CustomFunction f, Context c) { return ReturnBool(Chr(f, 0, c)?.ID == CharacterModel.Instance.mUserData.LeaderChrID); }
+    #endregion
+
+    #region 关系条件
+    private FunctionReturnData CompareCharacterFamily(CustomFunction f, Context c) { return ReturnBool(Chr(f, 0, c)?.AllianceID == Int(f, 1, c)); }
+
+    /// <summary>
+    /// The relation of the character's alliance toward the given one.
+    /// </summary>
+    private FunctionReturnData CheckCharacterFamilyRelation(CustomFunction f, Context c)
+    {
+        var chr = Chr(f, 0, c);
+        return ReturnBool(chr != null && Compare((int)Relation(chr.AllianceID, Int(f, 1, c)), Int(f, 3, c), Int(f, 2, c)));
+    }
+
+    private FunctionReturnData CheckPlayerFamilyRelation(CustomFunction f, Context c)
+    {
+        SchoolModel.Instance.mUserData.RelationMap.TryGetValue(Int(f, 0, c), out var relation);
+        return ReturnBool(Compare((int)relation.Level, Int(f, 2, c), Int(f, 1, c)));
+    }
+    #endregion
+
+    #region 角色组条件
+    private FunctionReturnData CheckCharacterListContainCharacter(CustomFunction f, Context c) { return ReturnBool((Object(f, 0, c) as List<Character> ?? new List<Character>()).Contains(Chr(f, 1, c))); }
+    private FunctionReturnData AnyCharacterListCondition(CustomFunction f, Context c) { return ReturnBool(AnyCharacterGives(f, c, true)); }
+    private FunctionReturnData AllCharacterListCondition(CustomFunction f, Context c) { return ReturnBool(!AnyCharacterGives(f, c, false)); }
+
+    /// <summary>
+    /// Runs the condition for each character of the list in turn, as the enumerated character,
+    /// until one gives the result.
+    /// </summary>
+    private bool AnyCharacterGives(CustomFunction f, Context c, bool result)
+    {
+        var saved = c.GetObjectArg<object>(ContextArgType.EnumCharacter);
+        bool found = false;
+        foreach (var chr in (Object(f, 0, c) as List<Character> ?? new List<Character>()))
+        {
+            c.SetObjectArg(ContextArgType.EnumCharacter, chr);
+            if (found = Bool(f, 1, c) == result)
+                break;
+        }
+        c.SetObjectArg(ContextArgType.EnumCharacter, saved);
+        return found;
+    }
+    #endregion
+
     #region 行动
     private FunctionReturnData SetTriggerState(CustomFunction f, Context c)
     {
