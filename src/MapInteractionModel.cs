@@ -961,7 +961,7 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
                     success = true;
                     bool like = false;
                     bool hate = false;
-                    if (!isMoney) {
+                    if (!isMoney && trg.playerCharacterData.CharacteristicUnlockMap != null) {
                         var itemInfo = SingletonMonoBehaviour<ItemModel>.Instance.GetItemInfoByID(givedItem.InfoID);
                         foreach (var keyValuePair in trg.playerCharacterData.CharacteristicUnlockMap) {
                             Characteristic characteristic =

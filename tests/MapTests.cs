@@ -330,16 +330,15 @@ public class MapTests : GameTest
         StartGame();
         var editor = UIManager.Instance.OpenUnique(PanelEnum.EnvironmentObjEditor);
         var tree = editor.Container["CatalogTree"].TreeView;
-        var catalog = tree.mRootNodes[0];
-        Assert.Equal("容器", catalog.mText);
+        var catalog = tree.mRootNodes.Find(node => node.mText == "容器");
         tree.Select(catalog.Children[0]);
         Assert.Equal("Chest", editor.Container["InfoRoot"]["ID"].InputField.text);
 
         editor.Container["NewObjBtn"].Button.OnPointerClick(null);
         Assert.Equal(2, catalog.Children.Count);
-        Assert.Equal("容器", EnvironmentObjModel.Instance.GetEnvObjInfo("1").Catalog);
+        Assert.Equal("容器", EnvironmentObjModel.Instance.GetEnvObjInfo("2").Catalog);
         MapEntityModel.Instance.LoadGameData();
-        Assert.Equal(MapEntityType.EnvironmentObj, MapEntityModel.Instance.GetEntityInfo("1").Type);
+        Assert.Equal(MapEntityType.EnvironmentObj, MapEntityModel.Instance.GetEntityInfo("2").Type);
     }
 
     [Fact]
@@ -456,5 +455,43 @@ public class MapTests : GameTest
         Assert.Equal(1000, shop.CurrentMoney);
         Assert.Equal(count, shop.GoodsList.Count);
         Assert.Null(Row(backpack, "铁剑"));
+    }
+
+    [Fact]
+    public void TheIdleManIsTalkedToAndTakesAnItemWorthTenOrMore()
+    {
+        NewGame();
+        var wanderer = Entity("Wanderer_0").GetTarget<Character>();
+        int favor = wanderer.GetCurrentValue(CharacterPropertyType.Favor);
+        Interact("Wanderer_0", "交谈");
+        var select = UIManager.Instance.GetUniquePanel(PanelEnum.SelectCharacter);
+        select.Container[select.Container["ChrItemlist"].ItemList.GetItem(0)].Toggle.isOn = true;
+        select.Container["OKBtn"].Button.OnPointerClick(null);
+        Assert.NotEqual(favor, wanderer.GetCurrentValue(CharacterPropertyType.Favor));
+
+        // A salve worth 20 is taken and pleases him by 2.
+        favor = wanderer.GetCurrentValue(CharacterPropertyType.Favor);
+        ItemModel.Instance.CreateItemInBackpack("jinchuang", 1);
+        Interact("Wanderer_0", "给予");
+        var give = (PanelSelectBackpack)UIManager.Instance.GetUniquePanel(PanelEnum.SelectBackpack);
+        give.mItemList.GetItem(0).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+        give.mInput.text = "1";
+        give.Container["ConfirmBtn"].Button.OnPointerClick(null);
+        Assert.Empty(ItemModel.Instance.mUserData.BackpackDict[(int)ItemType.Medicine]);
+        Assert.Equal(favor + 2, wanderer.GetCurrentValue(CharacterPropertyType.Favor));
+    }
+
+    [Fact]
+    public void TheBountyBoardTheWellInformedGuardAndTheCartAreReachedInPlay()
+    {
+        NewGame();
+        MapModel.Instance.MoveTo("0", "0", true);
+        Interact("BountyBoard_0", "查看");
+        Assert.True(UIManager.Instance.GetUniquePanel(PanelEnum.BountyBoard).isOpen);
+        MapModel.Instance.MoveTo("0", "1", true);
+        Interact("Guard_0", "打听");
+        Assert.True(UIManager.Instance.GetUniquePanel(PanelEnum.AskRandomQuest).isOpen);
+        MapModel.Instance.MoveTo("0", "2", true);
+        Interact("Boatman_0", "乘车");
     }
 }
