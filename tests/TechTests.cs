@@ -37,6 +37,8 @@ public class TechTests : GameTest
         Assert.Equal(ResearchStatus.Unlocked, Tech.GetResearchDataById("Mining").status);
         Assert.Equal(6, Tech.GetValue("farm_capacity"));
         Assert.True(Tech.GetFlag("farm_irrigation"));
+        // Farming brings the tailor's recipes (type 2) into the workshops' picker.
+        Assert.Equal(new[] { 1, 2 }, RecipeModel.Instance.GetCollectedRecipeList(2));
         Assert.Null(Tech.GetCurResearch());
         Assert.Empty(Tech.GetResearchChrList());
     }
