@@ -236,4 +236,23 @@ public class BattleTests : GameTest
         FightTheChallenger(false);
         Assert.Equal(10, school.GetPrestige());
     }
+
+    [Fact]
+    public void AnActiveMoveThatBreaksThroughDealsTheDamageOfItsFormula()
+    {
+        var (my, enemy) = EnterBattle();
+        enemy.ChangeMartialSkillLevel("changquan", 1);
+        enemy.EquipMartialSkill((int)MartialSkillType.Fist, "changquan");
+        enemy.SetStatRawValue(CharacterPropertyType.HitChance, 9999);
+        enemy.SetStatRawValue(CharacterPropertyType.PoZhao, 9999);
+        var attacker = BM.GetEntityByChrID(enemy.ID);
+        BM.AutoBattleCommand(attacker);
+        Assert.Equal("changquan", attacker.CurrentAction.AtkMartialInfo.ID);
+        var move = MartialSkillModel.Instance.GetMoves("changquan", 2);
+        Assert.NotNull(move.PerformInfo);
+        var data = move.Perform(attacker, BM.GetEntityByChrID(my.ID));
+        Assert.True(data.Result.CheckFlag(BattleActionResult.PoZhao));
+        // The formula's twice the attack, raised by the inner force's factor.
+        Assert.InRange(data.PhysicalDamage, 2 * enemy.GetCurrentValue(CharacterPropertyType.Atk), 3 * enemy.GetCurrentValue(CharacterPropertyType.Atk));
+    }
 }
