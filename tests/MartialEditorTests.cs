@@ -149,4 +149,24 @@ public class MartialEditorTests : GameTest
         Assert.Equal("大开大合的拳法。", info.GetDesc());
         Assert.Equal("拳劲更猛。", info.AttackEffectList[0].GetDesc());
     }
+
+    [Fact]
+    public void RenamingASkillInItsEditorSavesItUnderTheNewID()
+    {
+        StartGame();
+        var c = UIManager.Instance.OpenUnique(PanelEnum.EditorMartialSkill).Container;
+        var list = c["MartialSkillItemList"].ItemList;
+        for (int i = 0; i < list.Count; i++)
+        {
+            c[list.GetItem(i)]["Toggle"].Toggle.isOn = c[list.GetItem(i)]["MartialSkillID"].Text.text == "changquan";
+        }
+        var id = c["IDInputField"].InputField;
+        id.text = "taizuchangquan";
+        id.onEndEdit.Invoke(id.text);
+
+        Clear();
+        StartGame();
+        Assert.Null(M.GetSkillInfoByID("changquan"));
+        Assert.Equal("长拳", M.GetSkillInfoByID("taizuchangquan").GetName());
+    }
 }
