@@ -28,8 +28,8 @@ public class MartialTests : GameTest
         NewGame();
         Assert.Equal(0, M.GetSkillRankByLevel(10));
         Assert.Equal(1, M.GetSkillRankByLevel(11));
-        Assert.Equal(2, M.GetSkillRankByLevel(100));
-        Assert.Equal(100, M.GetMaxSkillLevel());
+        Assert.Equal(2, M.GetSkillRankByLevel(500));
+        Assert.Equal(500, M.GetMaxSkillLevel());
 
         // The farmer fights unarmed: his attack skill is the one in the fist slot.
         var chr = CharacterModel.Instance.AddChrFromInfo("farmer");

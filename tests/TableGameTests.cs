@@ -76,6 +76,23 @@ public class TableGameTests : GameTest
     }
 
     [Fact]
+    public void DrinkingGoalComesBeforeTheRivalsBarRunsOut()
+    {
+        StartGame();
+        TableGameManager.OpenDrunkGame();
+        Frames(2);
+        var map = DrunkGameMap.Instance;
+        // The player's own bar is kept full: only the goal's time against the rival's bar is at stake.
+        for (int i = 0; i < 3000 && map.curTarget == null && map.status == DrunkGameStatus.Running; i++)
+        {
+            map.curDrunkBar = map.MaxDrunkBar;
+            Frames(1);
+        }
+        Assert.NotNull(map.curTarget);
+        Assert.True(map.enemy.curBar > 0);
+    }
+
+    [Fact]
     public void MeridianTurnsRotateAHandlerAndAWaveDamagesTheOtherCore()
     {
         StartGame();
@@ -148,5 +165,15 @@ public class StealthGameTests : GameTest
                 Assert.Equal(1, ((ItemEntity)MapEntityModel.Instance.GetEntityData(sword.EntityID)).InitialCount);
             }
         }
+    }
+
+    [Fact]
+    public void ADodgeSkillOf450DashesFartherAndSooner()
+    {
+        var chr = NewGame();
+        chr.ChangeMartialSkillLevel(MartialSkillModel.Instance.GetBasicMartialSkillID((int)MartialSkillType.Dodge), 450);
+        Stealth.StartGame("1", "0", chr.ID);
+        Assert.Equal(3, Stealth.CurrentConfig.DashRange);
+        Assert.Equal(3, Stealth.CurrentConfig.DashCooldown);
     }
 }
