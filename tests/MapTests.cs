@@ -463,6 +463,8 @@ public class MapTests : GameTest
         NewGame();
         var wanderer = Entity("Wanderer_0").GetTarget<Character>();
         int favor = wanderer.GetCurrentValue(CharacterPropertyType.Favor);
+        // The first talk moves the story quest on; the next is the idle man's own.
+        Interact("Wanderer_0", "交谈");
         Interact("Wanderer_0", "交谈");
         var select = UIManager.Instance.GetUniquePanel(PanelEnum.SelectCharacter);
         select.Container[select.Container["ChrItemlist"].ItemList.GetItem(0)].Toggle.isOn = true;
