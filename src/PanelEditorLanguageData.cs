@@ -4,7 +4,9 @@ using System.Collections.Generic;
 /// <summary>
 /// The editors' text editor: one row for each language of the localization config, showing that
 /// language's text at the path ("12/Name": the child "12", its text "Name"). Opened with
-/// (LanguageData, callback, path) or (text kind, config key, callback, path).
+/// (LanguageData, callback, path) or (text kind, config key, callback, path). OK writes the texts
+/// and saves each language's file where LocalizationManager keeps it; a child block (a quest
+/// stage's texts) is saved by its editor with its owner.
 /// </summary>
 public class PanelEditorLanguageData : PanelBase
 {
@@ -17,6 +19,11 @@ public class PanelEditorLanguageData : PanelBase
 	/// 文本路径
 	/// </summary>
 	string mPath;
+
+	/// <summary>
+	/// 是否为LocalizationManager保存的整份文本
+	/// </summary>
+	bool mKept;
 
 	/// <summary>
 	/// 每行的语言序号和该语言的文本数据
@@ -48,7 +55,10 @@ public class PanelEditorLanguageData : PanelBase
 		{
 			LanguageData data = mLanguageDataList[i].Value;
 			GetTextData(data).SetText(key, mContainer[mItemList.GetItem(i)]["ValueInputField"].InputField.text);
-			Singleton<LocalizationManager>.Instance.SaveLanguageData(data.Type, data.ID, data, mLanguageDataList[i].Key);
+			if (mKept)
+			{
+				Singleton<LocalizationManager>.Instance.SaveLanguageData(data.Type, data.ID, data, mLanguageDataList[i].Key);
+			}
 		}
 		if (mCallback != null)
 		{
@@ -67,6 +77,7 @@ public class PanelEditorLanguageData : PanelBase
 		LocalizationManager localization = Singleton<LocalizationManager>.Instance;
 		int next = args[0] is LanguageData ? 1 : 2;
 		LanguageData languageData = next == 1 ? (LanguageData)args[0] : localization.GetLanguageData(Convert.ToInt32(args[0]), (string)args[1]);
+		mKept = localization.mTextMap[languageData.Type].TryGetValue(languageData.ID, out LanguageData kept) && kept == languageData;
 		mCallback = (Action<string>)args[next];
 		mPath = (string)args[next + 1];
 		string key = mPath.Substring(mPath.LastIndexOf('/') + 1);
