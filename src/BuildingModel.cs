@@ -125,6 +125,47 @@ public class BuildingModel : ModelBase<BuildingModel>
     }
 
     /// <summary>
+    /// Why a building of the info ID cannot be laid out now, or null: it needs its cost in money
+    /// and its materials in store, fewer than its MaxCount built, the buildings it relies on
+    /// finished and the technology flags it relies on.
+    /// </summary>
+    public string GetBuildRefusal(int infoID)
+    {
+        var info = GetBuildingInfoByID(infoID);
+        var loc = LocalizationManager.Instance;
+        if (ItemModel.Instance.GetMoney() < info.Cost)
+        {
+            return loc.Format(ConstText.CityBuildLackMoney, ItemModel.Instance.GetMoneyName(), info.Cost);
+        }
+        foreach (var pair in info.MaterialMap)
+        {
+            if (ItemModel.Instance.GetInventoryItemAmount(pair.Key) < pair.Value)
+            {
+                return loc.Format(ConstText.CityBuildLackMaterial, ItemModel.Instance.GetItemInfoByID(pair.Key).GetName(), pair.Value);
+            }
+        }
+        if (GetBuildingCount(infoID) >= info.MaxCount)
+        {
+            return loc.Format(ConstText.CityBuildMaxCount, GetBuildingName(infoID), info.MaxCount);
+        }
+        foreach (int relyID in info.RelyBuildings)
+        {
+            if (GetAvailableBuilding(relyID) == -1)
+            {
+                return loc.Format(ConstText.CityBuildRelyBuilding, GetBuildingName(relyID));
+            }
+        }
+        foreach (string flag in info.RelyTechFlags)
+        {
+            if (!TechnologyModel.Instance.GetFlag(flag))
+            {
+                return loc.GetText(ConstText.CityBuildRelyTech);
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
     /// Lays out a new building of the info ID; it waits for builders.
     /// </summary>
     public BuildingData AddBuilding(int infoID)

@@ -186,4 +186,9 @@ public static class ConstText
     public const int CannotCarryMore = 9892;
     public const int SmithyNoSmith = 9830;
     public const int SmithyNoMaterial = 9831;
+    public const int CityBuildLackMoney = 9800;
+    public const int CityBuildLackMaterial = 9801;
+    public const int CityBuildMaxCount = 9802;
+    public const int CityBuildRelyBuilding = 9803;
+    public const int CityBuildRelyTech = 9804;
 }
