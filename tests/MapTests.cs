@@ -10,7 +10,7 @@ public class MapTests : GameTest
 {
     private readonly List<string> mMessages = new List<string>();
 
-    private new void NewGame()
+    private void NewGame()
     {
         GameTest.NewGame();
         EventDispatcher.AddListener<string, string>("Map.AddMessage", (color, text) => mMessages.Add(text));
