@@ -48,6 +48,48 @@ public abstract class GameTest : IDisposable
         return CharacterModel.Instance.GetLeader();
     }
 
+    protected static MapEntityData Entity(string id)
+    {
+        return MapEntityModel.Instance.GetEntityData(id);
+    }
+
+    /// <summary>
+    /// Opens the entity's screen and clicks the interaction of that name.
+    /// </summary>
+    protected static void Interact(string entityID, string name)
+    {
+        MapModel.Instance.InteractingEntity = Entity(entityID);
+        var panel = UIManager.Instance.OpenUnique(PanelEnum.EntityDetail);
+        var list = panel.Container["CommonInteractionList"].ItemList;
+        for (int i = 0; i < list.Count; i++)
+        {
+            var item = panel.Container[list.GetItem(i)];
+            if (item["Name"].TextMeshProUGUI.text == name)
+            {
+                item.Button.OnPointerClick(null);
+                Frames(1);
+                return;
+            }
+        }
+        Assert.Fail(name + " is not offered");
+    }
+
+    /// <summary>
+    /// A function of the type with its arguments: values, or nested functions.
+    /// </summary>
+    protected static CustomFunction Fn(string type, params object[] args)
+    {
+        var function = new CustomFunction { FuncType = type };
+        function.InitArgs();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] is CustomFunction)
+                function.GetArg(i).ValueType = (int)FunctionValueType.Function;
+            function.GetArg(i).Value = args[i];
+        }
+        return function;
+    }
+
     protected static void Frames(int count, float deltaTime = 1f / 30)
     {
         for (int i = 0; i < count; i++)

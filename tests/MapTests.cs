@@ -16,32 +16,6 @@ public class MapTests : GameTest
         EventDispatcher.AddListener<string, string>("Map.AddMessage", (color, text) => mMessages.Add(text));
     }
 
-    private static MapEntityData Entity(string id)
-    {
-        return MapEntityModel.Instance.GetEntityData(id);
-    }
-
-    /// <summary>
-    /// Opens the entity's screen and clicks the interaction of that name.
-    /// </summary>
-    private static void Interact(string entityID, string name)
-    {
-        MapModel.Instance.InteractingEntity = Entity(entityID);
-        var panel = UIManager.Instance.OpenUnique(PanelEnum.EntityDetail);
-        var list = panel.Container["CommonInteractionList"].ItemList;
-        for (int i = 0; i < list.Count; i++)
-        {
-            var item = panel.Container[list.GetItem(i)];
-            if (item["Name"].TextMeshProUGUI.text == name)
-            {
-                item.Button.OnPointerClick(null);
-                Frames(1);
-                return;
-            }
-        }
-        Assert.Fail(name + " is not offered");
-    }
-
     [Fact]
     public void PlayerMovesThroughTheRegionPickerAndTakesTheFerryForItsFare()
     {

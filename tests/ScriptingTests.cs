@@ -300,22 +300,6 @@ public class ScriptingTests : GameTest
         Assert.False(panel.isOpen);
     }
 
-    /// <summary>
-    /// A function of the type with its arguments: values, or nested functions.
-    /// </summary>
-    private static CustomFunction Fn(string type, params object[] args)
-    {
-        var function = new CustomFunction { FuncType = type };
-        function.InitArgs();
-        for (int i = 0; i < args.Length; i++)
-        {
-            if (args[i] is CustomFunction)
-                function.GetArg(i).ValueType = (int)FunctionValueType.Function;
-            function.GetArg(i).Value = args[i];
-        }
-        return function;
-    }
-
     [Fact]
     public void ValueFunctionsReadCharactersItemsPlacesBuildingsAndTheContext()
     {
