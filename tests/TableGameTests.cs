@@ -120,6 +120,10 @@ public class TableGameTests : GameTest
         Assert.Equal(1, map.HP_Home);
         Assert.Equal(GameStatus.NotStart, MeridianMap.status);
         Assert.Null(map.nodes);
+        // The game's end closes its HUD, so a rematch shows one.
+        Assert.False(map.ui.isOpen);
+        TableGameManager.OpenMeridianGame();
+        Assert.Single(Object.FindObjectsOfType<MeridianUI>());
     }
 }
 
