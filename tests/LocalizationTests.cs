@@ -110,6 +110,12 @@ public class LocalizationTests : GameTest
         Assert.Equal(0, c["TextItemlist"].ItemList.Count);
         EndEdit(c, "ClassNameInputField", "新类");
         Assert.Equal("新类", c[c["ClassItemlist"].ItemList.GetItem(3)]["NameText"].Text.text);
+        // A moved class lists its texts anew: the next text takes the new start.
+        EndEdit(c, "StartIndexInputField", "40000");
+        Click(c, "AddBtn");
+        Assert.Equal("40000", c["IDInputField"].InputField.text);
+        Click(c, "RemoveBtn");
+        EndEdit(c, "StartIndexInputField", "30000");
 
         Click(c, "AddBtn");
         Assert.Equal("30000", c["IDInputField"].InputField.text);
