@@ -22,6 +22,7 @@ public class CharacterTests : GameTest
         Assert.Equal(150, chr.GetMaxValue(CharacterPropertyType.HP));
         Assert.Equal(2, chr.GetSkillData(SkillType.Farming).Level);
         Assert.Equal("iron_sword", chr.GetWeapon().InfoID);
+        Assert.Equal(chr.ID, chr.GetWeapon().GetProperty(ItemProperty.WearedChrID));
         // Def 5 and the cloth's +5.
         Assert.Equal(10, chr.GetCurrentValue(CharacterPropertyType.Def));
 
