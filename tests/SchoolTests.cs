@@ -105,6 +105,12 @@ public class SchoolTests : GameTest
         Assert.Equal(100, data.Durability);
         Assert.Equal(6, ItemModel.Instance.GetInventoryItemAmount("iron_ore"));
         Assert.Equal("100%", stope.Container["Durability"].TextMeshProUGUI.text);
+
+        // Opened again, the screen shows its tabs once.
+        int tabCount = tabs.Count;
+        UIManager.Instance.Close(stope);
+        BuildingModel.Instance.OpenBuildingUI(data.ID);
+        Assert.Equal(tabCount, tabs.Count);
     }
 
     [Fact]
