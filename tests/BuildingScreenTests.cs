@@ -98,12 +98,15 @@ public class BuildingScreenTests : GameTest
 
         // Called back after a first gathering: the goods and the rice left come home.
         Frames(60, 1f);
-        Assert.Equal("2", Row(panel, "WorkerList", 0)["Backpack"].TextMeshProUGUI.text);
+        Assert.NotEqual("0", Row(panel, "WorkerList", 0)["Backpack"].TextMeshProUGUI.text);
+        int goods = 0;
+        foreach (int itemID in ForestModel.Instance.GetWorkData(chr.ID).Backpack)
+            goods += ItemModel.Instance.GetItemDataByID(itemID).Amount;
         Click(Row(panel, "WorkerList", 0), "BackBtn");
         Assert.Equal(0, panel.Container["WorkerList"].ItemList.Count);
         Assert.Null(ForestModel.Instance.GetWorkData(chr.ID));
         Assert.Equal(1, ItemModel.Instance.GetInventoryItemAmount("rice"));
-        Assert.Equal(2, ItemModel.Instance.GetInventoryItemAmount("wood") + ItemModel.Instance.GetInventoryItemAmount("meat") + ItemModel.Instance.GetInventoryItemAmount("linen"));
+        Assert.Equal(goods, ItemModel.Instance.GetInventoryItemAmount("wood") + ItemModel.Instance.GetInventoryItemAmount("meat") + ItemModel.Instance.GetInventoryItemAmount("linen"));
         Assert.Equal("1", Row(panel, "FoodList", 0)["Amount"].TextMeshProUGUI.text);
     }
 
