@@ -143,24 +143,6 @@ public class MapTests : GameTest
     }
 
     [Fact]
-    public void ChestTakesWhatIsPutInAndInvestigatingListsIt()
-    {
-        NewGame();
-        ItemModel.Instance.CreateItemInBackpack("rice", 2);
-        MapModel.Instance.MoveTo("1", "10", true);
-        Interact("Chest_0", "放入");
-        var put = (PanelSelectBackpack)UIManager.Instance.GetUniquePanel(PanelEnum.SelectBackpack);
-        put.mItemList.GetItem(0).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
-        put.mInput.text = "2";
-        put.Container["ConfirmBtn"].Button.OnPointerClick(null);
-        var chest = (EnvironmentEntity)Entity("Chest_0");
-        Assert.Equal(2, ItemModel.Instance.GetItemDataByID(chest.BackPackList[0]).Amount);
-
-        Interact("Chest_0", "查看");
-        Assert.Contains(mMessages, m => m.Contains(ItemModel.Instance.GetItemNameWithUnitByDataID(chest.BackPackList[0], 2)));
-    }
-
-    [Fact]
     public void StealingFromAFaintedGuardEitherTakesTheItemOrIsCaught()
     {
         NewGame();
@@ -341,7 +323,7 @@ public class MapTests : GameTest
     }
 
     [Fact]
-    public void WhatIsPutIntoTheChestIsTakenBackOutAsFarAsTheBackpacksLoadAllows()
+    public void WhatIsPutIntoTheChestIsListedAndTakenBackOutAsFarAsTheBackpacksLoadAllows()
     {
         NewGame();
         var leader = CharacterModel.Instance.GetLeader();
@@ -353,12 +335,16 @@ public class MapTests : GameTest
         put.mItemList.GetItem(0).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
         put.mInput.text = "2";
         put.Container["ConfirmBtn"].Button.OnPointerClick(null);
+        var chest = (EnvironmentEntity)Entity("Chest_0");
+        Assert.Equal(2, ItemModel.Instance.GetItemDataByID(chest.BackPackList[0]).Amount);
+        Interact("Chest_0", "查看");
+        Assert.Contains(mMessages, m => m.Contains(ItemModel.Instance.GetItemNameWithUnitByDataID(chest.BackPackList[0], 2)));
+
         Interact("Chest_0", "放入");
         put.MoneyToggle.isOn = true;
         put.mInput.text = "20";
         put.Container["ConfirmBtn"].Button.OnPointerClick(null);
         Assert.Equal(10, ItemModel.Instance.GetMoney());
-        var chest = (EnvironmentEntity)Entity("Chest_0");
         Assert.Equal(2, chest.BackPackList.Count);
 
         Interact("Chest_0", "取出");
