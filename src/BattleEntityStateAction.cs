@@ -23,7 +23,7 @@ public class BattleEntityStateAction : State
         mEntity = mEntityView.mEntity;
 
         BattleAction action = mEntity.CurrentAction;
-        // A CommonAction skips all combat resolution and goes straight to PostAct.
+        // A CommonAction skips all combat resolution: it is done, then goes straight to PostAct.
         if (action.ActionType != BattleActionType.CommonAction)
         {
             MartialMovesInfo atkMovesInfo = action.AtkMovesInfo;
@@ -177,6 +177,10 @@ public class BattleEntityStateAction : State
             {
                 BattleManager.Instance.Shake();
             }
+        }
+        else
+        {
+            BattleManager.Instance.DoCommonAction(mEntity, action.CommonAction);
         }
 
         machine.ChangeState<BattleEntityStatePostAct>();

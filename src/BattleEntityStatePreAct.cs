@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The attacker plays the move's animation, with a clean result for the move; after its
-/// PreAtkDuration (ms) the move lands (Action), or first waits for its projectiles.
+/// PreAtkDuration (ms) the move lands (Action), or first waits for its projectiles. A common
+/// action lands at once.
 /// </summary>
 public class BattleEntityStatePreAct : State
 {
@@ -17,13 +18,14 @@ public class BattleEntityStatePreAct : State
         mEntityView = GetMachine<BattleEntityView>();
         BattleAction action = mEntityView.mEntity.CurrentAction;
         mEntityView.mEntity.ResultData.Reset();
-        AvatarAnimInfo animInfo = action.AtkMartialInfo.GetAnimInfo(action.AtkMovesInfo.GetAnimInfoID());
-        mEntityView.PlayAnim(animInfo);
-        BattleManager.Instance.SetTail(mEntityView, action.AtkMovesInfo);
         mTime = 0;
-        mDuration = animInfo.GetProperty(AvatarAnimProperty.PreAtkDuration) * 0.001f;
+        mDuration = 0;
         if (action.ActionType != BattleActionType.CommonAction)
         {
+            AvatarAnimInfo animInfo = action.AtkMartialInfo.GetAnimInfo(action.AtkMovesInfo.GetAnimInfoID());
+            mEntityView.PlayAnim(animInfo);
+            BattleManager.Instance.SetTail(mEntityView, action.AtkMovesInfo);
+            mDuration = animInfo.GetProperty(AvatarAnimProperty.PreAtkDuration) * 0.001f;
             var context = ContextModel.Instance.GetContext();
             context.SetObjectArg(ContextArgType.TriggerBattleEntity, mEntityView.mEntity);
             context.SetObjectArg(ContextArgType.CasterBattleEntity, mEntityView.mEntity);

@@ -337,6 +337,71 @@ public class BattleManager : MachineBehaviour
 		actor.SetCurrentAction(action);
 	}
 
+	/// <summary>
+	/// Sets the fighter's action to a common action (the command screen's pick) and starts its
+	/// cooldown; the action is done in place when it lands (DoCommonAction).
+	/// </summary>
+	public void CommonCommand(BattleEntity actor, CommonBattleAction commonAction)
+	{
+		var action = GetBattleAction();
+		action.ActionType = BattleActionType.CommonAction;
+		action.CommonAction = commonAction;
+		action.CastPosition = 1;
+		action.ChaseAttack = 0;
+		actor.SetCommonActionCD(commonAction, actor.mCurrentTurn);
+		actor.HasNextMove = false;
+		actor.SetCurrentAction(action);
+	}
+
+	/// <summary>
+	/// A common action takes effect: recover restores inner force by the fighter's MPRecover, rest
+	/// does nothing, a weapon change takes the first weapon from the backpack into the hand (the
+	/// one held goes back), a skill change equips the first other known skill of the weapon's
+	/// type, and a surrender or an escape ends the battle with that result.
+	/// </summary>
+	public void DoCommonAction(BattleEntity actor, CommonBattleAction commonAction)
+	{
+		var chr = actor.mChr;
+		switch (commonAction.Type)
+		{
+			case CommonBattleActionType.Recover:
+				chr.SetStatRawValue(CharacterPropertyType.MP, chr.GetCurrentValue(CharacterPropertyType.MP) + chr.GetCurrentValue(CharacterPropertyType.MPRecover));
+				break;
+			case CommonBattleActionType.ChangeWeapon:
+				var backpack = ItemModel.Instance.mUserData.BackpackDict[(int)ItemType.Equipment];
+				var weapon = backpack.ConvertAll(ItemModel.Instance.GetItemDataByID).Find(item => ItemModel.Instance.GetItemInfoByID(item.InfoID).CheckAttributes(ItemInfoAttributes.IsWeapon));
+				if (weapon != null)
+				{
+					backpack.Remove(weapon.ID);
+					var held = chr.EquipItem(weapon, true);
+					if (held != null)
+					{
+						ItemModel.Instance.TryAddBackpackItem(held, 1, false);
+					}
+				}
+				break;
+			case CommonBattleActionType.ChangeMartial:
+				int skillType = chr.GetAtkSkillType();
+				var equiped = chr.GetEquipedMartialSkillByType(skillType);
+				foreach (var skill in chr.MartialSkillMap.Values)
+				{
+					if (skill != equiped && MartialSkillModel.Instance.GetSkillInfoByID(skill.ID).TypeList.Contains(skillType))
+					{
+						chr.EquipMartialSkill(skillType, skill.ID);
+						break;
+					}
+				}
+				break;
+			case CommonBattleActionType.Surrender:
+			case CommonBattleActionType.Escape:
+				SetOver(commonAction.Type == CommonBattleActionType.Surrender ? BattleResult.PlayerSurrender : BattleResult.PlayerEscape);
+				ChangeState<BattleStateOver>();
+				break;
+		}
+		actor.EquipedActiveMovesList.Clear();
+		chr.GetEquipedActiveMoves(actor.EquipedActiveMovesList);
+	}
+
 	public BattleAction GetBattleAction()
 	{
 		if (mActionPool.Count > 0)

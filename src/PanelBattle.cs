@@ -1,7 +1,8 @@
 /// <summary>
 /// The battle's command screen, open while a battle runs: when one of the player's fighters is to
-/// act ("Battle.ShowCommand"), it lists the moves that fighter can use with their SP costs, and a
-/// pick sets its action; the auto toggle lets the fighters choose for themselves.
+/// act ("Battle.ShowCommand"), it lists the moves that fighter can use with their SP costs and the
+/// common actions that are not cooling down, and a pick sets its action; the auto toggle lets the
+/// fighters choose for themselves.
 /// </summary>
 public class PanelBattle : PanelBase
 {
@@ -39,7 +40,7 @@ public class PanelBattle : PanelBase
 
     /// <summary>
     /// The moves AutoBattleCommand chooses from: each equipped move the fighter can perform now,
-    /// and the normal attack of its attack skill.
+    /// and the normal attack of its attack skill; then the common actions.
     /// </summary>
     private void OnShowCommand(int entityID)
     {
@@ -51,26 +52,33 @@ public class PanelBattle : PanelBase
             if (movesInfo.CanPerformMove(mActor, move.Key))
             {
                 AddMove(MartialSkillModel.Instance.GetSkillInfoByID(move.Key).GetMovesText(move.Value, "Name"),
-                    movesInfo.GetProperty(MartialMovesProperty.SPCost), move.Key, move.Value);
+                    movesInfo.GetProperty(MartialMovesProperty.SPCost), actor => BattleManager.Instance.Command(actor, move.Key, move.Value));
             }
         }
-        AddMove(MartialSkillModel.Instance.GetSkillInfoByID(mActor.mChr.GetAtkMartialSkill().ID).GetName(), 0, null, -1);
+        AddMove(MartialSkillModel.Instance.GetSkillInfoByID(mActor.mChr.GetAtkMartialSkill().ID).GetName(), 0, actor => BattleManager.Instance.Command(actor, null, -1));
+        foreach (var commonAction in BattleModel.Instance.GetCommonActions())
+        {
+            if (mActor.GetCommonActionCD(commonAction.Type) == 0)
+            {
+                AddMove(Singleton<LocalizationManager>.Instance.GetText(commonAction.NameID), 0, actor => BattleManager.Instance.CommonCommand(actor, commonAction));
+            }
+        }
     }
 
-    private void AddMove(string name, int spCost, string martialID, int moveID)
+    private void AddMove(string name, int spCost, System.Action<BattleEntity> command)
     {
         var item = mContainer[mMovesList.InstantiateItem()];
         item["Name"].TextMeshProUGUI.text = name;
         item["SPCost"].TextMeshProUGUI.text = spCost.ToString();
-        item.SetButtonOnClick(() => OnMoveClick(martialID, moveID));
+        item.SetButtonOnClick(() => OnMoveClick(command));
     }
 
-    private void OnMoveClick(string martialID, int moveID)
+    private void OnMoveClick(System.Action<BattleEntity> command)
     {
         var actor = mActor;
         mActor = null;
         mMovesList.Clear();
-        BattleManager.Instance.Command(actor, martialID, moveID);
+        command(actor);
     }
 
     /// <summary>

@@ -19,6 +19,39 @@ public class BattleTests : GameTest
         return (my, enemy);
     }
 
+    /// <summary>
+    /// The rows of the command screen once the player's fighter waits on it.
+    /// </summary>
+    private static List<string> Commands()
+    {
+        var panel = UI.GetUniquePanel(PanelEnum.Battle);
+        var list = panel.Container["MovesList"].ItemList;
+        for (int i = 0; i < 600 && list.Count == 0; i++)
+        {
+            Frames(1);
+        }
+        var names = new List<string>();
+        for (int i = 0; i < list.Count; i++)
+        {
+            names.Add(panel.Container[list.GetItem(i)]["Name"].TextMeshProUGUI.text);
+        }
+        return names;
+    }
+
+    /// <summary>
+    /// Picks the command of that name and plays the fighter's turn to its end.
+    /// </summary>
+    private static void Pick(Character my, string name)
+    {
+        var panel = UI.GetUniquePanel(PanelEnum.Battle);
+        panel.Container[panel.Container["MovesList"].ItemList.GetItem(Commands().IndexOf(name))].Button.OnPointerClick(null);
+        var mine = BM.GetEntityByChrID(my.ID);
+        for (int i = 0; i < 600 && mine.CurrentAction != null; i++)
+        {
+            Frames(1);
+        }
+    }
+
     [Fact]
     public void TheEnemyMessagesBattleRunsOnFramesToItsEndAndPanelBattleOverPaysExperience()
     {
@@ -191,8 +224,8 @@ public class BattleTests : GameTest
         }
         Frames(30);
         Assert.Null(mine.CurrentAction);
-        // The special move he can pay for, then the normal attack of his fist.
-        Assert.Equal(2, list.Count);
+        // The special move he can pay for, then the normal attack of his fist, then the six common actions.
+        Assert.Equal(8, list.Count);
         var move = panel.Container[list.GetItem(0)];
         Assert.Equal("黑虎掏心", move["Name"].TextMeshProUGUI.text);
         Assert.Equal("30", move["SPCost"].TextMeshProUGUI.text);
@@ -254,5 +287,64 @@ public class BattleTests : GameTest
         Assert.True(data.Result.CheckFlag(BattleActionResult.PoZhao));
         // The formula's twice the attack, raised by the inner force's factor.
         Assert.InRange(data.PhysicalDamage, 2 * enemy.GetCurrentValue(CharacterPropertyType.Atk), 3 * enemy.GetCurrentValue(CharacterPropertyType.Atk));
+    }
+
+    [Fact]
+    public void SurrenderingToTheChallengerHaltsHisFightWithNoExperienceAndAnEscapeEndsABattle()
+    {
+        var hero = NewGame();
+        hero.SetStatRawValue(CharacterPropertyType.AtkSpeed, 3000);
+        int prestige = SchoolModel.Instance.GetPrestige();
+        ChallengeModel.Instance.CreateChallenger();
+        string id = ChallengeModel.Instance.GetChallengerID();
+        MapModel.Instance.InteractingEntity = MapEntityModel.Instance.GetEntityData(id);
+        MapInteractionModel.Instance.GeneralInteraction((int)GeneralInteractionType.Hit);
+        UI.GetUniquePanel(PanelEnum.MapEnemyMessage).Container["BattleBtn"].Button.OnPointerClick(null);
+        // The moves, then the common actions.
+        Assert.Equal(new[] { "调息", "休息", "换兵器", "换武功", "认输", "逃跑" }, Commands().GetRange(Commands().Count - 6, 6));
+
+        Pick(hero, "认输");
+        Assert.Equal(BattleResult.PlayerSurrender, BM.Result);
+        var over = UI.GetUniquePanel(PanelEnum.BattleOver);
+        Assert.True(over.Container["SurrenderRoot"].gameObject.activeSelf);
+        Assert.False(over.Container["LoseRoot"].gameObject.activeSelf);
+        Assert.Equal(0, hero.GetCurrentValue(CharacterPropertyType.Experience));
+        over.Container["CloseBtn"].Button.OnPointerClick(null);
+        Frames(1);
+        // The challenger's fight is halted: he is gone, and the prestige stays.
+        Assert.Null(MapEntityModel.Instance.GetEntityData(id));
+        Assert.Equal("", ChallengeModel.Instance.GetChallengerID());
+        Assert.Equal(prestige, SchoolModel.Instance.GetPrestige());
+
+        var enemy = CharacterModel.Instance.AddChrFromInfo("farmer");
+        BM.SetEnemyMapEntities(new List<MapEntityData> { new CharacterEntity { TargetID = enemy.ID } });
+        BM.EnterBattle(BattleType.Kill, new List<int> { hero.ID });
+        Pick(hero, "逃跑");
+        Assert.Equal(BattleResult.PlayerEscape, BM.Result);
+        Assert.True(over.Container["EscapeRoot"].gameObject.activeSelf);
+        Assert.Equal(0, enemy.GetCurrentValue(CharacterPropertyType.Experience));
+    }
+
+    [Fact]
+    public void AWeaponChangeTakesTheCarriedWeaponInHandAndCoolsDownAndRecoverRestoresInnerForce()
+    {
+        var (my, _) = EnterBattle();
+        my.SetStatRawValue(CharacterPropertyType.AtkSpeed, 3000);
+        var held = my.GetWeapon();
+        ItemModel.Instance.CreateItemInBackpack("iron_sword", 1);
+        var backpack = ItemModel.Instance.mUserData.BackpackDict[(int)ItemType.Equipment];
+        int carried = backpack.Find(id => ItemModel.Instance.GetItemDataByID(id).InfoID == "iron_sword");
+
+        Pick(my, "换兵器");
+        Assert.Equal(carried, my.GetWeapon().ID);
+        Assert.Contains(held.ID, backpack);
+        Assert.DoesNotContain(carried, backpack);
+
+        // Its cooldown keeps it off the next turn's list.
+        Assert.DoesNotContain("换兵器", Commands());
+        my.SetStatRawValue(CharacterPropertyType.MP, 10);
+        my.SetStatRawValue(CharacterPropertyType.MPRecover, 20);
+        Pick(my, "调息");
+        Assert.Equal(30, my.GetCurrentValue(CharacterPropertyType.MP));
     }
 }
