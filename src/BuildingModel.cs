@@ -201,6 +201,17 @@ public class BuildingModel : ModelBase<BuildingModel>
         BuildingData data = GetBuildingDataByID(buildingID);
         if (!data.ChrList.Contains(chrID))
         {
+            // His old job is let go first, as the schedule does; a builder leaves his old site
+            // here, so that the construction screen sending him stays open.
+            int oldID = SchoolModel.Instance.GetWorkData(chrID).ScheduleBuildingID;
+            if (GetBuildingDataByID(oldID)?.BuildStatus == (int)CityBuildStatus.Building)
+            {
+                UnScheduleConstruction(oldID, chrID);
+            }
+            else
+            {
+                ScheduleModel.Instance.UnScheduleChr(chrID);
+            }
             data.ChrList.Add(chrID);
         }
         CharacterModel.Instance.ScheduleChr(chrID, (int)DispatchType.Build, buildingID);

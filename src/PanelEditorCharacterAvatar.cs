@@ -281,7 +281,12 @@ public class PanelEditorCharacterAvatar : PanelBase {
     }
 
     public void OnRevertBtnClick() {
-
+        // The skill is reloaded from its saved file; the list and the selected animation are redrawn.
+        mMartialInfo = MartialSkillModel.Instance.LoadSkillInfoByID(mMartialInfo.ID);
+        UpdateAnimList();
+        if(mCurAnimInfo != null) {
+            SelectAnimByID(mCurAnimInfo.ID);
+        }
     }
 
     //关闭

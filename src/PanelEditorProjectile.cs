@@ -137,5 +137,6 @@ public class PanelEditorProjectile : PanelBase
     private void OnRevertBtnClick()
     {
         ProjectileModel.Instance.Revert();
+        UpdateProjectileList();
     }
 }

@@ -55,6 +55,7 @@ public class QuietroomModel : ModelBase<QuietroomModel>, IBuildingModel
         data.MartialID = martialID;
         data.ChokepointLevel = chokepointLevel;
         data.Progress = 0;
+        ScheduleModel.Instance.UnScheduleChr(chrID);
         CharacterModel.Instance.ScheduleChr(chrID, (int)DispatchType.BreakThrough, buildingID);
         EventDispatcher.Broadcast("Quietroom.UpdateQuietroom", buildingID);
     }

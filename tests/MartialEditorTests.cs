@@ -50,6 +50,10 @@ public class MartialEditorTests : GameTest
         clip.onEndEdit.Invoke("changquan_kick");
         Click(c, "AddEffectBtn");
         Click(c, "SaveBtn");
+        // Revert brings back the saved clip name and redraws it.
+        clip.onEndEdit.Invoke("typo_clip");
+        Click(c, "RevertBtn");
+        Assert.Equal("changquan_kick", clip.text);
         Click(c, "OKBtn");
         Assert.Equal(11, picked);
 
@@ -104,9 +108,12 @@ public class MartialEditorTests : GameTest
         name.onEndEdit.Invoke("袖箭");
         Click(panel.Container, "SaveBtn");
 
-        // Revert reloads the saved file: the new projectile stays, an unsaved edit goes.
+        // Revert reloads the saved file: the new projectile stays, an unsaved edit and an
+        // unsaved projectile go, from the list too.
         ProjectileModel.Instance.GetProjectileInfo(1).Name = "x";
+        Click(panel.Container, "AddBtn");
         Click(panel.Container, "RevertBtn");
+        Assert.Equal(2, panel.Container["ProjectileItemList"].ItemList.Count);
         Assert.Equal("袖箭", ProjectileModel.Instance.GetProjectileInfo(1).Name);
         Assert.Equal(2, ProjectileModel.Instance.mGameData.NextID);
     }

@@ -127,6 +127,30 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
+    public void BuilderDispatchedToAnotherSiteLeavesTheFirst()
+    {
+        NewSchool(1);
+        var forest = BuildingModel.Instance.AddBuilding((int)BuildingType.Forest);
+        var agency = BuildingModel.Instance.AddBuilding((int)BuildingType.EscortAgency);
+        BuildingModel.Instance.OpenBuildingUI(forest.ID);
+        var site = Panel<PanelBuildingConstruction>(PanelEnum.BuildingConstruction);
+        Click(site, "DispatchBtn");
+        SelectCharacters(1, 0);
+        Click(site, "CloseBtn");
+        BuildingModel.Instance.OpenBuildingUI(agency.ID);
+        Click(site, "DispatchBtn");
+        SelectCharacters(2, 0);
+        Assert.True(site.isOpen);
+        Assert.Equal(2, site.Container["ChrList"].ItemList.Count);
+
+        // The leader builds only the agency: 2 builders for 10 game minutes.
+        Minutes(10);
+        Assert.Empty(forest.ChrList);
+        Assert.Equal(0, forest.BuildProgress);
+        Assert.Equal(20, agency.BuildProgress, 1);
+    }
+
+    [Fact]
     public void ScheduleGivesIdleMembersWorkByPriorityAndAutoOffUnschedules()
     {
         var chrs = NewSchool(2);
@@ -318,6 +342,8 @@ public class SchoolTests : GameTest
         var leader = NewGame();
         ScheduleModel.Instance.GetScheduleData(leader.ID).Auto = false;
         var room = Build(QuietRoom, leader);
+        var stope = StopeModel.Instance.GetStopeData(Build(Stope, leader).ID);
+        StopeModel.Instance.ScheduleChr(stope.ID, leader.ID);
         leader.ChangeMartialSkillLevel("changquan", 5);
         BuildingModel.Instance.OpenBuildingUI(room.ID);
         var panel = Panel<PanelQuietroom>(PanelEnum.Quietroom);
@@ -330,6 +356,8 @@ public class SchoolTests : GameTest
         row.Button.onClick.Invoke();
         Assert.False(picker.isOpen);
         Assert.Equal(DispatchType.BreakThrough, Work(leader).Dispatch);
+        // Taken from the mine, which drops his row.
+        Assert.Empty(stope.WorkerMap);
         Assert.Equal(leader.GetName(), panel.Container["OwnerNameText"].TextMeshProUGUI.text);
         Minutes(30);
         Assert.Equal(30, QuietroomModel.Instance.GetQuietroomData(room.ID).Progress, 1);
