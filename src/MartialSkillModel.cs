@@ -39,7 +39,7 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
     /// <summary>
     /// 武功数据路径
     /// </summary>
-    private const string MartialInfoPath = "Martial/MartialInfo/";
+    public const string MartialInfoPath = "Martial/MartialInfo/";
 
     /// <summary>
     /// 对应模块初始化

@@ -281,8 +281,10 @@ public class PanelEditorCharacterAvatar : PanelBase {
     }
 
     public void OnRevertBtnClick() {
-        // The skill is reloaded from its saved file; the list and the selected animation are redrawn.
-        mMartialInfo = MartialSkillModel.Instance.LoadSkillInfoByID(mMartialInfo.ID);
+        // The saved animations are read from the skill's file into the skill held by the model and the
+        // editor that opened this one; the list and the selected animation are redrawn.
+        var path = MartialSkillModel.MartialInfoPath + mMartialInfo.ID + "/" + mMartialInfo.ID;
+        mMartialInfo.AnimInfoMap = Singleton<DataManager>.Instance.Load<MartialSkillInfo>(path, DataType.Game).AnimInfoMap;
         UpdateAnimList();
         if(mCurAnimInfo != null) {
             SelectAnimByID(mCurAnimInfo.ID);

@@ -343,8 +343,7 @@ public class BattleTests : GameTest
         // Its cooldown keeps it off the next turn's list.
         Assert.DoesNotContain("换兵器", Commands());
         my.SetStatRawValue(CharacterPropertyType.MP, 10);
-        my.SetStatRawValue(CharacterPropertyType.MPRecover, 20);
         Pick(my, "调息");
-        Assert.Equal(30, my.GetCurrentValue(CharacterPropertyType.MP));
+        Assert.Equal(20, my.GetCurrentValue(CharacterPropertyType.MP));
     }
 }

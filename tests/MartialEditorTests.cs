@@ -37,12 +37,20 @@ public class MartialEditorTests : GameTest
     }
 
     [Fact]
-    public void AvatarEditorAddsAnAnimationWithAnEffectAndOKReturnsIt()
+    public void AvatarEditorAddsAnAnimationWithAnEffectAndOKReturnsItToTheSkillEditor()
     {
         StartGame();
-        int picked = -1;
-        var panel = UIManager.Instance.OpenUnique(PanelEnum.EditorCharacterAvatar, (System.Action<int>)(id => picked = id), "changquan");
-        var c = panel.Container;
+        var skillEditor = UIManager.Instance.OpenUnique(PanelEnum.EditorMartialSkill).Container;
+        var skills = skillEditor["MartialSkillItemList"].ItemList;
+        for (int i = 0; i < skills.Count; i++)
+        {
+            var row = skillEditor[skills.GetItem(i)];
+            if (row["MartialSkillID"].Text.text == "changquan") row["Toggle"].Toggle.isOn = true;
+        }
+        // The Idle row's anim button opens the avatar editor on the skill.
+        var idleRow = skillEditor[skillEditor["root/bg/ContentRoot/BasicInfoRoot/AnimRoot"].ItemList.GetItem(0)];
+        Click(idleRow, "AnimIDBtn");
+        var c = UIManager.Instance.GetUniquePanel(PanelEnum.EditorCharacterAvatar).Container;
         Assert.Equal(10, c["AnimItemList"].ItemList.Count);
         Click(c, "AnimAddBtn");
         Assert.Equal("11", c["AnimIDInputField"].InputField.text);
@@ -50,14 +58,17 @@ public class MartialEditorTests : GameTest
         clip.onEndEdit.Invoke("changquan_kick");
         Click(c, "AddEffectBtn");
         Click(c, "SaveBtn");
-        // Revert brings back the saved clip name and redraws it.
+        // Revert brings back the saved clip name and redraws it, in the skill the skill editor holds.
         clip.onEndEdit.Invoke("typo_clip");
         Click(c, "RevertBtn");
         Assert.Equal("changquan_kick", clip.text);
         Click(c, "OKBtn");
-        Assert.Equal(11, picked);
+        Click(skillEditor, "SaveMartialBtn");
+        // The OK callback set the Idle animation on the skill editor's skill, which is the model's.
+        Assert.Equal(11, M.GetSkillInfoByID("changquan").CommonAnimIDMap[(int)AvatarAnimType.Idle]);
 
         var info = M.LoadSkillInfoByID("changquan");
+        Assert.Equal(11, info.CommonAnimIDMap[(int)AvatarAnimType.Idle]);
         Assert.Equal("changquan_kick", info.GetAnimInfo(11).ClipName);
         Assert.Equal("changquan_kick_fx.prefab", Assert.Single(info.GetAnimInfo(11).EffectList).Name);
     }
