@@ -9,9 +9,7 @@ public class BuildingScreenTests : GameTest
 {
     private static Character NewGame()
     {
-        GameTest.NewGame();
-        Character chr = CharacterModel.Instance.AddChrFromInfo("farmer");
-        CharacterModel.Instance.AddPlayerChr(chr);
+        Character chr = NewGameWithMember();
         // Sent by hand: the quarterly auto schedule leaves the member alone.
         ScheduleModel.Instance.GetScheduleData(chr.ID).Auto = false;
         return chr;

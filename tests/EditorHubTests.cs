@@ -10,12 +10,6 @@ public class EditorHubTests : GameTest
 {
     private static UIManager UI => UIManager.Instance;
 
-    private static void NewGame()
-    {
-        GameTest.NewGame();
-        CharacterModel.Instance.AddPlayerChr(CharacterModel.Instance.AddChrFromInfo("farmer"));
-    }
-
     // Opens the debug panel and clicks the row with the label: the row closes the panel.
     private static void ClickRow(string label)
     {
@@ -49,7 +43,7 @@ public class EditorHubTests : GameTest
     [Fact]
     public void DebugRowsChangeTheGameAsTheySay()
     {
-        NewGame();
+        NewGameWithMember();
         int money = ItemModel.Instance.GetMoney();
         ClickRow("全建筑+掌门武功");
         Assert.Equal(money + 2000, ItemModel.Instance.GetMoney());
@@ -92,7 +86,7 @@ public class EditorHubTests : GameTest
     [Fact]
     public void StringEditorHandsTheTypedTextToTheEditorThatAsked()
     {
-        NewGame();
+        NewGameWithMember();
         var editor = (PanelEditorQuest)UI.OpenUnique(PanelEnum.EditorQuest);
         editor.OnNewBtn();
         Enter(PanelEnum.EditorString, "Q9");
@@ -103,7 +97,7 @@ public class EditorHubTests : GameTest
     [Fact]
     public void SchoolEventRowRunsAnEventOnTheNextQuarter()
     {
-        NewGame();
+        NewGameWithMember();
         SchoolModel.Instance.mGameData.EventProbability = 1;
         Frames(15, 1f);
         int asked = TriggerModel.Instance.GetVariableValue(4);

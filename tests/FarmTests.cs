@@ -6,14 +6,6 @@ using Xunit;
 /// </summary>
 public class FarmTests : GameTest
 {
-    private static Character NewGame()
-    {
-        GameTest.NewGame();
-        Character chr = CharacterModel.Instance.AddChrFromInfo("farmer");
-        CharacterModel.Instance.AddPlayerChr(chr);
-        return chr;
-    }
-
     // A finished building registered with its model, as construction ends.
     private static int Build(int infoID)
     {
@@ -53,7 +45,7 @@ public class FarmTests : GameTest
     [Fact]
     public void FarmerSowsGrowsAndHarvestsIntoTheInventory()
     {
-        Character chr = NewGame();
+        Character chr = NewGameWithMember();
         int farmID = Build(0);
         ItemModel.Instance.CreateItemInInventory("rice_seed", 2);
         PanelFarm panel = OpenFarm(farmID);
@@ -93,7 +85,7 @@ public class FarmTests : GameTest
     [Fact]
     public void PlantingOutOfSeasonIsRefused()
     {
-        NewGame();
+        NewGameWithMember();
         int farmID = Build(0);
         TimeModel.Instance.mUserData.Season = (int)Season.Winter;
         Plant(OpenFarm(farmID));
@@ -103,7 +95,7 @@ public class FarmTests : GameTest
     [Fact]
     public void TwoFarmsGrowAtTheSpeedOfOne()
     {
-        NewGame();
+        NewGameWithMember();
         int farm1 = Build(0), farm2 = Build(0);
         foreach (int id in new[] { farm1, farm2 })
         {
@@ -119,7 +111,7 @@ public class FarmTests : GameTest
     [Fact]
     public void ACropEventStopsGrowthUntilAFarmerResolvesIt()
     {
-        Character chr = NewGame();
+        Character chr = NewGameWithMember();
         int farmID = Build(0);
         FieldData field = FarmModel.Instance.GetFarmData(farmID).FieldDataList[0];
         field.Crop = new CropData { ChrID = -1, Status = (int)CropState.Growing, WorkProgress = new float[5], EventType = RandomEvent.None };
@@ -142,7 +134,7 @@ public class FarmTests : GameTest
     [Fact]
     public void ExplorerWithFoodGathersAndComesBack()
     {
-        Character chr = NewGame();
+        Character chr = NewGameWithMember();
         // Sent by hand: the quarterly auto schedule leaves the member alone.
         ScheduleModel.Instance.GetScheduleData(chr.ID).Auto = false;
         int forestID = Build(15);
@@ -165,7 +157,7 @@ public class FarmTests : GameTest
     [Fact]
     public void SmithForgesAWeaponIntoTheInventory()
     {
-        Character chr = NewGame();
+        Character chr = NewGameWithMember();
         int smithyID = Build(2);
         SmithyModel smithy = SmithyModel.Instance;
         Assert.True(smithy.ScheduleChr(smithyID, chr.ID));
@@ -202,7 +194,7 @@ public class FarmTests : GameTest
     [Fact]
     public void ShopRestocksOnAQuarterUpToTheMaximumAmounts()
     {
-        NewGame();
+        NewGameWithMember();
         ShopData shop = ShopModel.Instance.GetShopData("Blacksmith");
         List<int> before = new List<int>(shop.GoodsList);
         Assert.NotEmpty(before);

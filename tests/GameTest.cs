@@ -48,6 +48,17 @@ public abstract class GameTest : IDisposable
         return CharacterModel.Instance.GetLeader();
     }
 
+    /// <summary>
+    /// A new game with one member from the "farmer" info beside the leader. Returns the member.
+    /// </summary>
+    protected static Character NewGameWithMember()
+    {
+        NewGame();
+        Character chr = CharacterModel.Instance.AddChrFromInfo("farmer");
+        CharacterModel.Instance.AddPlayerChr(chr);
+        return chr;
+    }
+
     protected static MapEntityData Entity(string id)
     {
         return MapEntityModel.Instance.GetEntityData(id);

@@ -7,6 +7,18 @@ public class MartialEditorTests : GameTest
 
     private static void Click(TransformContainer c, string name) => c[name].Button.OnPointerClick(null);
 
+    // Opens the martial-skill editor with the skill picked in its list.
+    private static TransformContainer OpenSkillEditor(string skillID)
+    {
+        var c = UIManager.Instance.OpenUnique(PanelEnum.EditorMartialSkill).Container;
+        var list = c["MartialSkillItemList"].ItemList;
+        for (int i = 0; i < list.Count; i++)
+        {
+            c[list.GetItem(i)]["Toggle"].Toggle.isOn = c[list.GetItem(i)]["MartialSkillID"].Text.text == skillID;
+        }
+        return c;
+    }
+
     [Fact]
     public void SkillEditorAddsASkillWithATypeAndAMoveAndSavesIt()
     {
@@ -40,13 +52,7 @@ public class MartialEditorTests : GameTest
     public void AvatarEditorAddsAnAnimationWithAnEffectAndOKReturnsItToTheSkillEditor()
     {
         StartGame();
-        var skillEditor = UIManager.Instance.OpenUnique(PanelEnum.EditorMartialSkill).Container;
-        var skills = skillEditor["MartialSkillItemList"].ItemList;
-        for (int i = 0; i < skills.Count; i++)
-        {
-            var row = skillEditor[skills.GetItem(i)];
-            if (row["MartialSkillID"].Text.text == "changquan") row["Toggle"].Toggle.isOn = true;
-        }
+        var skillEditor = OpenSkillEditor("changquan");
         // The Idle row's anim button opens the avatar editor on the skill.
         var idleRow = skillEditor[skillEditor["root/bg/ContentRoot/BasicInfoRoot/AnimRoot"].ItemList.GetItem(0)];
         Click(idleRow, "AnimIDBtn");
@@ -133,12 +139,7 @@ public class MartialEditorTests : GameTest
     public void TextEditorSavesASkillNameAndAnAttackEffectDescriptionForTheNextStart()
     {
         StartGame();
-        var c = UIManager.Instance.OpenUnique(PanelEnum.EditorMartialSkill).Container;
-        var list = c["MartialSkillItemList"].ItemList;
-        for (int i = 0; i < list.Count; i++)
-        {
-            c[list.GetItem(i)]["Toggle"].Toggle.isOn = c[list.GetItem(i)]["MartialSkillID"].Text.text == "changquan";
-        }
+        var c = OpenSkillEditor("changquan");
         Click(c, "SkillNameIDBtn");
         var text = UIManager.Instance.GetUniquePanel(PanelEnum.EditorLanguageData).Container;
         var row = text[text["LanguageList"].ItemList.GetItem(0)];
@@ -172,12 +173,7 @@ public class MartialEditorTests : GameTest
     public void RenamingASkillInItsEditorSavesItUnderTheNewID()
     {
         StartGame();
-        var c = UIManager.Instance.OpenUnique(PanelEnum.EditorMartialSkill).Container;
-        var list = c["MartialSkillItemList"].ItemList;
-        for (int i = 0; i < list.Count; i++)
-        {
-            c[list.GetItem(i)]["Toggle"].Toggle.isOn = c[list.GetItem(i)]["MartialSkillID"].Text.text == "changquan";
-        }
+        var c = OpenSkillEditor("changquan");
         var id = c["IDInputField"].InputField;
         id.text = "taizuchangquan";
         id.onEndEdit.Invoke(id.text);
