@@ -184,9 +184,9 @@ public class BountyModel : ModelBase<BountyModel>
         {
             mapID = mGameData.SpawnMapIDList.GetRandomValue();
             mGameData.ExclusiveRegionMap.TryGetValue(mapID, out var exclusiveRegionMap);
-            // This is the list held in MapModel, not a copy, so RemoveAt permanently drops
-            // exclusive regions from its spawn positions.
-            var regionIDList = MapModel.Instance.mSpawnPositionMap[mapID];
+            // This is a copy of the list held in MapModel, so RemoveAt leaves its spawn positions
+            // intact.
+            var regionIDList = MapModel.Instance.mSpawnPositionMap[mapID].ToList();
             for (int i = regionIDList.Count - 1; i >= 0; --i)
             {
                 if (exclusiveRegionMap != null && exclusiveRegionMap.ContainsKey(regionIDList[i]))
