@@ -270,7 +270,7 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
                         // the index into the area's ObjectMap and TotalWeight.
                         int workIndex = forestWorkData.ScheduledWorkList.GetRandomValue();
                         string objectID = GetRandomObject(forestWorkData.AreaID, workIndex);
-                        forestWorkData.WorkStatus = 2;
+                        forestWorkData.WorkStatus = objectID != null ? 2 : 1;
                         // The found object is stored before state 2 starts, because the gathering
                         // branch reads its Progress and ProductList.
                         forestWorkData.FrostObjectID = objectID;
@@ -726,9 +726,14 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
 
     public ForestAreaInfo CreateForestAreaInfo()
     {
-        // The ID comes from the current count. After a removal or rename the count can repeat an
-        // existing ID, and Add would then throw.
-        string id = "ForestArea" + mForestAreaInfoMap.Count;
+        // The ID starts from the current count and moves to the next free number when that ID is
+        // already taken.
+        int index = mForestAreaInfoMap.Count;
+        string id = "ForestArea" + index;
+        while (mForestAreaInfoMap.ContainsKey(id))
+        {
+            id = "ForestArea" + (++index);
+        }
         ForestAreaInfo forestAreaInfo = new ForestAreaInfo
         {
             ID = id,
@@ -755,7 +760,12 @@ public class ForestModel : ModelBase<ForestModel>, IBuildingModel
     }
     public ForestObjectInfo CreateForestObjectInfo()
     {
-        string id = "ForestObject" + mForestObjectInfoMap.Count;
+        int index = mForestObjectInfoMap.Count;
+        string id = "ForestObject" + index;
+        while (mForestObjectInfoMap.ContainsKey(id))
+        {
+            id = "ForestObject" + (++index);
+        }
         ForestObjectInfo forestObjectInfo = new ForestObjectInfo
         {
             ID = id,
