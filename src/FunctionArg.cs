@@ -997,8 +997,7 @@ public class FunctionArg
 
     /// <summary>
     /// An existing value is looked up to pass its LocationID, so the picker opens at that entity's
-    /// location. The lookup must succeed, since data.LocationID is read without a null check. An
-    /// empty value opens the picker without a location.
+    /// location. An unknown id or an empty value opens the picker without a location.
     /// </summary>
     static void CharacterEntity_Edit(CustomFunction function, FunctionArg arg)
     {
@@ -1010,7 +1009,10 @@ public class FunctionArg
         if (arg.StringValue != null && arg.StringValue.Length > 0)
         {
             MapEntityData data = SingletonMonoBehaviour<MapEntityModel>.Instance.GetEditorEntityData(arg.StringValue);
-            SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.SelectMapEntityData, callback, 1, data.LocationID);
+            if (data != null)
+                SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.SelectMapEntityData, callback, 1, data.LocationID);
+            else
+                SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.SelectMapEntityData, callback, 1);
         }
         else
         {
@@ -1220,7 +1222,10 @@ public class FunctionArg
         if (arg.StringValue != null && arg.StringValue.Length > 0)
         {
             MapEntityData data = SingletonMonoBehaviour<MapEntityModel>.Instance.GetEditorEntityData(arg.StringValue);
-            SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.SelectMapEntityData, callback, 1, data.LocationID);
+            if (data != null)
+                SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.SelectMapEntityData, callback, 1, data.LocationID);
+            else
+                SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.SelectMapEntityData, callback, 1);
         }
         else
         {
