@@ -323,7 +323,7 @@ public partial class LocalizationManager : Singleton<LocalizationManager>
     public bool ModifyTextID(int srcID, int targetID)
     {
         bool result = false;
-        if (String.IsNullOrEmpty(GetText(targetID)))
+        if (String.IsNullOrEmpty(GetText(targetID)) && ContainsText(srcID))
         {
             string srcText = GetText(srcID);
             SetText(targetID, srcText);
