@@ -819,6 +819,21 @@ public class MartialMovesInfo : IFormularIDCheck, IModifierIDCheck
 			{
 				update = true;
 			}
+
+			if (this.PerformInfo.PerformModifiers != null)
+			{
+				foreach (var modifier in this.PerformInfo.PerformModifiers)
+				{
+					if (modifier.Duration != null && modifier.Duration.UpdateFormualrID(oldID, newID))
+					{
+						update = true;
+					}
+					if (modifier.Stack != null && modifier.Stack.UpdateFormualrID(oldID, newID))
+					{
+						update = true;
+					}
+				}
+			}
 		}
 		return update;
 	}
