@@ -86,15 +86,24 @@ public class MartialSkillData
 
 		using (ListPool<int>.Block(out var list))
 		{
+			int? lowestID = null;
 			foreach (var id in martialInfo.NormalMovesListMap[skillType])
 			{
 				if (martialInfo.GetMovesInfo(id).Level <= this.Level)
 				{
 					list.Add(id);
 				}
+				if (lowestID == null || martialInfo.GetMovesInfo(id).Level < martialInfo.GetMovesInfo(lowestID.Value).Level)
+				{
+					lowestID = id;
+				}
 			}
-			// If no normal move is at or below the current level, the list is empty and Range(0,
-			// 0) yields 0, so the index is out of range.
+			// If no normal move is at or below the current level, the lowest-level normal move is
+			// used instead.
+			if (list.Count == 0 && lowestID != null)
+			{
+				return martialInfo.GetMovesInfo(lowestID.Value);
+			}
 			return martialInfo.GetMovesInfo(list[UnityEngine.Random.Range(0, list.Count)]);
 		}
 	}
