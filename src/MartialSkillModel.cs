@@ -1247,9 +1247,13 @@ public class MartialSkillModel : ModelBase<MartialSkillModel>
         var martialSkillInfo = GetSkillInfoByID(martialSkillID);
         if (martialSkillInfo != null)
         {
-            // Only the move info is dropped. Its ID stays in the moves lists and its language
-            // child entry stays in place.
+            // The move info and its ID in the normal-move lists are dropped. Its ID stays in the
+            // active and passive lists and its language child entry stays in place.
             martialSkillInfo.MovesInfoMap.Remove(movesID);
+            foreach (var movesList in martialSkillInfo.NormalMovesListMap.Values)
+            {
+                movesList.RemoveAll(id => id == movesID);
+            }
         }
     }
 
