@@ -44,6 +44,7 @@ namespace MeridianGame
         {
             if (x < 0 || x >= width || y < 0 || y >= height) { return; }
             // Row-major: with width 5, (2,3) is index 3*5+2 = 17.
+            if (nodes[y * width + x] == null) { nodes[y * width + x] = new NodeData(); }
             nodes[y * width + x].type = type;
         }
 
