@@ -37,9 +37,9 @@ namespace MeridianGame
         private Quaternion newRotation;
 
         /// <summary>
-        /// This only fills neighbours' _Tmp slots and starts animations. The current slots stay as
-        /// they are until ApplyNewTurnForRoute or ApplyNewTurnForCore copies or clears them, so
-        /// those calls must come after every node has run this.
+        /// This only fills neighbours' _Tmp slots, empties the current slots it reads, and starts
+        /// animations. Pulses not passed on stay until ApplyNewTurnForRoute or ApplyNewTurnForCore
+        /// releases or clears them, so those calls must come after every node has run this.
         /// </summary>
         public void DoNextTurn()
         {
@@ -131,8 +131,8 @@ namespace MeridianGame
 
         /// <summary>
         /// thisFromDir picks the slot read here, and nextFromDir the slot written in nextNode. The
-        /// source slot is not cleared. A pulse with no neighbour to go to is copied nowhere, so the
-        /// next ApplyNewTurnForRoute leaves this node without it.
+        /// source slot is cleared once read. A pulse with no neighbour to go to is copied nowhere and
+        /// stays in its slot, so the next ApplyNewTurnForRoute releases it.
         /// </summary>
         void Transfer(WaveDirection thisFromDir, WaveDirection nextFromDir, Node nextNode)
         {
@@ -142,10 +142,10 @@ namespace MeridianGame
             Wave wave = null;
             switch (thisFromDir)
             {
-                case WaveDirection.Down: wave = waveFromDOWN; break;
-                case WaveDirection.Up: wave = waveFromUP; break;
-                case WaveDirection.Left: wave = waveFromLEFT; break;
-                case WaveDirection.Right: wave = waveFromRIGHT; break;
+                case WaveDirection.Down: wave = waveFromDOWN; waveFromDOWN = null; break;
+                case WaveDirection.Up: wave = waveFromUP; waveFromUP = null; break;
+                case WaveDirection.Left: wave = waveFromLEFT; waveFromLEFT = null; break;
+                case WaveDirection.Right: wave = waveFromRIGHT; waveFromRIGHT = null; break;
             }
 
             // 渡したWaveが無いのであれば、処理を行わない
@@ -177,6 +177,11 @@ namespace MeridianGame
             // holding them.
             if (type == NodeType.Core) { return; }
 
+            ReleaseWave(waveFromUP);
+            ReleaseWave(waveFromLEFT);
+            ReleaseWave(waveFromDOWN);
+            ReleaseWave(waveFromRIGHT);
+
             waveFromUP = waveFromUP_Tmp;
             waveFromLEFT = waveFromLEFT_Tmp;
             waveFromDOWN = waveFromDOWN_Tmp;
@@ -186,6 +191,11 @@ namespace MeridianGame
             waveFromDOWN_Tmp = null;
             waveFromLEFT_Tmp = null;
             waveFromRIGHT_Tmp = null;
+        }
+
+        private void ReleaseWave(Wave wave)
+        {
+            if (wave != null) { ResourcesManager.Instance.ReleaseInstance(wave.trans.gameObject); }
         }
 
         /// <summary>
