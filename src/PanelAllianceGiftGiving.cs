@@ -36,6 +36,8 @@ public class PanelAllianceGiftGiving : PanelBase
     {
         DictionaryPool<string, int>.Recycle(mInventoryMap);
         DictionaryPool<string, int>.Recycle(mSelectedItemMap);
+        mInventoryMap = null;
+        mSelectedItemMap = null;
     }
 
     public override void UnInit()
@@ -77,7 +79,7 @@ public class PanelAllianceGiftGiving : PanelBase
 
     private void UpdateItemList(int allianceID)
     {
-        if (allianceID == mAllianceData.ID)
+        if (mSelectedItemMap != null && allianceID == mAllianceData.ID)
         {
             mItemList.Clear(true);
             mSelectedItemMap.Clear();
