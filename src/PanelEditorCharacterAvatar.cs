@@ -192,6 +192,7 @@ public class PanelEditorCharacterAvatar : PanelBase {
                     // The entry is dropped from the map by ID, then the whole list is rebuilt,
                     // which also clears the ID-to-row map.
                     mMartialInfo.AnimInfoMap.Remove(ID);
+                    if(mCurAnimInfo != null && mCurAnimInfo.ID == ID) mCurAnimInfo = null;
                     UpdateAnimList();
                 });
 
@@ -226,7 +227,7 @@ public class PanelEditorCharacterAvatar : PanelBase {
                 // int.Parse throws on empty or non-numeric text, so no value is stored in that
                 // case.
                 int val = int.Parse(text);
-                mCurAnimInfo.SetProperty(propKey, val);
+                mCurAnimInfo?.SetProperty(propKey, val);
             });
         }
 
@@ -356,6 +357,7 @@ public class PanelEditorCharacterAvatar : PanelBase {
         mUsedAvatarEffectList.Clear();
 
         //切换动作
+        if(mCurAnimInfo == null) return;
         AnimationClip animClip = Singleton<ResourcesManager>.Instance.GetPrefab<AnimationClip>(mCurAnimInfo.ClipName + ".anim");
         // The chosen clip replaces the "move_000" slot of the override controller, and AnimID 0
         // routes the Play trigger to that slot.
@@ -444,6 +446,7 @@ public class PanelEditorCharacterAvatar : PanelBase {
                 {
                     // The effect is removed by position, then all rows are rebuilt so later rows
                     // get their new indices.
+                    if(mCurAnimInfo == null) return;
                     mCurAnimInfo.RemoveEffect(i);
                     UpdateEffectItemList();
                 });
@@ -453,6 +456,7 @@ public class PanelEditorCharacterAvatar : PanelBase {
     private void OnAddEffectBtnClick() {
         // The default effect name comes from the clip name: clip "atk_01" gives
         // "atk_01_fx.prefab".
+        if(mCurAnimInfo == null) return;
         string effectName = mCurAnimInfo.ClipName + "_fx.prefab";
 
         mCurAnimInfo.AddEffect(effectName, "HitEffectSlot", 0);
