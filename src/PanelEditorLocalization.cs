@@ -115,6 +115,7 @@ public class PanelEditorLocalization : PanelBase
             // Without a text ID the first class is shown, but no toggle is turned on and the class
             // input fields are not refilled.
             mCurrentClassIndex = 0;
+            mCurrentTextID = -1;
             UpdateLocalizationTexts();
         }
 
@@ -333,6 +334,10 @@ public class PanelEditorLocalization : PanelBase
 
     public void OnRemoveBtnClick()
     {
+        if (mCurrentTextID < 0)
+        {
+            return;
+        }
         Singleton<LocalizationManager>.Instance.RemoveText(mCurrentTextID);
         UpdateLocalizationTexts();
     }
@@ -406,6 +411,10 @@ public class PanelEditorLocalization : PanelBase
     /// </summary>
     public void OnTextInputFieldEndEdit(string content)
     {
+        if (mCurrentTextID < 0)
+        {
+            return;
+        }
         Singleton<LocalizationManager>.Instance.SetText(mCurrentTextID, content);
         UpdateLocalizationTexts();
     }
