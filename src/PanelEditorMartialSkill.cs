@@ -357,8 +357,9 @@ public class PanelEditorMartialSkill : PanelBase
         {
             go = Singleton<ResourcesManager>.Instance.GetInstance(PreviewPrefab) as GameObject;
             go.name = PreviewPrefab;
-            mPreviewRoot = new TransformContainer(go.transform);
         }
+        mPreviewRoot = new TransformContainer(go.transform);
+        mPreviewRoot.Active = true;
 
         ShowPreview();
     }
@@ -449,6 +450,8 @@ public class PanelEditorMartialSkill : PanelBase
                 // old ID back into the field.
                 if (MartialSkillModel.Instance.SetMartialID(lastID, newID))
                 {
+                    RemoveMovesTreeCache(lastID);
+                    UpdateMovesList();
                     if (mMartialUIMap.TryGetValue(lastID, out TransformContainer container))
                     {
                         mMartialUIMap.Remove(lastID);
@@ -1705,9 +1708,11 @@ public class PanelEditorMartialSkill : PanelBase
 
     public void OnRevertBtnClick()
     {
-        // Revert reloads the skill from storage. The tree caches are keyed only by skill ID and
-        // type, so cached roots for this skill are reused by UpdateMovesList.
+        // Revert reloads the skill from storage. The cached roots for this skill are dropped so
+        // UpdateMovesList rebuilds them from the reloaded data.
         mCurMartialSkillInfo = MartialSkillModel.Instance.LoadSkillInfoByID(mCurMartialSkillInfo.ID);
+        mCurMartialLanguageData = mCurMartialSkillInfo.GetLanguageData();
+        RemoveMovesTreeCache(mCurMartialSkillInfo.ID);
         UpdateMartialInfo();
         UpdateMovesList();
     }
@@ -1715,6 +1720,17 @@ public class PanelEditorMartialSkill : PanelBase
     public void OnCloseBtnClick()
     {
         UIManager.Instance.Close(this);
+    }
+
+    private void RemoveMovesTreeCache(string skillID)
+    {
+        for (int i = 0; i < (int)MartialSkillType.All; ++i)
+        {
+            string key = $"{skillID},{i}";
+            mNormalMovesTreeCacheMap.Remove(key);
+            mActiveMovesTreeCacheMap.Remove(key);
+            mPassiveMovesTreeCacheMap.Remove(key);
+        }
     }
 
     public void OnFixBtnClick()
