@@ -114,10 +114,13 @@ public class PanelEditorQuest : PanelBase
 
             container.Active = true;
         }
-        // Selecting the first row loads it through OnQuestItem; this assumes at least one quest
+        // Selecting the first row loads it through OnQuestItem, when at least one quest
         // exists.
         var firstTrans = mQuestList.GetItem(0);
-        mContainer[firstTrans].Toggle.isOn = true;
+        if (firstTrans != null)
+        {
+            mContainer[firstTrans].Toggle.isOn = true;
+        }
         toggleGroup.allowSwitchOff = false;
     }
 
