@@ -130,7 +130,7 @@ public class PanelEditorRandomItemList : PanelBase
             InfoID = "0",
             MinAmount = 1,
             MaxAmount = 1,
-            Probability = 100,
+            Probability = 1,
         };
         // The entry joins the list and the view only when the edit panel invokes this callback;
         // otherwise newItem is dropped.
