@@ -33,6 +33,7 @@ public class PanelEnvironmentObjEditor : PanelBase
             if (treeViewData.mContent is EnvironmentObjEditorCatalog editorCatalog)
             {
                 mContainer["InfoRoot"].SetActive(false);
+                mEnvironmentObjInfo = null;
             }
             else if (treeViewData.mContent is EnvironmentObjInfo envObjInfo)
             {
@@ -72,7 +73,7 @@ public class PanelEnvironmentObjEditor : PanelBase
             // the same catalog works without duplicates.
             curParent.EnvObjInfoIDList.Insert(index, envObjInfo.ID);
             envObjInfo.Catalog = curParent.Name;
-            if(mEnvironmentObjInfo.ID == envObjInfo.ID)
+            if(mEnvironmentObjInfo != null && mEnvironmentObjInfo.ID == envObjInfo.ID)
             {
                 mContainer["CatalogInputField"].InputField.text = envObjInfo.Catalog;
             }
@@ -233,6 +234,10 @@ public class PanelEnvironmentObjEditor : PanelBase
     public void OnEndEditCatalog(string value)
     {
         // Changing the catalog text rebuilds the whole tree from the model.
+        if (mEnvironmentObjInfo == null)
+        {
+            return;
+        }
         mEnvironmentObjInfo.Catalog = value;
         UpdateCatalogList();
     }
