@@ -675,13 +675,12 @@ public class PanelMapEditor : PanelBase
             //删除链接
             foreach(RegionInfo v in SingletonMonoBehaviour<MapModel>.Instance.mMapDataDict[mCurLocationID].RegionDataDict.Values)
             {
-                for(int i = 0; i < v.ExitInfoList.Count; i++)
+                for(int i = v.ExitInfoList.Count - 1; i >= 0; i--)
                 {
                     ExitInfo exitInfo = v.ExitInfoList[i];
-                    if (exitInfo.IsAcitve(mMapFlags) && exitInfo.RegionID == mCurRegionID)
+                    if (exitInfo.LocationID == mCurLocationID && exitInfo.RegionID == mCurRegionID)
                     {
                         v.ExitInfoList.RemoveAt(i);
-                        break;
                     }
                 }
             }
@@ -1290,6 +1289,7 @@ public class PanelMapEditor : PanelBase
             var enumerator = SingletonMonoBehaviour<MapModel>.Instance.GetMapInfo(mCurLocationID).RegionDataDict.GetEnumerator();
             enumerator.MoveNext();
             mCurRegionID = enumerator.Current.Key;
+            UpdateRegionList();
             ShowRegionInfo();
         };
         SingletonMonoBehaviour<UIManager>.Instance.OpenUnique(PanelEnum.SelectMap, callback);
