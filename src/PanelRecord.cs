@@ -72,10 +72,7 @@ public class PanelRecord : PanelBase
     {
         if (string.IsNullOrEmpty(color) == false)
         {
-            using (Zstring.Block())
-            {
-                msg = Zstring.Format("<color={0}>{1}</color>", color, msg);
-            }
+            msg = string.Format("<color={0}>{1}</color>", color, msg);
         }
 
         float gap = -5f;
