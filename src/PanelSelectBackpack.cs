@@ -71,6 +71,7 @@ public class PanelSelectBackpack : PanelBase
                 ItemCanvasGroup.interactable = false;
                 mContainer["ItemName"].Text.text = ItemModel.Instance.GetMoneyName();
                 mMaxAmount = ItemModel.Instance.GetMoney();
+                OnEndEditAmount();
             }
         });
 
