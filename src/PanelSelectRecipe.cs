@@ -258,7 +258,8 @@ public class PanelSelectRecipe : PanelBase
         {
             return;
         }
-        int amount = int.Parse(AmountInputField.text) + 1;
+        int.TryParse(AmountInputField.text, out int amount);
+        amount += 1;
         // Quantity is capped at 999.
         int max = 999;
         if (amount > max)
@@ -275,7 +276,8 @@ public class PanelSelectRecipe : PanelBase
         {
             return;
         }
-        int amount = int.Parse(AmountInputField.text) - 1;
+        int.TryParse(AmountInputField.text, out int amount);
+        amount -= 1;
         // Quantity never drops below 1.
         if (amount <= 0)
         {
@@ -291,7 +293,12 @@ public class PanelSelectRecipe : PanelBase
         {
             // Confirm does nothing until a recipe is chosen; the callback runs before the panel
             // closes.
-            Callback(SelectedRecipe.ID, int.Parse(AmountInputField.text));
+            int amount;
+            if (!int.TryParse(AmountInputField.text, out amount) || amount < 1)
+            {
+                amount = 1;
+            }
+            Callback(SelectedRecipe.ID, Mathf.Min(amount, 999));
             SingletonMonoBehaviour<UIManager>.Instance.Close(this);
         }
     }
