@@ -50,7 +50,7 @@ public class PanelSelectRegion : PanelBase
             string ValueName = mapInfo.Value.GetName();
 
             // Existing dropdown options are overwritten in place and new ones appended; options
-            // beyond the current map count are not removed.
+            // beyond the current map count are removed after the loop.
             if (optionsIndex < mDropdown.options.Count)
             {
                 mDropdown.options[optionsIndex].text = Key + " - " + ValueName;
@@ -63,6 +63,10 @@ public class PanelSelectRegion : PanelBase
 
             mLocationList.Add(Key);
             optionsIndex++;
+        }
+        if (mDropdown.options.Count > optionsIndex)
+        {
+            mDropdown.options.RemoveRange(optionsIndex, mDropdown.options.Count - optionsIndex);
         }
         // IndexOf returns -1 when the location id is not among the maps.
         int selectValue = mLocationList.IndexOf(mLocationID);
