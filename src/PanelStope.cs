@@ -157,6 +157,11 @@ public class PanelStope : PanelBase
     /// </summary>
     public void InitWorkerItem(int chrID)
     {
+        if (!mStopeData.WorkerMap.ContainsKey(chrID))
+        {
+            return;
+        }
+
         var chr = SingletonMonoBehaviour<CharacterModel>.Instance.GetChrByID(chrID);
         TransformContainer itemRoot = mContainer[mWorkerInfoList.InstantiateItem()];
         mWorkerStateText[chrID] = itemRoot["Status"].TextMeshProUGUI;
