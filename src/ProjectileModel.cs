@@ -21,8 +21,9 @@ public class ProjectileModel : ModelBase<ProjectileModel>
 		if (mGameData == null)
 		{
 			mLogService.LogError(mName + "Model 游戏数据加载失败");
-			// The new data object has no map, so later map access needs one loaded from disk.
+			// The new data object starts with an empty map.
 			mGameData = new ProjectileGameData();
+			mGameData.ProjectileInfoMap = new Dictionary<string, ProjectileInfo>();
 			SaveInfo();
 		}
 	}
