@@ -967,7 +967,7 @@ public class TechnologyModel : ModelBase<TechnologyModel>
                 foreach (var preID in research2Info.PreconditionList)
                 {
                     var preResearchData = GetResearchDataById(preID);
-                    if (preResearchData.status != ResearchStatus.Completed)
+                    if (preResearchData == null || preResearchData.status != ResearchStatus.Completed)
                     {
                         allComplete = false;
                         break;
