@@ -587,11 +587,11 @@ public class TimeModel : ModelBase<TimeModel>
     }
     
     /// <summary>
-    /// Returns true while the start time plus cost is still at or after now.
+    /// Returns true once the start time plus cost is at or before now.
     /// </summary>
     public bool CheckFinished(CountdownData data)
     {
-        if (data.StartTime + data.TimeCost >= NowGame)
+        if (data.StartTime + data.TimeCost <= NowGame)
         {
             return true;
         }
