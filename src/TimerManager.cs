@@ -72,21 +72,35 @@ public class TimerManager : SingletonMonoBehaviour<TimerManager>
         if (m_timerDict.Count > 0)
         {
             using (ListPool<int>.Block(out var list))
+            using (ListPool<int>.Block(out var keys))
             {
-                foreach (var item in m_timerDict)
+                foreach (var key in m_timerDict.Keys)
                 {
-                    item.Value.Update(UnityEngine.Time.deltaTime);
-                    if (!item.Value.IsRunning)
+                    keys.Add(key);
+                }
+                foreach (var key in keys)
+                {
+                    Timer timer;
+                    if (!m_timerDict.TryGetValue(key, out timer))
+                    {
+                        continue;
+                    }
+                    timer.Update(UnityEngine.Time.deltaTime);
+                    if (!timer.IsRunning)
                     {
                         // Keys are collected first because removing from a dictionary while
                         // enumerating it throws.
-                        list.Add(item.Key);
+                        list.Add(key);
                     }
                 }
                 foreach (var temp in list)
                 {
-                    m_timerQueue.Enqueue(m_timerDict[temp]);
-                    m_timerDict.Remove(temp);
+                    Timer timer;
+                    if (m_timerDict.TryGetValue(temp, out timer))
+                    {
+                        m_timerQueue.Enqueue(timer);
+                        m_timerDict.Remove(temp);
+                    }
                 }
             }
         }
