@@ -213,13 +213,15 @@ public class TriggerModel : ModelBase<TriggerModel>{
     /// <summary>
     /// Throws if the key has never been loaded into TriggerSwitchMap. Registration is not changed
     /// here; it is deferred to the end of the next TriggerEvent. Switching a trigger and switching
-    /// it back before then leaves the last value, which is harmless.
+    /// it back before then cancels the pending request.
     /// </summary>
     public void SetTriggerState(string key, bool enable){
         bool oldState = mUserData.TriggerSwitchMap[key];
         mUserData.TriggerSwitchMap[key] = enable;
         if (oldState != enable) {
-            SwitchedTriggerMap[key] = enable;
+            if (!SwitchedTriggerMap.Remove(key)) {
+                SwitchedTriggerMap[key] = enable;
+            }
         }
     }
     public int GetVariableValue(int variableID) {
@@ -535,7 +537,7 @@ public class TriggerModel : ModelBase<TriggerModel>{
     public bool ExecuteIgnoreEvent(string triggerID ,bool showFailedMsg,Context context, bool ignoreCondition = false) {
         bool executed = false;
         Trigger trigger = GetTrigger(triggerID);
-        if ((trigger!=null&& ignoreCondition)||CheckCondition(trigger, showFailedMsg,context)) {
+        if (trigger!=null && (ignoreCondition||CheckCondition(trigger, showFailedMsg,context))) {
             executed = true;
             ExecuteAction(trigger,context);
         } 
@@ -769,15 +771,23 @@ public class TriggerModel : ModelBase<TriggerModel>{
     /// <summary>
     /// Renames in memory, saves under the new path, deletes the old directory, then rewrites every
     /// reference that the code below knows of: map exits, special interactions, school events and
-    /// item attack effects. The trigger's event registrations and saved switch state remain under
-    /// oldID.
+    /// item attack effects. The trigger's event registrations and saved switch state move to
+    /// targetID.
     /// </summary>
     public bool SetTriggerID(string oldID,string targetID) {
         Trigger trigger = GetTrigger(oldID);
         if (!mTriggerMap.ContainsKey(targetID)) {
+            UnRegisterEvent(trigger);
             trigger.ID = targetID;
             mTriggerMap.Add(targetID,trigger);
             mTriggerMap.Remove(oldID);
+            if (mUserData != null && mUserData.TriggerSwitchMap.TryGetValue(oldID, out bool enable)) {
+                mUserData.TriggerSwitchMap.Remove(oldID);
+                mUserData.TriggerSwitchMap[targetID] = enable;
+                if (enable) {
+                    RegisterEvent(trigger);
+                }
+            }
             trigger.GetLanguageData().ID = targetID;
             SaveTrigger(trigger);
             DataManager.Instance.DeleteDir(TriggerPath+oldID, DataType.Game, -1);
