@@ -418,17 +418,17 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 	}
 
 	/// <summary>
-	/// Re-inserts open pop-ups into the back-key list; calling this without a prior HideAll adds
-	/// duplicate entries.
+	/// Re-inserts open pop-ups that are missing from the back-key list; entries already listed
+	/// are kept as they are.
 	/// </summary>
 	public void ShowAll()
 	{
 		foreach (var o in mPanelDict)
 		{
 			var panel = o.Value;
-			panel.gameObject.SetActive(true);
 			if (!panel.isOpen) continue;
-			if (panel.panelType == PanelType.PopUp)
+			panel.gameObject.SetActive(true);
+			if (panel.panelType == PanelType.PopUp && !PopUpPanelList.Contains(panel.PanelID))
 			{
 				PopUpPanelList.Insert(0, panel.PanelID);
 			}
