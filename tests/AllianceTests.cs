@@ -24,6 +24,8 @@ public class AllianceTests : GameTest
         Assert.InRange(bounties.Count, 1, 4);
         // Targets stand on the spawn map, never in a region kept for the government.
         Assert.All(bounties, b => Assert.True(b.MapID == "0" && b.RegionID != "1"));
+        // Other spawns may still use that region.
+        Assert.Contains("1", MapModel.Instance.mSpawnPositionMap["0"]);
         Assert.All(bounties, b => Assert.Contains(b.TargetEntityID, MapModel.Instance.GetRegionInfo("0", b.RegionID).EntityIDList));
 
         var board = UIManager.Instance.OpenUnique(PanelEnum.BountyBoard);

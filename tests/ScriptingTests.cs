@@ -147,6 +147,14 @@ public class ScriptingTests : GameTest
         triggers.SetTriggerState("HourBell", false);
         Frames(1, 15f);
         Assert.Equal(0, triggers.GetVariableValue(1));
+
+        // Switched off and on again between two events, it still runs once for each.
+        triggers.SetTriggerState("HourBell", true);
+        Frames(1, 15f);
+        triggers.SetTriggerState("HourBell", false);
+        triggers.SetTriggerState("HourBell", true);
+        Frames(1, 15f);
+        Assert.Equal(2, triggers.GetVariableValue(1));
         ContextModel.Instance.Recycle(context);
     }
 

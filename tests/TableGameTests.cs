@@ -120,6 +120,8 @@ public class TableGameTests : GameTest
         Assert.Equal(1, map.HP_Home);
         Assert.Equal(GameStatus.NotStart, MeridianMap.status);
         Assert.Null(map.nodes);
+        // The away side's waves that ran into empty tiles are gone with the rest.
+        Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("MeridianWave"));
         // The game's end closes its HUD, so a rematch shows one.
         Assert.False(map.ui.isOpen);
         TableGameManager.OpenMeridianGame();
