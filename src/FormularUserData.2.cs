@@ -1,7 +1,0 @@
-/// <summary>
-/// Has no members yet.
-/// </summary>
-public class FormularUserData
-{
-    
-}
