@@ -3,7 +3,7 @@ using Xunit;
 
 /// <summary>
 /// The building screens BuildingModel.OpenBuildingUI opens for a finished smithy, forest and
-/// escort agency (issue 18), each played through its buttons.
+/// escort agency, each played through its buttons.
 /// </summary>
 public class BuildingScreenTests : GameTest
 {
