@@ -74,10 +74,7 @@ public class TimerManager : SingletonMonoBehaviour<TimerManager>
             using (ListPool<int>.Block(out var list))
             using (ListPool<int>.Block(out var keys))
             {
-                foreach (var key in m_timerDict.Keys)
-                {
-                    keys.Add(key);
-                }
+                keys.AddRange(m_timerDict.Keys);
                 foreach (var key in keys)
                 {
                     Timer timer;
