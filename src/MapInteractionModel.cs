@@ -86,8 +86,8 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
     }
 
     /// <summary>
-    /// Cached lookup. A load that returns null is still stored under the ID, and because
-    /// TryGetValue then yields null again, the next call retries the load from disk.
+    /// Cached lookup. A load that returns null is not stored, so the next call retries the load
+    /// from disk.
     /// </summary>
     public SpecialInteraction GetSpecialInteraction(string ID) {
         //先从缓存里找 找到直接返回
@@ -95,7 +95,9 @@ public class MapInteractionModel : ModelBase<MapInteractionModel> {
         if (special == null) {
             //找不到 加载 放缓存里
             special = LoadSpecialInteraction(ID);
-            mSpecialInteractionMap[ID] = special;
+            if (special != null) {
+                mSpecialInteractionMap[ID] = special;
+            }
         }
 
         return special;

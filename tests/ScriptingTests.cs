@@ -226,6 +226,8 @@ public class ScriptingTests : GameTest
         Assert.Null(triggers.CopyTrigger("HourBell", "Dawn"));
         Assert.True(triggers.SetTriggerID("Bell2", "Bell3"));
         Assert.False(triggers.SetTriggerID("Bell3", "Dawn"));
+        // A lookup of an interaction with no file leaves nothing for the rename to trip on.
+        Assert.Null(MapInteractionModel.Instance.GetSpecialInteraction("Missing"));
         // A renamed trigger's special interaction is saved with the new ID.
         Assert.True(triggers.SetTriggerID("Pray", "Prayer"));
         Assert.Equal("Prayer", MapInteractionModel.Instance.LoadSpecialInteraction("Pray").TriggerID);
