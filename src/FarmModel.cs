@@ -806,10 +806,19 @@ public class FarmModel : ModelBase<FarmModel>, IBuildingModel
                 if (fieldData.Crop != null && fieldData.Crop.Status != (int)CropState.Seeding)
                 {
                     hasCurserEffect = true;
-                    // The worker's map entry is left as is and still points at this field, now
-                    // holding no crop.
+                    // The worker is released and then tries another field; if nothing is free, it
+                    // is taken off the farm.
+                    int chrID = fieldData.Crop.ChrID;
                     fieldData.Crop = null;
                     EventDispatcher.Broadcast("Farm.UpdateFieldStatus", farmData.ID, fieldData);
+                    if (chrID >= 0)
+                    {
+                        farmData.DispatchedChrMap[chrID] = -1;
+                        if (!TryWork(farmData, chrID))
+                        {
+                            UnScheduleChr(farmData.ID, chrID);
+                        }
+                    }
                 }
             }
         }

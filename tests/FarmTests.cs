@@ -132,6 +132,22 @@ public class FarmTests : GameTest
     }
 
     [Fact]
+    public void ALocustPlagueClearsTheFieldsAndLetsTheirFarmerGo()
+    {
+        Character chr = NewGameWithMember();
+        int farmID = Build(0);
+        FieldData field = FarmModel.Instance.GetFarmData(farmID).FieldDataList[0];
+        field.Crop = new CropData { ChrID = -1, Status = (int)CropState.Riped, WorkProgress = new float[5], EventType = RandomEvent.None };
+        Assert.True(FarmModel.Instance.ScheduleChr(farmID, chr.ID));
+        FarmModel.Instance.mGameData.LocustPlagueChance = 1;
+        FarmModel.Instance.mUserData.NextLocustPlagueTime = TimeModel.Instance.TotalMinutes;
+        Minutes(2);
+        Assert.Null(field.Crop);
+        Assert.False(FarmModel.Instance.GetFarmData(farmID).DispatchedChrMap.ContainsKey(chr.ID));
+        Assert.NotEqual(DispatchType.Cultivate, SchoolModel.Instance.GetWorkData(chr.ID).Schedule);
+    }
+
+    [Fact]
     public void ExplorerWithFoodGathersAndComesBack()
     {
         Character chr = NewGameWithMember();
