@@ -1047,8 +1047,9 @@ public class PanelEditorRandomQuest : PanelBase
 		if (mCurQuest != null && mCurQuestMapRegionIdx < mCurQuest.MapRegionList.Count)
 		{
 			RandomQuestMapRegion mapRegion = mCurQuest.MapRegionList[mCurQuestMapRegionIdx];
-			// Paste appends the clipboard regions, so pasting twice adds the same regions twice.
-			mapRegion.MapRegionWeightList.AddRange(mMapRegionClipboard);
+			// Paste appends a copy of the clipboard regions, so pasting twice adds the same regions
+			// twice, each entry its own.
+			mapRegion.MapRegionWeightList.AddRange(mMapRegionClipboard.CloneObject(true));
 			UpdateCurMapRegionInfo();
 		}
 	}

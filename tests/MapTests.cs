@@ -320,6 +320,16 @@ public class MapTests : GameTest
         Assert.Equal(1, list.Count);
         ask.Container[list.GetItem(0)].Button.OnPointerClick(null);
         Assert.Contains(mMessages, m => m.StartsWith("听说") && m.EndsWith("清河镇集市"));
+
+        // Two pastes of a copied region weight are two entries: editing one leaves the other.
+        randomEditor.Container["AddQuestMapRegionBtn"].Button.OnPointerClick(null);
+        var weights = RandomQuestModel.Instance.GetQuestInfo("Visit").MapRegionList[0].MapRegionWeightList;
+        weights.Add(new MapRegion { MapID = "0", RegionID = "0", Weight = 5 });
+        foreach (var btn in new[] { "CopyMapRegionWeightBtn", "PasteMapRegionWeightBtn", "PasteMapRegionWeightBtn" })
+            randomEditor.Container[btn].Button.OnPointerClick(null);
+        var rows = randomEditor.Container["MapRegionWeightItemList"].ItemList;
+        randomEditor.Container[rows.GetItem(2)]["WeightInputField"].InputField.onEndEdit.Invoke("9");
+        Assert.Equal(new[] { 5, 5, 9 }, weights.ConvertAll(w => w.Weight));
     }
 
     [Fact]
